@@ -1,0 +1,5 @@
+namespace Seldavex.Mobile.Core.PowerBI
+{
+    using Domain;
+    using Resources;
+}

@@ -1,0 +1,12 @@
+namespace Seldavex.Mobile.Domain
+{
+    /// <summary>
+    /// NotSpecified is the default zero value.
+    /// </summary>
+    public enum CacheFreshness
+    {
+        NotSpecified = 0,
+        Now,
+        Recent
+    }
+}
