@@ -28,7 +28,7 @@ namespace Seldavex.Mobile.Client
 		/// The argument is ignored; this always builds a user-cancelled result with a null Result
 		/// and the abort reason.
 		/// </summary>
-		public AuthInputResult (bool isCanceledByUser)
+		public AuthInputResult (bool goingBack)
 			: this (default (T), true, CancellationToken.None, CancellationReason.AbortLoggingInToServer)
 		{
 		}

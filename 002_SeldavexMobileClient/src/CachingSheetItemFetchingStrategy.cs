@@ -205,7 +205,7 @@ namespace Seldavex.Mobile.Client
                 if (query.SortFields.Count == 1)
                 {
                     var sortField = query.SortFields[0];
-                    return sortField.Field == FieldIdentifier.AccessedDate &&
+                    return sortField.Field == FieldIdentifier.LastAccessedAt &&
                         sortField.Direction == SortDirection.Descending;
                 }
             }
@@ -246,7 +246,7 @@ namespace Seldavex.Mobile.Client
 
             // The cache is stored newest-accessed first, so reversing it gives ascending access
             // order without a comparer.
-            if (query.SortFields.Count == 1 &&  query.SortFields[0].Field == FieldIdentifier.AccessedDate &&
+            if (query.SortFields.Count == 1 &&  query.SortFields[0].Field == FieldIdentifier.LastAccessedAt &&
                 query.SortFields[0].Direction == SortDirection.Ascending)
             {
                 result = result.Reverse();
@@ -320,7 +320,7 @@ namespace Seldavex.Mobile.Client
                 // throw above. The true comes from the shown code; what PagedCollection does with
                 // it is not shown here.
                 return ((cachedSheetItems != null) ?
-                    Page.Create(cachedSheetItems, hasMorePages: true) :
+                    Page.Create(cachedSheetItems, isLastPage: false) :
                     Page.Empty<ISheetItem>());
             });
         }
@@ -334,7 +334,7 @@ namespace Seldavex.Mobile.Client
             {
                 var page = ApplyQueryOnSheetItemCache(cachedSheetItems, query);
                 // Same page-0-only paging as in GetCachedChildCollection.
-                return Page.Create(page, hasMorePages: true);
+                return Page.Create(page, isLastPage: false);
             }
             // Null means nothing is stored yet, which callers keep apart from an empty stored
             // list.
@@ -356,7 +356,7 @@ namespace Seldavex.Mobile.Client
 
         private async Task UpdateChildSheets(IPagedCollection<ISheetItem> pagedCollection, CancellationToken cancellationToken)
         {
-            using (Analytics.Instance.TrackTime(Marker.Analytics_UpdateChildSheets,
+            using (Analytics.Instance.TrackTime(Marker.UpdateChildSheets,
                     new Dictionary<string, string> { { "Total", String.Format("{0}", pagedCollection.Count) } }))
             {
                 // Failures are collected so that one bad workbook does not stop its siblings from
@@ -394,7 +394,7 @@ namespace Seldavex.Mobile.Client
 
         private async Task<IPagedCollection<ISheetItem>> UpdatePrimarySheets(CancellationToken cancellationToken)
         {
-            using (Analytics.Instance.TrackTime(Marker.Analytics_UpdatePrimarySheets))
+            using (Analytics.Instance.TrackTime(Marker.UpdatePrimarySheets))
             {
                 var fetchedCollection = getSheetItemCollection(null);
                 await SaveCachedCollection(fetchedCollection, cancellationToken).ConfigureAwait(false);
@@ -421,7 +421,7 @@ namespace Seldavex.Mobile.Client
                 // tried, which also skips the cache updater below.
                 await UpdateChildSheets(fetchedCollection, cancellationToken).ConfigureAwait(false);
 
-                using (Analytics.Instance.TrackTime(Marker.Analytics_RefreshSheetItemCache, new Dictionary<string, string>
+                using (Analytics.Instance.TrackTime(Marker.UpdateSheetItemCacheTiming, new Dictionary<string, string>
                     {
                         { "Total", String.Format("{0}", fetchedCollection.Count) },
                         { "cacheFreshness", String.Format("{0}", cacheFreshness) }
@@ -502,7 +502,7 @@ namespace Seldavex.Mobile.Client
                 var freshSheetItemsReady = (Task)cachedPrimarySheetItemsChanged.FirstAsync().ToTask();
                 // Uses the primary model even for a filtered query, because every model shares one
                 // refresh synchronizer and the same storage.
-                var primaryCollectionRefreshT = primarySheetItemCollectionModel.RequestRefresh(cancellationToken, CacheFreshness.NeedsRefresh);
+                var primaryCollectionRefreshT = primarySheetItemCollectionModel.RequestRefresh(cancellationToken, CacheFreshness.Expired);
                 // Whichever finishes first wins: the change notification that follows a successful
                 // primary save, or the refresh task itself, so a refresh that fails or is
                 // cancelled still ends the wait. The outer await rethrows that task's exception,
@@ -572,7 +572,7 @@ namespace Seldavex.Mobile.Client
                 var collectionModel = createSheetItemCollectionModel(query);
                 // The returned task is not awaited, so the cache is loaded in the background; its
                 // failures do not reach this caller.
-                collectionModel.RequestRefresh(cancellationToken, CacheFreshness.NeedsRefresh);
+                collectionModel.RequestRefresh(cancellationToken, CacheFreshness.Expired);
                 return collectionModel;
             }
             // Queries the cache cannot answer go to the online strategy.

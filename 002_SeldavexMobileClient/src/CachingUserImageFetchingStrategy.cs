@@ -84,7 +84,7 @@ namespace Seldavex.Mobile.Client
 
         /// <returns>The image.</returns>
         /// <inheritdoc/>
-        public async Task<IImage> GetImage(User user, System.Threading.CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.AllowCurrent)
+        public async Task<IImage> GetImage(User user, System.Threading.CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.Recent)
         {
             if(null == user)
             {

@@ -17,12 +17,12 @@ namespace Seldavex.Mobile.Client
         {
             // Defaults to a "comments" folder under the temp folder when no root is given; an
             // existing folder is reopened, not replaced.
-            RootCacheFolder = rootCacheFolder ?? FileSystem.TempFolder.GetFolder(DefaultRootCacheFolderName, CreateOption.OpenIfExists);
+            RootCacheFolder = rootCacheFolder ?? FileSystem.TempFolder.GetFolder(DefaultRootCacheFolderName, CreateOption.IfNeeded);
 
             // Snapshots are kept per server and per site, so switching either gives a separate
             // snapshot folder.
             var vizFolderRelativePath = Path.Combine(AppState.CurrentServerId, AppState.CurrentSiteId, VizSnapshotsFolderName);
-            VizSnapshotsFolder = RootCacheFolder.GetFolder(vizFolderRelativePath, CreateOption.OpenIfExists);
+            VizSnapshotsFolder = RootCacheFolder.GetFolder(vizFolderRelativePath, CreateOption.IfNeeded);
         }
 
         public static void Reset()

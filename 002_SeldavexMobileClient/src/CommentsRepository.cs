@@ -106,7 +106,7 @@ namespace Seldavex.Mobile.Client
         /// <param name="cancellationToken">Cancellation token.</param>
         /// <param name="cacheFreshness">Cached image restrictions.</param>
         /// <returns>Raw image data.</returns>
-        public Task<IImage> GetUserImage(Domain.User user, System.Threading.CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.AllowCurrent)
+        public Task<IImage> GetUserImage(Domain.User user, System.Threading.CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.Recent)
         {
             // Freshness is passed through; whether it is honored depends on the injected strategy.
             return this.userImageFetchingStrategy.GetImage(user, cancellationToken, cacheFreshness);

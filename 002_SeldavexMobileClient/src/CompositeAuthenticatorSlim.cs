@@ -86,11 +86,11 @@ namespace Seldavex.Mobile.Client
 
             if (lastException == null)
             {
-                throw new ClientException(ExceptionMessage, ClientErrorCode.None);
+                throw new ClientException(ExceptionMessage, ClientErrorCode.Unspecified);
             }
             else
             {
-                throw new ClientException(ExceptionMessage, lastException, ClientErrorCode.None);
+                throw new ClientException(ExceptionMessage, lastException, ClientErrorCode.Unspecified);
             }
         }
     }

@@ -42,7 +42,7 @@ namespace Seldavex.Mobile.Client
             return Task.FromResult<ItemPage<User>>(new ItemPage<User>(0, 1, 0, new User[0]));
         }
 
-        public Task<IImage> GetUserImage(User user, CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.Old)
+        public Task<IImage> GetUserImage(User user, CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.Expired)
         {
             return Task.FromResult<IImage>(null);
         }

@@ -80,7 +80,7 @@ namespace Seldavex.Mobile.Client
                     fieldValues = new [] { new FieldValue(SheetItemType.Workbook.ToString(), Strings.WorkbooksOnlyFormatFilterOption), new FieldValue(SheetItemType.Sheet.ToString(), Strings.SheetsOnlyFormatFilterOption) }.ToPagedCollection();
             }
             // Special case for projects if supported and getting hierarchical projects 
-            else if (fieldIdentifier == FieldIdentifier.Project && SupportsNestedProjects && getNestedProjects != null && itemSet == SheetItemSet.SitePublished && !countQuery.HasFilters && string.IsNullOrEmpty(labelMatchText))
+            else if (fieldIdentifier == FieldIdentifier.ProjectName && SupportsNestedProjects && getNestedProjects != null && itemSet == SheetItemSet.All && !countQuery.HasFilters && string.IsNullOrEmpty(labelMatchText))
             {
                 // FieldMatch sort entries are dropped, keeping only the other sort fields.
                 var projectsQuery = new Query(countQuery.Search, countQuery.Filters, countQuery.SortFields.Where(x => x.Field != FieldIdentifier.FieldMatch));
@@ -109,7 +109,7 @@ namespace Seldavex.Mobile.Client
                 var sheetFieldValues = new PagedCollection<FieldValue>(
                     async (page, cancellationToken) =>
                     {
-                        var fieldValuesPage = await getFieldValues(itemSet, ResourceType.Sheet, fieldIdentifier, countQuery, labelMatchText, page + 1, cancellationToken).ConfigureAwait(false); // 0 vs 1 offset
+                        var fieldValuesPage = await getFieldValues(itemSet, ResourceType.View, fieldIdentifier, countQuery, labelMatchText, page + 1, cancellationToken).ConfigureAwait(false); // 0 vs 1 offset
                         return TransformFieldValues(fieldValuesPage, !needFieldValuesForSheets);
                     }
                     );

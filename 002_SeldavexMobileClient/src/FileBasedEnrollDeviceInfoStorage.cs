@@ -104,7 +104,7 @@ namespace Seldavex.Mobile.Client
 
             // Both the folder and the file are created if missing, so reading a pair never seen
             // before yields an empty file and default settings.
-            return FileSystem.RootFolder.GetFolder(configDirectory, CreateOption.OpenOrCreate).GetFile(EnrollDeviceInfoFileName, CreateOption.OpenOrCreate);
+            return FileSystem.RootFolder.GetFolder(configDirectory, CreateOption.IfNeeded).GetFile(EnrollDeviceInfoFileName, CreateOption.IfNeeded);
         }
 
         EnrollDeviceInfo ReadInfoFrom(IFile configFile)

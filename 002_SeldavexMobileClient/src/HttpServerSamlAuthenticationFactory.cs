@@ -29,7 +29,7 @@ namespace Seldavex.Mobile.Client
         )
         {
             var requestFormatterFactory = RequestFormatterFactoryHelper.CreateRequestFormatterFactory(
-                serverUri, authInfo, additionalQueryStringParameters: null
+                serverUri, authInfo
             );
 
             string loginUrl = authInfo.ServerMethods.LoginUrl.Url;

@@ -85,7 +85,7 @@ namespace Seldavex.Mobile.Client
 				siteSamlLoginInfo = await clientSession.SendRequest<SiteSamlLoginInfo> (sitesNamespaceRequestMessage, cancellationToken).ConfigureAwait (false);
 			} catch (ClientException cle) {
 				// Only the user-not-found server error becomes null; other errors propagate.
-				if (cle.InnerException is VizPortalException && ((VizPortalException)cle.InnerException).Code == ClientErrorCode.VizPortalUserNotFound) {
+				if (cle.InnerException is VizPortalException && ((VizPortalException)cle.InnerException).Code == ClientErrorCode.SystemUserNotFound) {
 					// The user wasn't found, but SAML is enabled on this server
 					return null;
 				} 

@@ -80,6 +80,6 @@ namespace Seldavex.Mobile.Client
         /// <param name="cancellationToken">Used to cancel the request</param>
         /// <param name="cacheFreshness">How fresh should the image be.</param>
         /// <returns> IImage with the user image. A placeholder image if couldn't download the image. </returns>
-        Task<IImage> GetUserImage(User user, CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.OnlyFreshData);
+        Task<IImage> GetUserImage(User user, CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.Now);
     }
 }

@@ -7,6 +7,6 @@ namespace Seldavex.Mobile.Client
         /// <summary>
         /// The default operator is equality.
         /// </summary>
-        void AddFilter<TValue>(string fieldName, TValue value, Operator clauseOperator = Operator.Eq);
+        void AddFilter<TValue>(string fieldName, TValue value, Operator clauseOperator = Operator.Equal);
     }
 }

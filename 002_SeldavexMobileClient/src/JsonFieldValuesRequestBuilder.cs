@@ -47,9 +47,9 @@ namespace Seldavex.Mobile.Client
             var isRecent = sheetItemSet == SheetItemSet.Recents;
             // Any other SheetItemSet adds neither flag clause.
             if (isFavorite)
-                filterBuilder.AddFilter("isFavorite", true, Operator.Equals);
+                filterBuilder.AddFilter("isFavorite", true, Operator.Equal);
             if (isRecent)
-                filterBuilder.AddFilter("isRecent", true, Operator.Equals);
+                filterBuilder.AddFilter("isRecent", true, Operator.Equal);
 
             // The visitor writes into the same builder, so its clauses join the search and flag
             // clauses in one "and" list.
@@ -95,7 +95,7 @@ namespace Seldavex.Mobile.Client
             // Example output:
             // {"method":"getFieldValues","params":{"field":...,"page":{"startIndex":0,"maxItems":20},...}}
             // on a single line.
-            return request.ToString( Formatting.None );
+            return request.ToString( Newtonsoft.Json.Formatting.None );
         }
     }
 }

@@ -83,7 +83,7 @@ namespace Seldavex.Mobile.Client
                     var credentials = inputResult.Result;
                     // Either the caller or the credential input can cancel the attempt.
                     var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, inputResult.CancellationToken);
-                    Analytics.Instance.Track(Marker.AuthenticationBegin, AnalyticsAttrKey.Type.ToString(), "Local");
+                    Analytics.Instance.Track(Marker.LoginType, AnalyticsAttrKey.Type.ToString(), "Local");
                     loginResult = await CoreAuthenticate(null, credentials, cts.Token).ConfigureAwait(continueOnCapturedContext: false);
 
                     // A result with a site list but no user means the server wants a site chosen
@@ -104,7 +104,7 @@ namespace Seldavex.Mobile.Client
                 }
                 catch (ClientException error)
                 {
-                    if (error.ErrorCode == ClientErrorCode.InvalidCredentials)
+                    if (error.ErrorCode == ClientErrorCode.AuthenticationFailed)
                     {
                         errorObserver.OnError(error);
 
@@ -120,7 +120,7 @@ namespace Seldavex.Mobile.Client
                 {
                     // A cancel that the user requested from input surfaces as
                     // AuthenticationCanceledException; other cancels propagate unchanged.
-                    if ((inputResult != null) && (inputResult.CancellationReason == CancellationReason.UserRequested))
+                    if ((inputResult != null) && (inputResult.CancellationReason == CancellationReason.AbortAuthenticationProcess))
                     {
                         throw new AuthenticationCanceledException();
                     }
@@ -168,7 +168,7 @@ namespace Seldavex.Mobile.Client
                     // site choice is retried.
                     if (loginResultWithSite.User == null)
                     {
-                        throw new ClientException(ClientErrorCode.None);
+                        throw new ClientException(ClientErrorCode.Unspecified);
                     }
 
                     // The site list from the first response is carried onto the final result.
@@ -184,7 +184,7 @@ namespace Seldavex.Mobile.Client
                 }
                 catch (OperationCanceledException)
                 {
-                    if ((inputResult != null) && (inputResult.CancellationReason == CancellationReason.UserRequested))
+                    if ((inputResult != null) && (inputResult.CancellationReason == CancellationReason.AbortAuthenticationProcess))
                     {
                         return null;
                     }

@@ -58,7 +58,7 @@ namespace Seldavex.Mobile.Client
             return mobileApiVersion >= MobileApiVersion.OAuthVersion;
         }
 
-        public static bool SupportsZoomReload(Version mobileApiVersion)
+        public static bool SupportsZoomReload(this Version mobileApiVersion)
         {
             // This tests OAuthVersion (2.0), not ZoomReloadVersion (2.2).
             return mobileApiVersion >= MobileApiVersion.OAuthVersion;
@@ -84,17 +84,17 @@ namespace Seldavex.Mobile.Client
             return mobileApiVersion >= MobileApiVersion.OfflineWithoutOverlayVersion;
         }
 
-        public static bool SupportsToolbarApi(Version mobileApiVersion)
+        public static bool SupportsToolbarApi(this Version mobileApiVersion)
         {
             return mobileApiVersion >= MobileApiVersion.ToolbarApiVersion;
         }
 
-        public static bool SupportsToolbarDialogsIos(Version mobileApiVersion)
+        public static bool SupportsToolbarDialogsIos(this Version mobileApiVersion)
         {
             return mobileApiVersion >= MobileApiVersion.ToolbarDialogsIosVersion;
         }
 
-        public static bool SupportsToolbarDialogsAndroid(Version mobileApiVersion)
+        public static bool SupportsToolbarDialogsAndroid(this Version mobileApiVersion)
         {
             return mobileApiVersion >= MobileApiVersion.ToolbarDialogsAndroidVersion;
         }

@@ -171,16 +171,16 @@ namespace Seldavex.Mobile.Client
                 {
                     Dictionary<string, string> eventProps = new Dictionary<string, string>();
                     eventProps.Add(AnalyticsExAttrKey.ExceptionType.ToString(), coreException.GetType().ToString());
-                    eventProps.Add(AnalyticsExAttrKey.ErrorMessage.ToString(), coreException.Message);
+                    eventProps.Add(AnalyticsExAttrKey.FailureReason.ToString(), coreException.Message);
 
                     // The OAuth error code is recorded only for OAuth failures.
                     OAuthFailureException oauthException = coreException as OAuthFailureException;
                     if (oauthException != null)
                     {
-                        eventProps.Add(AnalyticsExAttrKey.OAuthError.ToString(), oauthException.OAuthErrorCode.ToString());
+                        eventProps.Add(AnalyticsExAttrKey.Error.ToString(), oauthException.OAuthErrorCode.ToString());
                     }
 
-                    Analytics.Instance.Track(Marker.Login_FailedToGetOauthToken, eventProps);
+                    Analytics.Instance.Track(Marker.OAuthPostAuthenticator, eventProps);
                 }
 
                 Log.Error(this, "Failed to issue tokens: {0}", coreException);

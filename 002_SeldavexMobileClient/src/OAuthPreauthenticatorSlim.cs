@@ -89,17 +89,17 @@ namespace Seldavex.Mobile.Client
                     {
                         var exAttrs = new Dictionary<string, string>();
                         exAttrs.Add(AnalyticsExAttrKey.ExceptionType.ToString(), ex.GetType().ToString());
-                        exAttrs.Add(AnalyticsExAttrKey.ExceptionMessage.ToString(), ex.Message);
+                        exAttrs.Add(AnalyticsExAttrKey.FailureReason.ToString(), ex.Message);
 
                         var oauthException = ex as OAuthFailureException;
                         if (oauthException != null)
                         {
                             // Only OAuth failures carry a server error code, so the AppError
                             // attribute is added just for them.
-                            exAttrs.Add(AnalyticsExAttrKey.AppError.ToString(), oauthException.OAuthErrorCode.ToString());
+                            exAttrs.Add(AnalyticsExAttrKey.Error.ToString(), oauthException.OAuthErrorCode.ToString());
                         }
 
-                        Analytics.Instance.Track(Marker.OAuth_Token_Get_Error, exAttrs);
+                        Analytics.Instance.Track(Marker.OAuthPreauthenticator, exAttrs);
                     }
                         
                     Log.Debug(nameof(OAuthPreauthenticatorSlim), "Failed to get access token: {0}", ex);
@@ -125,7 +125,7 @@ namespace Seldavex.Mobile.Client
                 var ex = new OAuthAuthenticationSkippedException();
                 // The server address is attached to the exception only when analytics privacy
                 // allows personal data.
-                if (Analytics.Instance.Privacy == Analytics.PrivacyMode.IncludePii)
+                if (Analytics.Instance.Privacy == Analytics.PrivacyMode.Internal)
                 {
                     ex.SetServer(serverUri);
                 }

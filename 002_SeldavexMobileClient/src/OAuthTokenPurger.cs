@@ -59,11 +59,11 @@ namespace Seldavex.Mobile.Client
             var purgeExcepiton = new OAuthTokenPurgeException(exception);
 
             // Allow privacy mode to actually disable remote access
-            if (Analytics.Instance.Privacy == Analytics.PrivacyMode.Disabled)
+            if (Analytics.Instance.Privacy == Analytics.PrivacyMode.Internal)
                 purgeExcepiton.SetServer(serverUri);
 
             if (ShouldReportException(exception))
-                Analytics.Instance.Report(purgeExcepiton, Analytics.SeverityLevel.Info);
+                Analytics.Instance.Report(purgeExcepiton, Analytics.SeverityLevel.Warning);
 
             Log.Warn(nameof(OAuthTokenPurger), "({0}) {1}", serverUri, purgeExcepiton);
 

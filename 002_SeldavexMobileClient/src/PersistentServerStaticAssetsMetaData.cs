@@ -41,7 +41,7 @@ namespace Seldavex.Mobile.Client
         /// </summary>
         public async Task Initialize(Dictionary<long, Dictionary<string, bool>> metaData = null)
         {
-            IFile file = folder.GetFile(FileName, CreateOption.CreateIfNotExists);
+            IFile file = folder.GetFile(FileName, CreateOption.IfNeeded);
 
             if (file == null)
             {
@@ -90,7 +90,7 @@ namespace Seldavex.Mobile.Client
 
                 // The file is looked up again on each save, so a file removed since Initialize is
                 // created anew.
-                IFile file = folder.GetFile(FileName, CreateOption.CreateIfNotExists);
+                IFile file = folder.GetFile(FileName, CreateOption.IfNeeded);
 
                 if (file == null)
                 {

@@ -68,7 +68,7 @@ namespace Seldavex.Mobile.Client
                     await ProxyAuthenticator.Authenticate(request.RequestUri, cancellationToken)
                                             .ConfigureAwait(continueOnCapturedContext: false);
 
-                    Analytics.Instance.Track(Marker.LandingLoginPage, AnalyticsAttrKey.DisplayMode.ToString(), "ProxyAuthSucceeded");
+                    Analytics.Instance.Track(Marker.LandingLoginPage, AnalyticsAttrKey.Mode.ToString(), "ProxyAuthSucceeded");
                     Log.Info(this, $"Found {cookieManager.CookieContainer.Count} cookies");
 
                     // Copy cookies from Native HTTP clients to .Net HttpClient
@@ -128,7 +128,7 @@ namespace Seldavex.Mobile.Client
             var errMsg = $@"Response: uri:{responseTrigger.RequestMessage.RequestUri}, code:{responseTrigger.StatusCode} hasXSeldavexHeader={hasXSeldavexHeader}, ServerHeader={serverHeader}";
             Analytics.Instance.Track(Marker.LandingLoginPage, new Dictionary<string, string>
             {
-                [AnalyticsAttrKey.DisplayMode.ToString()] = "ProxyAuthDismissed",
+                [AnalyticsAttrKey.Mode.ToString()] = "ProxyAuthDismissed",
                 [AnalyticsAttrKey.ErrorMsg.ToString()] = errMsg,
             });
         }

@@ -86,7 +86,7 @@ namespace Seldavex.Mobile.Client
                 AuthInputResult<Uri> inputResult = null;
                 try
                 {
-                    Analytics.Instance.Track(Marker.Login_Started, AnalyticsAttrKey.AuthenticationType.ToString(), "SAML");
+                    Analytics.Instance.Track(Marker.LoginType, AnalyticsAttrKey.Type.ToString(), "SAML");
 
                     inputResult = await this.credentialSource.GetAuthenticationUrl(
                         preAuthenticationUrl,
@@ -138,7 +138,7 @@ namespace Seldavex.Mobile.Client
                     loginResult = null;
 
                     // Invalid credentials end the loop instead of retrying.
-                    if (coreException.ErrorCode == ClientErrorCode.SamlCredentialsInvalid)
+                    if (coreException.ErrorCode == ClientErrorCode.AuthenticationFailed)
                     {
                         throw;
                     }
@@ -148,7 +148,7 @@ namespace Seldavex.Mobile.Client
                     // Canceling also clears credentials; a user cancellation becomes
                     // AuthenticationCanceledException, any other cancel is rethrown unchanged.
                     await this.InvalidateCredentials(preAuthenticationUrl);
-                    if (inputResult != null && inputResult.CancellationReason == CancellationReason.User)
+                    if (inputResult != null && inputResult.CancellationReason == CancellationReason.AbortAuthenticationProcess)
                     {
                         throw new AuthenticationCanceledException();
                     }
@@ -240,7 +240,7 @@ namespace Seldavex.Mobile.Client
                     // path, which retries.
                     if (loginResult.User == null)
                     {
-                        throw new ClientException(ClientErrorCode.SamlFailed);
+                        throw new ClientException(ClientErrorCode.SamlAuthenticationFailed);
                     }
 
                     // The full site list is kept on the result so the caller can still see every
@@ -255,7 +255,7 @@ namespace Seldavex.Mobile.Client
                 }
                 catch(OperationCanceledException)
                 {
-                    if (authInput != null && authInput.CancellationReason == CancellationReason.User)
+                    if (authInput != null && authInput.CancellationReason == CancellationReason.AbortAuthenticationProcess)
                     {
                         return null;
                     }

@@ -2,7 +2,6 @@ using System;
 using System.Reactive.Linq;
 using Seldavex.Mobile.Core;
 using Seldavex.Mobile.Domain;
-using Seldavex.Mobile.Domain.Fields;
 
 namespace Seldavex.Mobile.Client
 {

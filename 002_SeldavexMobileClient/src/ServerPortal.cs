@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Seldavex.Mobile.Core;
 using Seldavex.Mobile.Domain;
-using Seldavex.Mobile.Client.Http.V1Beta1;
 using Seldavex.Mobile.Client.Http.VizPortal;
 using System.Diagnostics.CodeAnalysis;
 
@@ -109,7 +108,7 @@ namespace Seldavex.Mobile.Client
                 // tracked. A count is tracked only for a non-null query with no filters.
                 if (query?.HasFilters == false) //only reported the total amount when no filter is applied
                 {
-                    Analytics.Instance.Track(Marker.ConnectorLoadFavoriteWorkbooksList, "Count", result.TotalCount.ToString());
+                    Analytics.Instance.Track(Marker.FavoriteWorkBooks, "Count", result.TotalCount.ToString());
                 }
             }
             
@@ -144,7 +143,7 @@ namespace Seldavex.Mobile.Client
                 // A null query skips tracking, because null == false is false.
                 if (query?.HasFilters == false) //only reported the total amount when no filter is applied
                 {
-                    Analytics.Instance.Track(Marker.ConnectorLoadFavoriteViewsList, "Count", result.TotalCount.ToString());
+                    Analytics.Instance.Track(Marker.FavoriteWorkSheets, "Count", result.TotalCount.ToString());
                 }
             }
             
@@ -191,7 +190,7 @@ namespace Seldavex.Mobile.Client
         {
             // The sign-out event is tracked before the request is sent, so it is recorded even if
             // the logout request then fails.
-            Analytics.Instance.Track(Marker.ConnectorSignout);
+            Analytics.Instance.Track(Marker.Logout);
             return clientSession.SendRequest<object>(LogoutRequestMessage.Singleton, cancellationToken);
         }
 

@@ -35,7 +35,7 @@ namespace Seldavex.Mobile.Client
         /// <param name="cacheFreshness">Indicates the maximum age for cached images. Permits immediate return of cached images, return cached image after a faster sync or traditional cache check using file time.</param>
         /// <param name="cancellationToken">A cancellationToken that can be used to cancel an in-progress fetch.</param>
         /// <returns>An asynchrnous task that represents the fetch once completed. The task returns an instance of IImage containing image bytes or null if no image could be fetched.</returns>
-        public async Task<IImage> GetImage(ISheetItem item, CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.Unspecified )
+        public async Task<IImage> GetImage(ISheetItem item, CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.NotSpecified )
         {
             if (item == null) throw new ArgumentNullException("item");
             // Checked before any cache access, so a token that is already cancelled never touches

@@ -47,7 +47,7 @@ namespace Seldavex.Mobile.Client
                 if (fetchSheets)
                 {
                     sheetsCollection = new PagedCollection<ISheetItem>(
-                        fetchPage: async (page, cancellationToken) =>
+                        getPage: async (page, cancellationToken) =>
                         {
                             // PagedCollection pages are zero-based and the server's pages are
                             // one-based. Page 0 requests server page 1.
@@ -61,7 +61,7 @@ namespace Seldavex.Mobile.Client
                 if (fetchWorkbooks)
                 {
                     workbooksCollection = new PagedCollection<ISheetItem>(
-                        fetchPage: async (page, cancellationToken) =>
+                        getPage: async (page, cancellationToken) =>
                         {
                             return await getWorkbooks(normalizedQuery, (page + 1), cancellationToken).
                                 ConfigureAwait(continueOnCapturedContext: false);
@@ -104,7 +104,7 @@ namespace Seldavex.Mobile.Client
             return (Query query) =>
             {
                 return new PagedCollection<ISheetItem>(
-                    fetchPage: async (page, cancellationToken) =>
+                    getPage: async (page, cancellationToken) =>
                     {
                         return await getSheetItems(query, cancellationToken).
                             ConfigureAwait(continueOnCapturedContext: false);
@@ -125,7 +125,7 @@ namespace Seldavex.Mobile.Client
             return (Query query) =>
             {
                 return new PagedCollection<ISheetItem>(
-                    fetchPage: async (page, cancellationToken) =>
+                    getPage: async (page, cancellationToken) =>
                     {
                         return await getSheetItems(query, (page + 1), cancellationToken);
                     }

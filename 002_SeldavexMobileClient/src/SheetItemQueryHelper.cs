@@ -14,7 +14,7 @@ namespace Seldavex.Mobile.Client
         /// Shared default query, sorted ascending by sheet name. It is returned as it is, so
         /// callers must not change it.
         /// </summary>
-        static readonly Query QuerySortedByName = new Query(sortFields: new[] { new SortField(FieldIdentifier.SheetName, SortDirection.Ascending) });
+        static readonly Query QuerySortedByName = new Query(sortFields: new[] { new SortField(FieldIdentifier.Name, SortDirection.Ascending) });
 
         /// <summary>
         /// Ensure that a query has sort fields specified.
@@ -68,13 +68,13 @@ namespace Seldavex.Mobile.Client
             // workbook.
             var filterExpressions = new FilterExpression[]
             {
-                new WorkbookPropertyFilterExpression(FieldIdentifier.WorkbookId, workbook),
-                new SheetItemTypeFilterExpression(SheetItemType.View)
+                new WorkbookPropertyFilterExpression(FieldIdentifier.Parent, workbook),
+                new SheetItemTypeFilterExpression(SheetItemType.Sheet)
             };
 
             var sortFields = new SortField[]
             {
-                new SortField(FieldIdentifier.SheetIndexInWorkbook, SortDirection.Ascending)
+                new SortField(FieldIdentifier.Index, SortDirection.Ascending)
             };
 
             return new Query(null, filterExpressions, sortFields);
@@ -140,7 +140,7 @@ namespace Seldavex.Mobile.Client
             /// </summary>
             public override void Visit(WorkbookPropertyFilterExpression workbookFilter)
             {
-                if (workbookFilter.Field == FieldIdentifier.WorkbookId)
+                if (workbookFilter.Field == FieldIdentifier.Parent)
                 {
                     this.ParentWorkbook = workbookFilter.Value;
                 }

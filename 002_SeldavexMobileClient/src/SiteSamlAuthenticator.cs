@@ -79,7 +79,7 @@ namespace Seldavex.Mobile.Client
 				// Asks the user to provide site username
 				var username = await GetUsername (cancellationToken).ConfigureAwait (false);
 
-				Analytics.Instance.Track (Marker.SiteUserNameSubmitted, AnalyticsAttrKey.AuthType.ToString (), "SiteSAML");
+				Analytics.Instance.Track (Marker.LoginType, AnalyticsAttrKey.Type.ToString (), "SiteSAML");
 
 				try {
 					// Check to see if user exists on the given server
@@ -148,7 +148,7 @@ namespace Seldavex.Mobile.Client
 			// Null means SAML is off, the user is unknown, or the server reply lacked fields; all
 			// are treated as user not found.
 			if (result == null) {
-				Analytics.Instance.Track (Marker.SiteSamlUserNotFound);
+				Analytics.Instance.Track (Marker.SiteSAMLUserNotFound);
 				throw new SiteSamlUserNotFoundException ();
 			}
 			return result;

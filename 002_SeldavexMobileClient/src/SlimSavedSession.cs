@@ -43,7 +43,7 @@ namespace Seldavex.Mobile.Client
                 {
                     Analytics.Instance.Report(
                         new Exception($"Missing User info in {nameof(SlimSavedSession)}.{nameof(this.SaveSession)}"),
-                        Analytics.SeverityLevel.warning);
+                        Analytics.SeverityLevel.Warning);
                 }
                 var serializedSession = sessionDeserializer.Serialize(serverInfo);
                 this.settingsStorage.Set(ServerPortalSessionKey, serializedSession);
@@ -85,7 +85,7 @@ namespace Seldavex.Mobile.Client
                     {
                         Analytics.Instance.Report(
                             new Exception($"Missing User info in {nameof(SlimSavedSession)}.{nameof(this.GetSavedSession)}"),
-                            Analytics.SeverityLevel.warning);
+                            Analytics.SeverityLevel.Warning);
                     }
                     // When the saved session has no site, the site is taken from the separately
                     // stored authentication result if one exists.

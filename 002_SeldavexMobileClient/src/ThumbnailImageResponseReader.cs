@@ -43,7 +43,7 @@ namespace Seldavex.Mobile.Client
 
             // Any other status or media type is reported as a communications failure. The message
             // gives the status even when only the type was wrong.
-            throw new ClientException(string.Format(CultureInfo.InvariantCulture, "Failed to retrieve thumbnail image from server (HTTP status code {0}).", responseMessage.StatusCode), ClientErrorCode.CommunicationsFailure);
+            throw new ClientException(string.Format(CultureInfo.InvariantCulture, "Failed to retrieve thumbnail image from server (HTTP status code {0}).", responseMessage.StatusCode), ClientErrorCode.ServerUnexpectedError);
         }
 
 

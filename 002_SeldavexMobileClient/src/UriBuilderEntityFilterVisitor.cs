@@ -25,7 +25,7 @@ namespace Seldavex.Mobile.Client
         /// </summary>
         public override void Visit(StringPropertyFilterExpression stringFilter)
         {
-            if (stringFilter.Field == FieldIdentifier.Project)
+            if (stringFilter.Field == FieldIdentifier.ProjectName)
             {
                 requestBuilder.AppendNameValuePairToQuery("project", stringFilter.Value);
             }

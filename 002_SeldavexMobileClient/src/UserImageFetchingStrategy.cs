@@ -22,7 +22,7 @@ namespace Seldavex.Mobile.Client
         /// cacheFreshness is accepted for the interface but not used; every call goes to the
         /// server.
         /// </summary>
-        public async System.Threading.Tasks.Task<IImage> GetImage(User user, System.Threading.CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.AllowCurrent)
+        public async System.Threading.Tasks.Task<IImage> GetImage(User user, System.Threading.CancellationToken cancellationToken, CacheFreshness cacheFreshness = CacheFreshness.Recent)
         {
             if (null == user)
             {

@@ -50,7 +50,7 @@ namespace Seldavex.Mobile.Client
                 // same on every device locale.
                 throw new ClientException(String.Format(CultureInfo.InvariantCulture,
                     "Failed to retrieve user profile image from server (HTTP status code {0}).",
-                    responseMessage.StatusCode), ClientErrorCode.RequestUnknownError);
+                    responseMessage.StatusCode), ClientErrorCode.ServerUnexpectedError);
             }
         }
     }

@@ -16,8 +16,8 @@ namespace Seldavex.Mobile.Client
 				throw new ArgumentNullException (nameof (vizSnapshot));
 			}
 
-			// A request needs a concrete format; None is rejected.
-			if (imageType == ImageType.None) {
+			// A request needs a concrete format; Undefined is rejected.
+			if (imageType == ImageType.Undefined) {
 				throw new ArgumentException (nameof (imageType));
 			}
 

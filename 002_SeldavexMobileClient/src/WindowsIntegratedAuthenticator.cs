@@ -55,7 +55,7 @@ namespace Seldavex.Mobile.Client
             LoginResult loginResult;
             try
             {
-                Analytics.Instance.Track(Marker.Login_Started, AnalyticsAttrKey.AuthenticationType.ToString(), "WindowsIntegrated");
+                Analytics.Instance.Track(Marker.LoginType, AnalyticsAttrKey.Type.ToString(), "WindowsIntegrated");
 
                 loginResult = await this.server.Login(
                     siteIdentifier,
@@ -141,7 +141,7 @@ namespace Seldavex.Mobile.Client
                     // asks again.
                     if (loginResultWithSite == null || loginResultWithSite.User == null)
                     {
-                        throw new ClientException(ClientErrorCode.WindowsIntegratedFailed);
+                        throw new ClientException(ClientErrorCode.KerberosAuthenticationFailed);
                     }
 
                     loginResultWithSite = loginResultWithSite.SetSiteList(siteList);
@@ -156,7 +156,7 @@ namespace Seldavex.Mobile.Client
                 {
                     // Only a user cancellation of the site choice gives null; any other
                     // cancellation propagates.
-                    if (inputResult != null && inputResult.CancellationReason == CancellationReason.User)
+                    if (inputResult != null && inputResult.CancellationReason == CancellationReason.AbortAuthenticationProcess)
                     {
                         return null;
                     }

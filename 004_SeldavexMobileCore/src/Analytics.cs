@@ -1,6 +1,5 @@
 namespace Seldavex.Mobile.Core
 {
-    using Collections.Generic;
     using Domain;
     using System;
     using System.Collections;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Seldavex.Mobile.Core.Analytics.AppCentre;
 
 namespace Seldavex.Mobile.Core
 {

@@ -1,5 +1,6 @@
 using System;
 using Seldavex.Mobile.Domain;
+using Seldavex.Mobile.Client;
 
 namespace Seldavex.Mobile.Core
 {
@@ -30,10 +31,11 @@ namespace Seldavex.Mobile.Core
             switch (cacheFreshness)
             {
                 case CacheFreshness.Expired:
-                case CacheFreshness.Aged:
+                case CacheFreshness.Recent:
                     return TimeSpan.FromMinutes(RecentInterval);
 
-                case CacheFreshness.Fresh:
+                case CacheFreshness.Now:
+                case CacheFreshness.AlwaysRefresh:
                     return TimeSpan.FromMinutes(DefaultNowInterval);
 
                 default:

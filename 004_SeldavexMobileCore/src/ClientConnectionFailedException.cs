@@ -12,7 +12,7 @@ namespace Seldavex.Mobile.Core
 		{
 		}
 
-		public ClientConnectionFailedException(string message, ClientErrorCode clientErrorCode) : base(message,
+		public ClientConnectionFailedException(string message, ClientErrorCode clientErrorCode = ClientErrorCode.Unspecified) : base(message,
 			clientErrorCode)
 		{
 		}

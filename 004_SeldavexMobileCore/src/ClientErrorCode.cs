@@ -1,6 +1,5 @@
 using System;
 using Seldavex.Mobile.Domain;
-using static Seldavex.Mobile.Resources.StringResources;
 
 namespace Seldavex.Mobile.Core
 {
@@ -72,5 +71,9 @@ namespace Seldavex.Mobile.Core
         //
         CommentingPermissionsDenied,
 
+        AuthenticationCanceled,
+        MissingInputValue,
+        SwitchSiteFailed,
+        UseAlertDialog,
     }
 }

@@ -56,6 +56,8 @@ namespace Seldavex.Mobile.Core
                     return "t";
                 case DateTemplate.ShortDateTime:
                     return "g";
+                case DateTemplate.CommentsDate:
+                    return "M";
                 // No relative wording exists here, so RelativeDateTime falls back to the same
                 // short date and time as ShortDateTime.
                 case DateTemplate.RelativeDateTime:

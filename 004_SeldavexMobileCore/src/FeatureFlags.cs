@@ -57,6 +57,12 @@ namespace Seldavex.Mobile.Core
             set;
         }
 
+        public static Boolean UnifiedSheetsApi
+        {
+            get;
+            set;
+        }
+
         public static Boolean AndroidHttpClientEnabled
         {
             get;

@@ -54,7 +54,7 @@ namespace Seldavex.Mobile.Core
             TypeNameHandling = TypeNameHandling.All
         };
 
-        public static async Task<T> ReadObject<T>(this IFile file, CancellationToken cancellationToken)
+        public static async Task<T> ReadObject<T>(this IFile file, CancellationToken cancellationToken = default)
         {
             if (file == null)
             {
@@ -85,7 +85,7 @@ namespace Seldavex.Mobile.Core
             }
         }
 
-        public static async Task WriteObject<T>(this IFile file, T item, CancellationToken cancellationToken)
+        public static async Task WriteObject<T>(this IFile file, T item, CancellationToken cancellationToken = default)
         {
             if (file == null)
             {

@@ -70,7 +70,9 @@ namespace Seldavex.Mobile.Core
         Action,
         Mode,
         Result,
-        Type
+        Type,
+        ErrorMsg,
+        WebViewLoadCondition
     }
 
     /// <summary>
@@ -84,7 +86,8 @@ namespace Seldavex.Mobile.Core
         Data3,
         Error,
         FailureReason,
-        Where
+        Where,
+        ExceptionType
     }
 
     //
@@ -158,6 +161,13 @@ namespace Seldavex.Mobile.Core
         WebViewLoadError,
         WebViewLoading,
         WebViewLoadingRendered,
-        WebViewSendCommandNull
+        WebViewSendCommandNull,
+        AccountChange,
+        Connection_Protocol_Fallback_Success,
+        LandingLoginPage,
+        LifecycleEvent,
+        SerializationFailure,
+        OnActivityResult,
+        LaunchExternal
     }
 }

@@ -25,7 +25,7 @@ namespace Seldavex.Mobile.Core
         void DeleteContents();
 
         bool FileExists(string filename);
-        IFile GetFile(string filename, CreateOption createOption);
+        IFile GetFile(string filename, CreateOption createOption = CreateOption.Never);
 
         IEnumerable<IFile> GetFiles(bool recursivelySearchSubFolders, string searchPattern);
     }
@@ -36,7 +36,7 @@ namespace Seldavex.Mobile.Core
 
         string FilePath { get; }
 
-        System.Threading.Tasks.Task<Stream> OpenStream(OpenOption openOption, System.Threading.CancellationToken cancellationToken);
+        System.Threading.Tasks.Task<Stream> OpenStream(OpenOption openOption, System.Threading.CancellationToken cancellationToken = default);
 
         void DeleteFile();
 

@@ -35,6 +35,6 @@ namespace Seldavex.Mobile.Core
     /// <summary>
     /// A null cacheFreshness leaves the freshness choice to the implementation.
     /// </summary>
-    public delegate Domain.IImage GetImage (string sheetId, Domain.CacheFreshness? cacheFreshness);
+    public delegate Domain.IImage GetImage (string sheetId, Domain.CacheFreshness? cacheFreshness = null);
     public delegate void SaveImage (string sheetId, Domain.IImage image);
 }

@@ -210,7 +210,7 @@ namespace Seldavex.Mobile.Core
         /// <exception cref="System.ArgumentNullException">
         /// Thrown when the parameter <c>sheetId</c> is null.
         /// </exception>
-        public IImage GetOriginalImage(string sheetId, CacheFreshness? cacheFreshness) 
+        public IImage GetOriginalImage(string sheetId, CacheFreshness? cacheFreshness = null) 
         {
             return this.GetImage(sheetId, cacheFreshness, this.originalImageFilePathFormat);
         }

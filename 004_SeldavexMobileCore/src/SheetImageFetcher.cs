@@ -2,6 +2,7 @@ namespace Seldavex.Mobile.Core
 {
     using Domain;
     using System;
+    using Seldavex.Mobile.Client;
 
     /// <summary>
     /// Holds one image strategy for full-size sheet images and one for thumbnails; both are
@@ -42,10 +43,11 @@ namespace Seldavex.Mobile.Core
             switch (cacheFreshness)
             {
                 case CacheFreshness.Expired:
-                case CacheFreshness.Aged:
+                case CacheFreshness.Recent:
                     return TimeSpan.FromHours(4);
 
-                case CacheFreshness.Fresh:
+                case CacheFreshness.Now:
+                case CacheFreshness.AlwaysRefresh:
                     return TimeSpan.FromMinutes(1);
 
                 default:

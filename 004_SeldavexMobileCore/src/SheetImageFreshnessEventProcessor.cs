@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Seldavex.Mobile.Core.DiagnosticsMessages;
 
 namespace Seldavex.Mobile.Core
 {
@@ -49,7 +48,7 @@ namespace Seldavex.Mobile.Core
 			const string sourceForLogging = nameof(SheetImageFreshnessEventProcessor);
 			const string logFormat = "Sheet Image Cache Freshness: {0}% under {1} hours old and {2}% under {3} hours old";
 			Log.Debug(sourceForLogging, String.Format(logFormat, data.Item1, EarlyThreshold.TotalHours, data.Item2, LaterThreshold.TotalHours));
-			Analytics.Instance.Track(Marker.SheetImageFreshness, new Dictionary<string, string>
+			Analytics.Instance.Track(Marker.SheetImageCacheFreshness, new Dictionary<string, string>
 			{
 				{ $"Percentage Under {EarlyThreshold.TotalHours} hours", data.Item1 },
 				{ $"Percentage Under {LaterThreshold.TotalHours} hours", data.Item2 }

@@ -8,7 +8,6 @@ using System.Reactive.Threading.Tasks;
 using System.Reactive;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
-using Seldavex.Mobile.Core.Networking;
 using Seldavex.Mobile.Domain;
 
 namespace Seldavex.Mobile.Core

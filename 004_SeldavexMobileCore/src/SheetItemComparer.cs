@@ -123,13 +123,13 @@ namespace Seldavex.Mobile.Core
                 case FieldIdentifier.Name:
                     return (direction == SortDirection.Ascending) ? nameAscComparer : nameDescComparer;
 
-                case FieldIdentifier.Owner:
+                case FieldIdentifier.OwnerName:
                     return (direction == SortDirection.Ascending) ? ownerAscComparer : ownerDescComparer;
                 
-                case FieldIdentifier.Project:
+                case FieldIdentifier.ProjectName:
                     return (direction == SortDirection.Ascending) ? projectAscComparer : projectDescComparer;
                 
-                case FieldIdentifier.Type:
+                case FieldIdentifier.Format:
                     return (direction == SortDirection.Ascending) ? formatAscComparer : formatDescComparer;
 
                 case FieldIdentifier.Modified:

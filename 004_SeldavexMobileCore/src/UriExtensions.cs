@@ -31,7 +31,7 @@ namespace Seldavex.Mobile.Core
 		/// Values are split on every "=", so anything after a second "=" is dropped. Keys and
 		/// values are not URL-decoded.
 		/// </summary>
-		public static IDictionary<string, string> ParseQueryString(string query)
+		public static IDictionary<string, string> ParseQueryString(this string query)
 		{
 			query = query ?? string.Empty;
 			if (query.StartsWith("?"))

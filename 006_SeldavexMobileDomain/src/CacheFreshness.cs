@@ -7,6 +7,8 @@ namespace Seldavex.Mobile.Domain
     {
         NotSpecified = 0,
         Now,
-        Recent
+        Recent,
+        Expired,
+        AlwaysRefresh
     }
 }

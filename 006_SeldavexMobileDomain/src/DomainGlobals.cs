@@ -58,6 +58,7 @@ namespace Seldavex.Mobile.Domain
     public enum ResourceType
     {
         View,
-        Workbook
+        Workbook,
+        Unknown
     }
 }

@@ -23,5 +23,11 @@ namespace Seldavex.Mobile.Domain
         DisplayName,
         UserName,
         CreatedAt,
+        Caption,
+        DatePublished,
+        Description,
+        FieldMatch,
+        Group,
+        Label,
     }
 }

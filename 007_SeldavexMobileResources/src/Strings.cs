@@ -1222,7 +1222,9 @@ namespace Seldavex.Mobile.Resources
 		/// Any value outside 0 to 3 can still be cast to this type. A formatter should decide what
 		/// to do with an unknown template rather than assume one of these four.
 		/// </summary>
-		ShortDateTimeNoYear
+		ShortDateTimeNoYear,
+		CommentsDate,
+		RelativeDateTime
 	}
 
 }

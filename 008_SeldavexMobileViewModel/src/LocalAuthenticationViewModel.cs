@@ -74,9 +74,9 @@ namespace Seldavex.Mobile.ViewModel
       AuthInputResult<LocalCredentials> result = new AuthInputResult<LocalCredentials>(credentials,
                                                                                        cts.Token);
       backBtnHandling = () =>
-        { result.CancellationReason = CancellationReason.Back; cts.Cancel(); };
+        { result.CancellationReason = CancellationReason.AbortLoggingInToServer; cts.Cancel(); };
       cancelBtnHandling = () =>
-        { result.CancellationReason = CancellationReason.Cancel; cts.Cancel(); };
+        { result.CancellationReason = CancellationReason.AbortAuthenticationProcess; cts.Cancel(); };
       TaskCompletion.TrySetResult(result);
     }
 

@@ -95,12 +95,12 @@ namespace Seldavex.Mobile.ViewModel
             var authResult = new AuthInputResult<Uri>(value, cts.Token);
             this.backBtnHandling = () =>
                 {
-                    authResult.CancellationReason = CancellationReason.Back;
+                    authResult.CancellationReason = CancellationReason.AbortLoggingInToServer;
                     cts.Cancel();
                 };
             this.cancelBtnHandling = () =>
                 {
-                    authResult.CancellationReason = CancellationReason.UserCancelled;
+                    authResult.CancellationReason = CancellationReason.AbortAuthenticationProcess;
                     cts.Cancel();
                 };
 

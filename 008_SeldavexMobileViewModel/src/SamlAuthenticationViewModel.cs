@@ -77,9 +77,9 @@ namespace Seldavex.Mobile.ViewModel
       CancellationTokenSource cts = new CancellationTokenSource();
       AuthInputResult<Uri> result = new AuthInputResult<Uri>(requestUri, cts.Token);
       backBtnHandling = () =>
-        { result.CancellationReason = CancellationReason.Back; cts.Cancel(); };
+        { result.CancellationReason = CancellationReason.AbortLoggingInToServer; cts.Cancel(); };
       cancelBtnHandling = () =>
-        { result.CancellationReason = CancellationReason.Cancel; cts.Cancel(); };
+        { result.CancellationReason = CancellationReason.AbortAuthenticationProcess; cts.Cancel(); };
       TaskCompletion.TrySetResult(result);
     }
 

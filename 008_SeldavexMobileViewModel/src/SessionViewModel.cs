@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using System.Reactive;
+using System.Reactive.Linq;
 
 using Seldavex.Mobile.Client;
 using Seldavex.Mobile.Core;
@@ -29,6 +30,17 @@ namespace Seldavex.Mobile.ViewModel {
         public IActionListViewModel SiteActionsViewModel { get; }
 
         public InteractiveViewCapabilities InteractiveViewCapabilities { get; }
+
+        /// <summary>
+        /// This session holds no repository; its creator hands one over separately.
+        /// </summary>
+        public IServerMetadataRepository Repository { get; }
+
+        /// <summary>
+        /// Emits each time this session signs out (SignOut publishes the SignOutMessage).
+        /// </summary>
+        public IObservable<Unit> Signouts => MessageManager.Singleton.GetObservable<SignOutMessage>()
+            .Where(message => this.originalServer.Equals(message.OriginalServer)).Select(_ => Unit.Default);
 
         public SessionViewModel(ServerUri originalServer, ServerUri? effectiveServer, AuthenticationResult authenticationResult, InteractiveViewCapabilities interactiveViewCapabilities, Func<Task>? signoutAction = null, Func<Site, Task>? siteSelectionAction = null) {
             if(originalServer is null) {
@@ -67,7 +79,7 @@ namespace Seldavex.Mobile.ViewModel {
                 // The wrapper tracks the site change before the caller's action runs. The default
                 // no-op does not track anything.
                 this.siteSelectionAction = async (Site site) => {
-                    Analytics.Instance.Track(Marker.Action, "Action", "ChangeSite");
+                    Analytics.Instance.Track(Marker.SiteSelected, "Action", "ChangeSite");
                     await siteSelectionAction(site).ConfigureAwait(false);
                 };
             }
@@ -110,6 +122,13 @@ namespace Seldavex.Mobile.ViewModel {
         public Task OpenHelp() {
             MessageManager.Singleton.Publish(OpenHelpMessage.Singleton);
             return Task.FromResult(0);
+        }
+
+        private Task<IReadOnlyList<ISelectAction>> GetServerActions() {
+            return Task.FromResult<IReadOnlyList<ISelectAction>>(new ISelectAction[] {
+                new SelectAction(Strings.OpenHelpActionTitle, this.OpenHelp),
+                new SelectAction(Strings.SignOutOfServerActionTitle, this.SignOut)
+            });
         }
 
         private async Task OnSiteSelection(Site site) {

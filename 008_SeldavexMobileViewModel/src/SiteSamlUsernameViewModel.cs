@@ -38,12 +38,12 @@ namespace Seldavex.Mobile.ViewModel
             var authResult = new AuthInputResult<string>(username, tokenSource.Token);
             this.backBtnHandling = () =>
                 {
-                    authResult.CancellationReason = CancellationReason.Back;
+                    authResult.CancellationReason = CancellationReason.AbortLoggingInToServer;
                     tokenSource.Cancel();
                 };
             this.cancelBtnHandling = () =>
                 {
-                    authResult.CancellationReason = CancellationReason.UserCancelled;
+                    authResult.CancellationReason = CancellationReason.AbortAuthenticationProcess;
                     tokenSource.Cancel();
                 };
 

@@ -45,9 +45,9 @@ namespace Seldavex.Mobile.ViewModel
       CancellationTokenSource cts = new CancellationTokenSource();
       AuthInputResult<Site> result = new AuthInputResult<Site>(selectedSite, cts.Token);
       backBtnHandling = () =>
-        { result.CancellationReason = CancellationReason.Back; cts.Cancel(); };
+        { result.CancellationReason = CancellationReason.AbortLoggingInToServer; cts.Cancel(); };
       cancelBtnHandling = () =>
-        { result.CancellationReason = CancellationReason.Cancel; cts.Cancel(); };
+        { result.CancellationReason = CancellationReason.AbortAuthenticationProcess; cts.Cancel(); };
       TaskCompletion.TrySetResult(result);
     }
 

@@ -167,7 +167,7 @@ namespace Seldavex.Mobile.ViewModel
                 else
                 {
                     if (originalException != null &&
-                        originalException.ErrorCode == ClientErrorCode.ConnectionNotTrusted)
+                        originalException.ErrorCode == ClientErrorCode.ServerNotTrusted)
                     {
                         //this means that we have connected sucessfully with a fallback protocol on the uri
                         Analytics.Instance.Track(Marker.Connection_Protocol_Fallback_Success);	
@@ -181,9 +181,9 @@ namespace Seldavex.Mobile.ViewModel
                 createPortalCallbacks.OnNeedRedirectToBrowser( 
                     string.Empty, Strings.SeldavexPublicErrorMessage, SlimServerPortalConnectionViewModel.SeldavexPublicBrowserUri);
             }
-            catch (ClientConnectionFailedException ex) when (ex.ErrorCode == ClientErrorCode.ConnectionNotTrusted)
+            catch (ClientConnectionFailedException ex) when (ex.ErrorCode == ClientErrorCode.ServerNotTrusted)
             {
-                Analytics.Instance.Track(Marker.Connection_Untrusted_Certificate);
+                Analytics.Instance.Track(Marker.ServerNotTrusted);
                 if (uri.IsOnline)
                 {
                     createPortalCallbacks.OnError(Strings.UntrustedSeldavexOnlineErrorMessage);
@@ -206,7 +206,7 @@ namespace Seldavex.Mobile.ViewModel
                     case ClientErrorCode.ServerNotFound:
 	                    errorMessage = Strings.SignInNoServerFound;
                         break;
-                    case ClientErrorCode.ProxyAuthNeeded:
+                    case ClientErrorCode.ProxyAuthenticationNeeded:
                     	errorMessage = Strings.ProxyAuthNeededErrorMessage;
                         break;
                     default:

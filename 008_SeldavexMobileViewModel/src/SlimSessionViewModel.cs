@@ -2,6 +2,7 @@ using Seldavex.Mobile.Client;
 using Seldavex.Mobile.Client.Http;
 using Seldavex.Mobile.Core;
 using Seldavex.Mobile.Domain;
+using Seldavex.Mobile.Resources;
 
 using System;
 using System.Collections.Generic;
@@ -84,7 +85,7 @@ namespace Seldavex.Mobile.ViewModel
             {
                 this.siteSelectionAction = async site =>
                 {
-                    Analytics.Instance.Track(Marker.Generic_ItemSelected, "Action", "ChangeSite");
+                    Analytics.Instance.Track(Marker.SiteSelected, "Action", "ChangeSite");
 
                     await siteSelectionAction(site).ConfigureAwait(false);
                 };
@@ -133,6 +134,15 @@ namespace Seldavex.Mobile.ViewModel
             await this.siteSelectionAction(site).ConfigureAwait(false);
         }
 
+        private Task<IReadOnlyList<ISelectAction>> GetServerActions()
+        {
+            return Task.FromResult<IReadOnlyList<ISelectAction>>(new ISelectAction[]
+            {
+                new SelectAction(Strings.OpenHelpActionTitle, this.OpenHelp),
+                new SelectAction(Strings.SignOutOfServerActionTitle, this.SignOut)
+            });
+        }
+
         private Task<IReadOnlyList<ISelectAction>> GetSiteActions()
         {
             var siteActions = new List<ISelectAction>();
@@ -140,9 +150,9 @@ namespace Seldavex.Mobile.ViewModel
             foreach (var site in this.possibleSites)
             {
                 if (site.Name.Equals(this.SiteName, StringComparison.Ordinal))
-                    siteActions.Insert(0, new SelectAction(site.Name, () => this.OnSiteSelection(site), isDestructive: false));
+                    siteActions.Insert(0, new SelectAction(site.Name, () => this.OnSiteSelection(site)));
                 else
-                    siteActions.Add(new SelectAction(site.Name, () => this.OnSiteSelection(site), isDestructive: false));
+                    siteActions.Add(new SelectAction(site.Name, () => this.OnSiteSelection(site)));
             }
 
             return Task.FromResult<IReadOnlyList<ISelectAction>>(siteActions);

@@ -11,7 +11,7 @@ namespace Seldavex.Mobile.Test.Shims
     {
         IOAuthTokenStorage CreateTokenStorage();
 
-        HttpMessageHandlerFactory CreatePlatformHttpMessageHandlerFactory();
+        IHttpMessageHandlerFactory CreatePlatformHttpMessageHandlerFactory();
         void ClearClientTokens(string clientIdentifier);
         string GetServerInfo(string server, string clientIdentifier);
     }

@@ -65,7 +65,7 @@ namespace Seldavex.Mobile.ViewModel
 			{
 				// Search is offered only for Project, Owner, Label and Tag, and only when the
 				// caller says filters are supported.
-				return supportsFilters && (currentFilterField == FieldIdentifier.Project || currentFilterField == FieldIdentifier.Owner || currentFilterField == FieldIdentifier.Label || currentFilterField == FieldIdentifier.Tag);
+				return supportsFilters && (currentFilterField == FieldIdentifier.ProjectName || currentFilterField == FieldIdentifier.OwnerName || currentFilterField == FieldIdentifier.Label || currentFilterField == FieldIdentifier.Tag);
 			}
 		}
 

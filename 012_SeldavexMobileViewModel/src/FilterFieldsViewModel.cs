@@ -71,9 +71,9 @@ namespace Seldavex.Mobile.ViewModel
 
 			switch (field)
 			{
-				case FieldIdentifier.Owner:
+				case FieldIdentifier.OwnerName:
 					return Strings.OwnerFieldTitle;
-				case FieldIdentifier.Project:
+				case FieldIdentifier.ProjectName:
 					return Strings.ProjectFieldTitle;
 				case FieldIdentifier.Format:
 					return Strings.FormatFilterPopoverTitle;

@@ -1,5 +1,6 @@
 using System;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Seldavex.Mobile.Core;
@@ -186,7 +187,7 @@ namespace Seldavex.Mobile.ViewModel
         {
             // The error info starts as the generic message so the view has text to show even
             // before any error arrives.
-            ErrorDisplayInfo = MapClientErrorCodeToErrorDisplayInfo(ClientErrorCode.UnknownError);
+            ErrorDisplayInfo = MapClientErrorCodeToErrorDisplayInfo(ClientErrorCode.Unspecified);
             // Every collection error reaches this handler, not only errors for this item, so an
             // error for any item clears this image.
             var sheetErrorSubscription = this.SheetItemCollection.ErrorRaised.Subscribe(exception => HandleImageLoadException(exception));
@@ -254,7 +255,7 @@ namespace Seldavex.Mobile.ViewModel
 
             // The image arrives later through ItemImageLoaded. NoConstraint allows a cached image
             // to be used, whereas Refresh forces a trip to the server.
-            this.SheetItemCollection.RequestItemImage(requestedIndex, CancellationToken, CacheFreshness.NoConstraint, true);
+            this.SheetItemCollection.RequestItemImage(requestedIndex, CancellationToken, CacheFreshness.Recent, true);
         }
 
         /// <summary>
@@ -288,7 +289,7 @@ namespace Seldavex.Mobile.ViewModel
             // Refreshing stays disabled until an image or a client error arrives and sets it back
             // to true.
             CanRefresh = false;
-            this.SheetItemCollection.RequestItemImage(ItemIndex, CancellationToken, CacheFreshness.ForceServer, true);
+            this.SheetItemCollection.RequestItemImage(ItemIndex, CancellationToken, CacheFreshness.AlwaysRefresh, true);
         }
 
         /// <summary>
@@ -384,10 +385,10 @@ namespace Seldavex.Mobile.ViewModel
             string errorDetail;
             switch (errorCode)
             {
-                case ClientErrorCode.SheetPreviewAccessRestrictedError:
+                case ClientErrorCode.SheetImageViewError:
                     errorDetail = String.Format("{0}\n\n{1}", Strings.SheetPreviewImageViewErrorDetail, Strings.SheetPreviewTapThroughMessage);
                     break;
-                case ClientErrorCode.SheetPreviewDataSourceCredsInvalidError:
+                case ClientErrorCode.SheetImageDataSourceError:
                     errorDetail = String.Format("{0}\n\n{1}", Strings.SheetPreviewImageDataSourceErrorDetail, Strings.SheetPreviewTapThroughMessage);
                     break;
                 default:

@@ -158,14 +158,14 @@ namespace Seldavex.Mobile.ViewModel
 
         public void RevertWorkbookChanges()
         {
-            Analytics.Instance.Track(Marker.WorkbookSaved, "Action", "RevertChanges");
+            Analytics.Instance.Track(Marker.SaveWorkBook, "Action", "RevertChanges");
             ValidateCommandHandler();
             CommandHandler.RevertWorkbookChanges();
         }
 
         public void SaveWorkbook()
         {
-            Analytics.Instance.Track(Marker.WorkbookSaved, "Action", "Save");
+            Analytics.Instance.Track(Marker.SaveWorkBook, "Action", "Save");
             ValidateCommandHandler();
             // IsSaving is raised before the handler is asked to save; nothing here clears it, so
             // another caller has to report the end of the save through OnIsSavingUpdated.
@@ -175,7 +175,7 @@ namespace Seldavex.Mobile.ViewModel
 
         public void SaveWorkbookAs()
         {
-            Analytics.Instance.Track(Marker.WorkbookSaved, "Action", "SaveAs");
+            Analytics.Instance.Track(Marker.SaveWorkBook, "Action", "SaveAs");
             ValidateCommandHandler();
             OnIsSavingUpdated(true);
             CommandHandler.SaveWorkbookAs();
@@ -186,7 +186,7 @@ namespace Seldavex.Mobile.ViewModel
         /// </summary>
         public void BeginAuthoring()
         {
-            Analytics.Instance.Track(Marker.BeginAuthoring);
+            Analytics.Instance.Track(Marker.EditWorkSheet);
             ValidateCommandHandler();
             if (CanEditSheet)
             {

@@ -69,7 +69,7 @@ namespace Seldavex.Mobile.ViewModel
             get
             {
                 // Always reports the combined workbooks-and-sheets set, whatever Query is set to.
-                return () => SheetItemSet.AllWorkbooksAndSheets;
+                return () => SheetItemSet.All;
             }
         }
 

@@ -21,6 +21,27 @@ namespace Seldavex.Mobile.ViewModel
         private readonly IObservable<SheetItemSet> collectionTypeSubject;
 
         /// <summary>
+        /// The query starts sorted by name, ascending, unless the builder already has a sort.
+        /// Filter and unified API support are decided by the properties below, not by the server flags.
+        /// </summary>
+        public SearchBarViewModel(IObservable<SheetItemSet> collectionType, IQueryBuilder queryBuilder, bool supportsFilters, bool supportsUnifiedApi,
+            Func<FieldIdentifier, Query, FilterFieldValuesViewModel> filterFieldValuesViewModelFactory)
+        {
+            if (collectionType == null)
+                throw new ArgumentNullException(nameof(collectionType));
+            if (queryBuilder == null)
+                throw new ArgumentNullException(nameof(queryBuilder));
+
+            this.collectionTypeSubject = collectionType;
+            this.QueryBuilder = queryBuilder;
+            this.filterFieldValuesViewModelFactory = filterFieldValuesViewModelFactory;
+            this.filters = new List<FieldValueFilter>();
+            this.AllSortableFields = new[] { FieldIdentifier.Name, FieldIdentifier.OwnerName, FieldIdentifier.ProjectName, FieldIdentifier.Modified, FieldIdentifier.Format };
+            if (queryBuilder.PrimarySortField == null)
+                queryBuilder.AddSortField(new SortField(FieldIdentifier.Name, SortDirection.Ascending));
+        }
+
+        /// <summary>
         /// Builds the current Query out of changes to the UI data.
         /// </summary>
         public IQueryBuilder QueryBuilder { get; private set; }
@@ -90,9 +111,9 @@ namespace Seldavex.Mobile.ViewModel
             {
                 typeResult = SheetItemType.Workbook;
             }
-            else if (fieldValue == SheetItemType.View.ToString())
+            else if (fieldValue == SheetItemType.Sheet.ToString())
             {
-                typeResult = SheetItemType.View;
+                typeResult = SheetItemType.Sheet;
             }
 
             return typeResult;
@@ -109,14 +130,14 @@ namespace Seldavex.Mobile.ViewModel
             switch (filter.Field)
             {
                 case FieldIdentifier.Description:
-                case FieldIdentifier.Project:
-                case FieldIdentifier.Tags:
-                case FieldIdentifier.Owner:
+                case FieldIdentifier.ProjectName:
+                case FieldIdentifier.Tag:
+                case FieldIdentifier.OwnerName:
                     // Reads FieldValue.Value without a check, so a filter with a null FieldValue
                     // throws here.
                     filterExpression = new StringPropertyFilterExpression(filter.Field, filter.FieldValue.Value);
                     break;
-                case FieldIdentifier.SheetItemType:
+                case FieldIdentifier.Format:
                     SheetItemType? typeResult = GetSheetItemTypeFromFieldValue(filter.FieldValue.Value);
 
                     if (typeResult != null)
@@ -157,7 +178,7 @@ namespace Seldavex.Mobile.ViewModel
                 filters.Remove(existing);
             }
 
-            Analytics.Instance.Track(Marker.FilterChanged, new Dictionary<string, string>() { { "Action", "Add" }, { "FilterField", filter.Field.ToString() } });
+            Analytics.Instance.Track(Marker.SetFilter, new Dictionary<string, string>() { { "Action", "Add" }, { "FilterField", filter.Field.ToString() } });
 
             filters.Add(filter);
             QueryBuilder.AddFilter(filterExpression);
@@ -174,7 +195,7 @@ namespace Seldavex.Mobile.ViewModel
 
             if (success)
             {
-                Analytics.Instance.Track(Marker.FilterChanged, new Dictionary<string, string>() { { "Action", "Remove" }, { "FilterField", filter.Field.ToString() } });
+                Analytics.Instance.Track(Marker.SetFilter, new Dictionary<string, string>() { { "Action", "Remove" }, { "FilterField", filter.Field.ToString() } });
                 filters.Remove(filter);
                 queryChangedSubject.OnNext(QueryBuilder.GetQuery());
             }

@@ -338,7 +338,7 @@ namespace Seldavex.Mobile.ViewModel
 
 		public IImage RequestItemImage(int index,
 			CancellationToken cancellationToken,
-			CacheFreshness cacheFreshness = CacheFreshness.Cacheable,
+			CacheFreshness cacheFreshness = CacheFreshness.Recent,
 			bool publishCachedImage = false)
 		{
 			return RequestItemImage(index, cancellationToken, cacheFreshness, false, publishCachedImage);
@@ -346,7 +346,7 @@ namespace Seldavex.Mobile.ViewModel
 
 		public IImage RequestItemThumbnailImage(int index,
 			CancellationToken cancellationToken,
-			CacheFreshness cacheFreshness = CacheFreshness.Cacheable,
+			CacheFreshness cacheFreshness = CacheFreshness.Recent,
 			bool publishCachedImage = false)
 		{
 			return RequestItemImage(index, cancellationToken, cacheFreshness, true, publishCachedImage);
@@ -376,7 +376,7 @@ namespace Seldavex.Mobile.ViewModel
 			var itemCollectionModel = this.itemCollectionModel;
 			var operationCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, collectionCancellationToken).Token;
 			// A user refresh always bypasses the cache.
-			itemCollectionModel.RequestRefresh(operationCancellationToken, CacheFreshness.IgnoreCache);
+			itemCollectionModel.RequestRefresh(operationCancellationToken, CacheFreshness.AlwaysRefresh);
 		}
 
 		public SheetItemCollection GetChildSheets(ISheetItem sheetItem)
@@ -391,6 +391,81 @@ namespace Seldavex.Mobile.ViewModel
 			return new SheetItemCollection(
 					Observable.Return(itemCollectionModel.GetChildSheets(sheetItem)),
 					itemImageCacheUpdated);
+		}
+
+		/// <summary>
+		/// Publishes the item's favorite status on ItemFavoriteStatusLoaded; a failure goes to
+		/// ErrorRaised.
+		/// </summary>
+		public async Task RequestItemFavoriteStatus(int index, CancellationToken cancellationToken)
+		{
+			var itemCollectionModel = this.itemCollectionModel;
+			var operationCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, collectionCancellationToken).Token;
+			var item = GetItem(index);
+			if (item == null)
+			{
+				return;
+			}
+
+			try
+			{
+				var isFavorite = await itemCollectionModel.GetFavoriteStatus(item, operationCancellationToken).ConfigureAwait(false);
+				itemFavoriteStatusLoadedSubject.OnNext(new ItemFavoriteStatusLoadedEventArgs(index, isFavorite));
+			}
+			catch (OperationCanceledException)
+			{
+			}
+			catch (Exception exception)
+			{
+				OnErrorRaised(exception);
+			}
+		}
+
+		/// <summary>
+		/// Announces the change on ItemFavoriteStatusChangeRequested, then publishes on
+		/// ItemFavoriteStatusLoaded the new status, or the old one with the exception if the change
+		/// failed.
+		/// </summary>
+		public async Task SetItemFavoriteStatus(int index, bool isFavorite, CancellationToken cancellationToken)
+		{
+			var itemCollectionModel = this.itemCollectionModel;
+			var operationCancellationToken = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, collectionCancellationToken).Token;
+			var item = GetItem(index);
+			if (item == null)
+			{
+				return;
+			}
+
+			itemFavoriteStatusChangeRequestedSubject.OnNext(new ItemFavoriteStatusLoadedEventArgs(index, isFavorite));
+			try
+			{
+				await itemCollectionModel.SetFavoriteStatus(item, isFavorite, operationCancellationToken).ConfigureAwait(false);
+				itemFavoriteStatusLoadedSubject.OnNext(new ItemFavoriteStatusLoadedEventArgs(index, isFavorite));
+			}
+			catch (OperationCanceledException)
+			{
+			}
+			catch (Exception exception)
+			{
+				itemFavoriteStatusLoadedSubject.OnNext(new ItemFavoriteStatusLoadedEventArgs(index, !isFavorite, exception));
+			}
+		}
+
+		/// <summary>
+		/// Requests the item's thumbnail again, publishing the cached one, each time the image cache
+		/// reports the item updated, and at once unless ignoreCurrentCacheData is set.
+		/// </summary>
+		public IDisposable SubscribeToItemImageCacheUpdates(ISheetItem item, int index, bool ignoreCurrentCacheData = false)
+		{
+			var cancellation = new CancellationDisposable();
+			var updates = itemImageCacheUpdated.Where(sheetId => sheetId == item.Id);
+			if (!ignoreCurrentCacheData)
+			{
+				updates = updates.StartWith(item.Id);
+			}
+
+			var subscription = updates.Subscribe(_ => RequestItemThumbnailImage(index, cancellation.Token, CacheFreshness.Recent, publishCachedImage: true));
+			return new CompositeDisposable(subscription, cancellation);
 		}
 
 		private void OnErrorRaised(Exception error)

@@ -112,14 +112,14 @@ namespace Seldavex.Mobile.ViewModel
 
         public void ShowRecents()
         {
-            Analytics.Instance.Track(Marker.MenuSelect, "Tab", "Recents");
+            Analytics.Instance.Track(Marker.TabSelected, "Tab", "Recents");
             OnCollectionSelected(SheetItemSet.Recents, serverMetadataRepository.GetRecentSheetItems(query));
         }
 
         public void ShowFavorites()
         {
             var tabName = GalleryDataLoaded ? "Gallery" : "Favorites";
-            Analytics.Instance.Track(Marker.MenuSelect, "Tab", tabName);
+            Analytics.Instance.Track(Marker.TabSelected, "Tab", tabName);
             OnCollectionSelected(SheetItemSet.Favorites, serverMetadataRepository.GetFavoriteSheetItems(query));
         }
 
@@ -132,7 +132,7 @@ namespace Seldavex.Mobile.ViewModel
 
         public void ShowAll()
         {
-            Analytics.Instance.Track(Marker.MenuSelect, "Tab", "All");
+            Analytics.Instance.Track(Marker.TabSelected, "Tab", "All");
             OnCollectionSelected(SheetItemSet.All, serverMetadataRepository.GetSheetItems(query));
         }
 
@@ -241,7 +241,7 @@ namespace Seldavex.Mobile.ViewModel
                     .Select(query => query.Search != null)
                     .DistinctUntilChanged()
                     .Where(haveSearch => haveSearch)
-                    .Subscribe(_ => Analytics.Instance.Track(Marker.Search))
+                    .Subscribe(_ => Analytics.Instance.Track(Marker.SearchFilterSet))
             });
 
             return searchBarViewModel;

@@ -65,7 +65,7 @@ namespace Seldavex.Mobile.ViewModel
                 // SortChanged notification. This relies on SortField implementing value equality.
                 if (!sortField.Equals(value))
                 {
-                    Analytics.Instance.Track(Marker.SortPicked, new Dictionary<string, string>() { { "Field", value.Field.ToString()}, { "Direction", value.Direction.ToString() } });
+                    Analytics.Instance.Track(Marker.SetSort, new Dictionary<string, string>() { { "Field", value.Field.ToString()}, { "Direction", value.Direction.ToString() } });
 
                     sortField = value;
                     sortFieldChangedSubject.OnNext(sortField);

@@ -4,7 +4,6 @@ namespace Seldavex.Mobile.Client.Http {
     using System.Threading;
     using System.Threading.Tasks;
 
-    using Seldavex.Mobile.Api;
     using Seldavex.Mobile.Core;
 
     /// <summary>
@@ -71,7 +70,7 @@ namespace Seldavex.Mobile.Client.Http {
                 }
 
                 // Reached only when the formatter returns no pair to begin with.
-                throw new ClientException("Failed to send request", ClientErrorCode.Unknown);
+                throw new ClientException("Failed to send request", ClientErrorCode.Unspecified);
             }
             finally {
                 // Even when the method fails, it does not return while the session is suspended.

@@ -111,14 +111,14 @@ namespace Seldavex.Mobile.Client.Http {
                         // Stops an https request from being redirected to any other scheme. URLs
                         // are tracked only when privacy mode is off.
                         if (request.RequestUri.Scheme == "https" && location.Scheme != "https") {
-                            Analytics.Instance.Track(Marker.ServerRedirected,
-                                Analytics.Instance.Privacy == Analytics.PrivacyMode.Off
+                            Analytics.Instance.Track(Marker.RedirectFromHttpsToHttp,
+                                Analytics.Instance.Privacy == Analytics.PrivacyMode.Internal
                                     ? new Dictionary<string, string> {
                                         {"Original location", string.Format("{0}", request.RequestUri)},
                                         {"Redirect location", string.Format("{0}", location)},
                                     }
                                     : null);
-                            throw new ClientException(ClientErrorCode.UnableToRedirectToSecureServer);
+                            throw new ClientException(ClientErrorCode.RedirectFromHttpsToHttpError);
                         }
 
                         var ctx = ClientSessionContext.FromRequestMessage(request, readOnly: false);
@@ -153,7 +153,7 @@ namespace Seldavex.Mobile.Client.Http {
                             return await SendRequest(redirectedRequest, cancellationToken);
                         } catch (InvalidOperationException e) {
                             Log.Debug(this, "Failed sending redirected request: {0}", e);
-                            if (Analytics.Instance.Privacy == Analytics.PrivacyMode.Off) {
+                            if (Analytics.Instance.Privacy == Analytics.PrivacyMode.Internal) {
                                 e.Data.Add("RedirectUrl", string.Format("[{0}]", redirectedRequest.RequestUri));
                             }
                             // After the failure is reported, control falls through and the
@@ -178,6 +178,7 @@ namespace Seldavex.Mobile.Client.Http {
                 using (var handler = messageHandlerFactory.CreateHandler(_ => { })) {
                     using (var client = new HttpClient(handler)) {
                         var response = await client.SendAsync(request, cancellationToken).ConfigureAwait(false);
+                        ClientSessionContext.FromRequestMessage(request, readOnly: true).WorkgroupSessionHolder?.ReadSessionCookie(response);
                         Log.Trace(this, "SendRequest: received response.StatusCode: " + response.StatusCode
                                         + " for request.RequestUri: " + request.RequestUri);
                         response = await PostProcessResponse(request, response, cancellationToken);
@@ -192,14 +193,14 @@ namespace Seldavex.Mobile.Client.Http {
                 switch (webException.Status.ToInternalEnum()) {
                     case WebExceptionStatusInternal.ConnectFailure:
                         throw new ClientConnectionFailedException("Cannot connect to server", webException,
-                            ClientErrorCode.UnableToConnectToServer);
+                            ClientErrorCode.ServerNotFound);
 
                     case WebExceptionStatusInternal.ReceiveFailure:
                     case WebExceptionStatusInternal.ConnectionClosed:
                     case WebExceptionStatusInternal.SecureChannelFailure:
                     case WebExceptionStatusInternal.RequestProhibitedByProxy:
                         throw new ClientConnectionFailedException("Cannot connect to server", webException,
-                            ClientErrorCode.ServerError);
+                            ClientErrorCode.ServerUnexpectedError);
 
                     case WebExceptionStatusInternal.SendFailure: {
                             // Extensive Googling seems to indicate this is could be a SSL cert issue, e.g. self-signed certs
@@ -208,7 +209,7 @@ namespace Seldavex.Mobile.Client.Http {
                                     ClientErrorCode.ServerNotTrusted);
                             } else {
                                 throw new ClientConnectionFailedException("Cannot connect to server", webException,
-                                    ClientErrorCode.ServerError);
+                                    ClientErrorCode.ServerUnexpectedError);
                             }
                         }
                     case WebExceptionStatusInternal.TrustFailure:
@@ -221,10 +222,10 @@ namespace Seldavex.Mobile.Client.Http {
 
                     case WebExceptionStatusInternal.Timeout:
                         throw new ClientConnectionFailedException("Server request timed out.", webException,
-                            ClientErrorCode.UnableToConnectToServer);
+                            ClientErrorCode.ServerNotFound);
 
                     default:
-                        throw new ClientException("Server request failed.", webException, ClientErrorCode.ServerError);
+                        throw new ClientException("Server request failed.", webException, ClientErrorCode.ServerUnexpectedError);
                 }
             } catch (TaskCanceledException e) {
                 // HttpClient reports its own timeout as TaskCanceledException, so the token tells
@@ -235,15 +236,15 @@ namespace Seldavex.Mobile.Client.Http {
                     // Note: we use this to detect HttpClient timeouts, NSUrlConnection may throw the WebException NSUrlError.TimedOut
                     Log.Debug(this, "Server request timed out to: {0}", request.RequestUri);
                     var duration = DateTime.UtcNow - startTime;
-                    Analytics.Instance.Track(Marker.ServerRequestTimedOut, request.RequestUri.PathAndQuery,
+                    Analytics.Instance.Track(Marker.RequestTimeOut, request.RequestUri.PathAndQuery,
                         duration.TotalSeconds.ToString());
                     throw new ClientConnectionFailedException("Server request timed out.", e,
-                        ClientErrorCode.UnableToConnectToServer);
+                        ClientErrorCode.ServerNotFound);
                 }
             } catch (System.IO.IOException e) {
                 // A common case is the connection to the server was closed.
                 Log.Debug(this, "Server request failed to: {0}", request.RequestUri);
-                throw new ClientException("Server request failed.", e, ClientErrorCode.ServerError);
+                throw new ClientException("Server request failed.", e, ClientErrorCode.ServerUnexpectedError);
             }
         }
 

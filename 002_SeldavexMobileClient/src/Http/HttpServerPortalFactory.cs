@@ -34,12 +34,12 @@ namespace Seldavex.Mobile.Client.Http
             // never offers a feature the connected server cannot serve.
             var version = serverInfo.AuthInfo.Version.MobileApiVersion;
             capabilities = new ServerPortalCapabilities(
-                sheetImages: MobileApiVersion.SupportsSheetImages(version),
-                filters: MobileApiVersion.SupportsFilters(version),
-                sheetPaths: MobileApiVersion.SupportsUnifiedApi(version),
-                offlineViz: MobileApiVersion.SupportsOfflineViz(version),
-                offlineWithoutOverlay: MobileApiVersion.SupportsOfflineWithoutOverlay(version),
-                nestedProjects: MobileApiVersion.SupportsNestedProjects(version)
+                supportsSheetImages: MobileApiVersion.SupportsSheetImages(version),
+                supportsFilters: MobileApiVersion.SupportsFilters(version),
+                supportsUnifiedApi: MobileApiVersion.SupportsUnifiedApi(version),
+                supportsOfflineViz: MobileApiVersion.SupportsOfflineViz(version),
+                supportsOfflineVizWithoutOverlay: MobileApiVersion.SupportsOfflineWithoutOverlay(version),
+                supportsNestedProjects: MobileApiVersion.SupportsNestedProjects(version)
             );
             formatterFactory = RequestFormatterFactoryHelper.CreateRequestFormatterFactory(
                 serverInfo.EffectiveServerUri,

@@ -167,9 +167,9 @@ namespace Seldavex.Mobile.Client.Http
             {
                 Analytics.Instance.Track(Marker.SerializationFailure, new Dictionary<string, string>
                 {
-                    { AnalyticsExAttrKey.Source.ToString(), nameof(OAuthHttpClient) },
-                    { AnalyticsExAttrKey.Message.ToString(), exception.InnerException.Message },
-                    { AnalyticsExAttrKey.Data.ToString(), content }
+                    { AnalyticsExAttrKey.Where.ToString(), nameof(OAuthHttpClient) },
+                    { AnalyticsExAttrKey.FailureReason.ToString(), exception.InnerException.Message },
+                    { AnalyticsExAttrKey.Data1.ToString(), content }
                 });
             }
 
@@ -182,13 +182,13 @@ namespace Seldavex.Mobile.Client.Http
 
             var data = new Dictionary<AnalyticsExAttrKey, string>
             {
-                { AnalyticsExAttrKey.Source, nameof(OAuthHttpClient) },
-                { AnalyticsExAttrKey.Message, responseMessage.StatusCode.ToString() },
-                { AnalyticsExAttrKey.Data, content }
+                { AnalyticsExAttrKey.Where, nameof(OAuthHttpClient) },
+                { AnalyticsExAttrKey.FailureReason, responseMessage.StatusCode.ToString() },
+                { AnalyticsExAttrKey.Data1, content }
             };
 
             if (oauthException != null)
-                data.Add(AnalyticsExAttrKey.OAuthErrorCode, oauthException.OAuthErrorCode.ToString());
+                data.Add(AnalyticsExAttrKey.Error, oauthException.OAuthErrorCode.ToString());
 
             Analytics.Instance.Report(exception, Analytics.SeverityLevel.Error, data);
         }

@@ -56,9 +56,9 @@ namespace Seldavex.Mobile.Client.Http {
                         // A 403 is reported as a connection failure; other error statuses are
                         // reported as a general request failure.
                         if (responseMessage.StatusCode == HttpStatusCode.Forbidden) {
-                            throw new ClientConnectionFailedException(errorMsg, ClientErrorCode.ServerError);
+                            throw new ClientConnectionFailedException(errorMsg, ClientErrorCode.ServerUnexpectedError);
                         } else {
-                            throw new ClientException(errorMsg, ClientErrorCode.ServerError);
+                            throw new ClientException(errorMsg, ClientErrorCode.ServerUnexpectedError);
                         }
                     }
 
@@ -89,7 +89,7 @@ namespace Seldavex.Mobile.Client.Http {
                             // nop, fall through to original exception
                         }
                     }
-                    throw new ClientException("Failed to read response content from server.", parseEx, ClientErrorCode.ServerError);
+                    throw new ClientException("Failed to read response content from server.", parseEx, ClientErrorCode.ServerUnexpectedError);
                 }
             }
         }

@@ -32,7 +32,7 @@ namespace Seldavex.Mobile.Client.Http {
 
                 throw new ClientException(
                     string.Format(CultureInfo.InvariantCulture, "Server request failed (HTTP response status code {0}).", (int)responseMessage.StatusCode),
-                    ClientErrorCode.ServerError);
+                    ClientErrorCode.ServerUnexpectedError);
             }
         }
 
@@ -43,7 +43,7 @@ namespace Seldavex.Mobile.Client.Http {
             try {
                 return deserializer(responseStream);
             } catch (InvalidObjectDataException internalParseEx) {
-                throw new ClientException("Failed to read response content from server.", internalParseEx, ClientErrorCode.ServerError);
+                throw new ClientException("Failed to read response content from server.", internalParseEx, ClientErrorCode.ServerUnexpectedError);
             }
         }
         

@@ -152,9 +152,9 @@ namespace Seldavex.Mobile.ViewModel
 				// Today shows only the time, another year shows the long date with year, and any
 				// other day this year shows the short date.
 				if (localdate.Date == DateTime.Today)
-					this.CreatedAtDisplay = Strings.DateTimeFormatter.Format(localdate, DateTemplate.Time);
+					this.CreatedAtDisplay = Strings.DateTimeFormatter.Format(localdate, DateTemplate.ShortTime);
 				else if (localdate.Year != DateTime.Today.Year)
-					this.CreatedAtDisplay = Strings.DateTimeFormatter.Format(localdate, DateTemplate.CommentsDateLongYear);
+					this.CreatedAtDisplay = Strings.DateTimeFormatter.Format(localdate, DateTemplate.ShortDate);
 				else
 					this.CreatedAtDisplay = Strings.DateTimeFormatter.Format(localdate, DateTemplate.CommentsDate);
 				break;

@@ -358,7 +358,7 @@ namespace Seldavex.Mobile.ViewModel
             catch (OperationCanceledException)
             {
             }
-            catch (ClientException clientException) when (clientException.ErrorCode == ClientErrorCode.InsufficientPermissionsForMethod)
+            catch (ClientException clientException) when (clientException.ErrorCode == ClientErrorCode.CommentingPermissionsDenied)
             {
                 Log.Warn(this, $"Commenting permissions denied: {clientException}");
                 ShowErrorRetry = false;
@@ -413,8 +413,8 @@ namespace Seldavex.Mobile.ViewModel
         /// comment sharing that exact timestamp is caught by the duplicate filter in
         /// UpdateComments.
         /// </summary>
-        CommentsFilterClause GetFilterClauseForNewComments() => new CommentsFilterClause(FieldIdentifier.MarkupCreatedAt, Operator.GreaterThan, latestCommentTimestamp);
-        CommentsFilterClause GetFilterClauseForOldComments() => new CommentsFilterClause(FieldIdentifier.MarkupCreatedAt, Operator.LessThan, oldestCommentTimestamp);
+        CommentsFilterClause GetFilterClauseForNewComments() => new CommentsFilterClause(FieldIdentifier.CreatedAt, Operator.GreaterThan, latestCommentTimestamp);
+        CommentsFilterClause GetFilterClauseForOldComments() => new CommentsFilterClause(FieldIdentifier.CreatedAt, Operator.LessThan, oldestCommentTimestamp);
 
         public async void BeginRefresh()
         {
@@ -448,7 +448,7 @@ namespace Seldavex.Mobile.ViewModel
 
             // Cancels in-flight comment, image and snapshot work and issues a fresh token. Only
             // the newest load can then update the list.
-            using (var commentsRefreshTimer = Analytics.Instance.TrackTime(Marker.CommentsRetrieve))
+            using (var commentsRefreshTimer = Analytics.Instance.TrackTime(Marker.GetComments))
             {
                 var comments = await commentsRepository.GetComments(sheet, 1, clause, fetchCommentsCancellationTokenSource.Token);
                 // An empty or missing page is recorded with a count of "0".
@@ -494,7 +494,7 @@ namespace Seldavex.Mobile.ViewModel
                 var newComments = orderedCommentsFromServer
                     .Select(comment => new CommentViewModel(comment))
                     .Reverse()
-                    .SkipWhile(commentVM => commentVM.HasSameComment(comment: Comments.First()))
+                    .SkipWhile(commentVM => commentVM.HasSameComment(other: Comments.First()))
                     .ToList();
 
                 if (newComments.Count > 0)
@@ -517,7 +517,7 @@ namespace Seldavex.Mobile.ViewModel
                 // filter out those comments more or equal to new than the timestamp already in comments queue
                 newComments = newComments
                     .Where(x => !commentsEqualOrNewerThanLatestTimestamp
-                         .Any(vm => x.HasSameComment(comment: vm)));
+                         .Any(vm => x.HasSameComment(other: vm)));
 
                 // newComments is a lazy query, so it is evaluated again here and inside
                 // InsertComments. Each evaluation creates new view models.
@@ -737,7 +737,7 @@ namespace Seldavex.Mobile.ViewModel
 
         public void TrackInMemoryUserImages()
         {
-            Analytics.Instance.Track(Marker.UserImagesInMemory,
+            Analytics.Instance.Track(Marker.UserImageCachedInMemory,
                                      new Dictionary<string, string> { { nameof(userImages.Count), userImages.Count.ToString() } });
         }
 
@@ -779,7 +779,7 @@ namespace Seldavex.Mobile.ViewModel
 
         public async Task ShowVizSnapshotAsync(CommentViewModel commentVM)
         {
-            Analytics.Instance.Track(Marker.ShowVizSnapshot);
+            Analytics.Instance.Track(Marker.ViewVizStateSnapshot);
 
             // Cancels any earlier snapshot request, so only the most recent tap can open the
             // full-screen view.
@@ -791,7 +791,7 @@ namespace Seldavex.Mobile.ViewModel
 
                 var cancellationToken = this.showVizSnapshotCancellationTokenSource.Token;
 
-                var filePath = await GetVizSnapshotImageFile(commentVM.VizSnapshot, ImageType.Medium, cancellationToken);
+                var filePath = await GetVizSnapshotImageFile(commentVM.VizSnapshot, ImageType.Image, cancellationToken);
 
                 // A newer tap or a reload may have cancelled this request while the file was
                 // loading. In that case nothing is shown.
@@ -905,7 +905,7 @@ namespace Seldavex.Mobile.ViewModel
 
                 Comment savedComment = null;
 
-                using (Analytics.Instance.TrackTime(Marker.CommentsPost))
+                using (Analytics.Instance.TrackTime(Marker.CreateComment))
                 {
                     savedComment = await commentsRepository.CreateComment(sheet, commentVM.CommentPlain, markup, CancellationToken.None);
                 }
@@ -1089,7 +1089,7 @@ namespace Seldavex.Mobile.ViewModel
         }
         async Task<string> GetVizSnapshotImageFile(VizSnapshot vizSnapshot, ImageType imageType, CancellationToken cancellationToken)
         {
-            Analytics.Instance.Track(Marker.ShowVizSnapshot);
+            Analytics.Instance.Track(Marker.ViewVizStateSnapshot);
 
             var folder = CommentsCacheManager.VizSnapshotsFolder;
 
@@ -1168,13 +1168,13 @@ namespace Seldavex.Mobile.ViewModel
             {
                 var kvps = new Dictionary<AnalyticsExAttrKey, string>
                     {
-                        { AnalyticsExAttrKey.ViewModel, GetType().Name },
-                        { AnalyticsExAttrKey.Action, context }
+                        { AnalyticsExAttrKey.Where, GetType().Name },
+                        { AnalyticsExAttrKey.Context, context }
                     };
 
                 var kvpsToReport = extraData != null ? kvps.Concat(extraData).ToDictionary(kvp => kvp.Key, kvp => kvp.Value) : kvps;
 
-                Analytics.Instance.Report(ex, Analytics.SeverityLevel.Info, kvpsToReport);
+                Analytics.Instance.Report(ex, Analytics.SeverityLevel.Warning, kvpsToReport);
             }
         }
 

@@ -71,7 +71,7 @@ namespace Seldavex.Mobile.ViewModel
 			// cache/{server}/{site}/userimages under the root, so cached pictures are never shared
 			// between them.
 			var folderPath = Path.Combine(cacheDirectoryPath, AppState.CurrentServerId, AppState.CurrentSiteId, UserImagesFolderName);
-			var folder = Seldavex.Mobile.Core.FileSystem.RootFolder.GetFolder(folderPath, CreateOption.CreateIfNotExists);
+			var folder = Seldavex.Mobile.Core.FileSystem.RootFolder.GetFolder(folderPath, CreateOption.IfNeeded);
 			return folder;
 		}
 	}

@@ -1,5 +1,4 @@
 using Seldavex.Mobile.Domain;
-using Seldavex.Mobile.Resources.en;
 
 namespace Seldavex.Mobile.Client.Http.VizPortal
 {

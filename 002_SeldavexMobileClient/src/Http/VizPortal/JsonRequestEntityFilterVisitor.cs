@@ -22,14 +22,14 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
         public override void Visit(StringPropertyFilterExpression stringFilter)
         {
             if (stringFilter.Field != FieldIdentifier.Name && stringFilter.Field != FieldIdentifier.Group 
-                && stringFilter.Field != FieldIdentifier.Caption && stringFilter.Field != FieldIdentifier.Tags)
+                && stringFilter.Field != FieldIdentifier.Caption && stringFilter.Field != FieldIdentifier.Tag)
             {
                 return;
             }
 
             var jsonKey = stringFilter.Field.ToJsonString();
             // Tags match any of the given values; the other fields need exact equality.
-            var jsonOperator = (stringFilter.Field == FieldIdentifier.Tags) ? Operator.AnyOf : Operator.Equals;
+            var jsonOperator = (stringFilter.Field == FieldIdentifier.Tag) ? Operator.Has : Operator.Equal;
             requestBuilder.AddFilter(jsonKey, stringFilter.Value, jsonOperator);
         }
 
@@ -38,9 +38,9 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
         /// </summary>
         public override void Visit(WorkbookPropertyFilterExpression workbookFilter)
         {
-            if (workbookFilter.Field == FieldIdentifier.Workbook)
+            if (workbookFilter.Field == FieldIdentifier.Parent)
             {
-                requestBuilder.AddFilter("workbookId", workbookFilter.Value.Id, Operator.Equals);
+                requestBuilder.AddFilter("workbookId", workbookFilter.Value.Id, Operator.Equal);
             }
         }
     }

@@ -42,7 +42,7 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
                     var image = imageFactory.LoadImageFromStream(stream, modifiedDate, requestMessage.ScaleFactor);
                     if (image == null)
                     {
-                        throw new ClientException("Unable to load image from server response.", ClientErrorCode.Unknown);
+                        throw new ClientException("Unable to load image from server response.", ClientErrorCode.Unspecified);
                     }
 
                     return image;
@@ -58,7 +58,7 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
             }
             else
             {
-                var errorCode = ClientErrorCode.Unknown;
+                var errorCode = ClientErrorCode.Unspecified;
                 if (responseMessage.Content != null)
                 {
                     // Only the first server error code decides the mapped client error;
@@ -72,13 +72,13 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
                     switch (errcode)
                     {
                         case SheetIsInaccessible:
-                            errorCode = ClientErrorCode.SheetImageRequestDenied;
+                            errorCode = ClientErrorCode.SheetImageViewError;
                             break;
 
                         case SheetRenderFailure:
                         // Both this code and the next one map to a load failure.
                         case SheetRenderFailure + 1:
-                            errorCode = ClientErrorCode.SheetImageLoadFailure;
+                            errorCode = ClientErrorCode.SheetImageDataSourceError;
                             break;
                     }
                 }

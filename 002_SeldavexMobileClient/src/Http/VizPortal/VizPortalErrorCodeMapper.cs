@@ -13,7 +13,7 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
         public static Exception MapError(IReadOnlyList<Error> errors)
         {
             if (errors.Count > 1)
-                throw new ClientException("Unexpected number of errors returned from server: " + errors.Count, ClientErrorCode.InvalidServerResponse);
+                throw new ClientException("Unexpected number of errors returned from server: " + errors.Count, ClientErrorCode.ServerInvalidResponse);
 
             // From here on only the first error decides the mapping, but the whole list is still
             // passed into each exception.
@@ -28,27 +28,27 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
                 case VizPortalErrorCode.UserLoggedIntoSiteAlready:
                     return new ClientConnectionAlreadyEstablishedException();
                 case VizPortalErrorCode.LoginFailed:
-                    return new VizPortalException(errors, ClientErrorCode.LoginFailed);
+                    return new VizPortalException(errors, ClientErrorCode.AuthenticationFailed);
                 case VizPortalErrorCode.SiteUserNotFound:
                     return new VizPortalException(errors, ClientErrorCode.SiteUserNotFound);
                 case VizPortalErrorCode.SystemUserNotFound:
                     return new VizPortalException(errors, ClientErrorCode.SystemUserNotFound);
                 case VizPortalErrorCode.UserLoginFailedLockedSite:
-                    return new VizPortalException(errors, ClientErrorCode.UserLoginFailedLockedSite);
+                    return new VizPortalException(errors, ClientErrorCode.SiteLocked);
                 case VizPortalErrorCode.UserLoginFailedSuspendedSite:
-                    return new VizPortalException(errors, ClientErrorCode.UserLoginFailedSuspendedSite);
+                    return new VizPortalException(errors, ClientErrorCode.SiteSuspended);
                 case VizPortalErrorCode.UserLoginFailedUnlicensedOnSite:
-                    return new VizPortalException(errors, ClientErrorCode.UserLoginFailedUnlicensedOnSite);
+                    return new VizPortalException(errors, ClientErrorCode.SiteUnlicensedForUser);
                 // The Kerberos single sign-on failure maps to KerberosLoginFailed, the only case
                 // whose client name differs from the server name.
                 case VizPortalErrorCode.KerberosSsoFailure:
-                    return new VizPortalException(errors, ClientErrorCode.KerberosLoginFailed);
+                    return new VizPortalException(errors, ClientErrorCode.KerberosAuthenticationFailed);
                 case VizPortalErrorCode.CommentingPermissionsDenied:
                     return new VizPortalException(errors, ClientErrorCode.CommentingPermissionsDenied);
                 // Any unlisted code, including new server codes, becomes the catch-all
                 // VizPortalError.
                 default:
-                    return new VizPortalException(errors, ClientErrorCode.VizPortalError);
+                    return new VizPortalException(errors, ClientErrorCode.ServerErrorMessage);
             }
         }
     }

@@ -179,7 +179,7 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
                     new Query(
                         null,
                         null,
-                        new[] { new SortField(FieldIdentifier.SiteName, SortDirection.Ascending) }
+                        new[] { new SortField(FieldIdentifier.Name, SortDirection.Ascending) }
                     )
                 ),
                 VizPortalResponseReader.ReadLoginSiteListResponse);
@@ -355,9 +355,9 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
 
             // Parent-workbook values are read from the views or workbooks collection itself. Every
             // other field goes through getFieldValues.
-            if (message.FieldIdentifier == FieldIdentifier.ParentWorkbook)
+            if (message.FieldIdentifier == FieldIdentifier.Parent)
             {
-                if (message.ResourceType == ResourceType.Sheet)
+                if (message.ResourceType == ResourceType.View)
                 {
                     var httpRequest = CreateJsonFieldValuesFromCollectionRequest("getViews", startPageIndex, ItemsPerPage, message);
 
@@ -800,12 +800,12 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
         /// </summary>
         static void AddSheetCollectionFilter(IJsonFilterExpressionBuilder builder, SheetItemSet sheetItemSet)
         {
-            var filterFavorites = sheetItemSet == SheetItemSet.FavoriteItems;
-            var filterRecent = sheetItemSet == SheetItemSet.RecentItems;
+            var filterFavorites = sheetItemSet == SheetItemSet.Favorites;
+            var filterRecent = sheetItemSet == SheetItemSet.Recents;
             if (filterFavorites)
-                builder.AddFilter("isFavorite", true, Operator.Eq);
+                builder.AddFilter("isFavorite", true, Operator.Equal);
             if (filterRecent)
-                builder.AddFilter("isRecent", true, Operator.Eq);
+                builder.AddFilter("isRecent", true, Operator.Equal);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
             // Error by the fall-through case.
             throw new ClientException(
                 $"Server request failed (HTTP response status code {(int)responseMessage.StatusCode}).",
-                ClientErrorCode.ServerError);
+                ClientErrorCode.ServerUnexpectedError);
         }
 
         public static async Task<TResult> ReadJsonResponse<TResult>(HttpResponseMessage responseMessage)
@@ -79,11 +79,11 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
                 }
                 catch (ArgumentException e)
                 {
-                    throw new ClientException("Failed to read response content from server.", e, ClientErrorCode.ServerError);
+                    throw new ClientException("Failed to read response content from server.", e, ClientErrorCode.ServerUnexpectedError);
                 }
                 catch (JsonException e)
                 {
-                    throw new ClientException("Failed to read response content from server.", e, ClientErrorCode.ServerError);
+                    throw new ClientException("Failed to read response content from server.", e, ClientErrorCode.ServerUnexpectedError);
                 }
                 catch (VizPortalException e)
                 {

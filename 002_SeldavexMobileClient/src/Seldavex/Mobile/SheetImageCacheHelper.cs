@@ -78,9 +78,9 @@ namespace Seldavex.Mobile
         public IPersistentSheetItemStorage CreatePersistentSheetImageStorage(string server, string site)
         {
             var favoriteSheetItemsCachePath = GetFavoriteSheetItemsCachePath(server, site);
-            // ReplaceExisting is applied to the favourites folder here and to the other cache
+            // IfNeeded is applied to the favourites folder here and to the other cache
             // folders below; the files rely on it to get the folder itself.
-            return new PersistentSheetItemStorage(FileSystem.RootFolder.GetFolder(favoriteSheetItemsCachePath, CreateOption.ReplaceExisting), "favorites", "childSheets", "favorites");
+            return new PersistentSheetItemStorage(FileSystem.RootFolder.GetFolder(favoriteSheetItemsCachePath, CreateOption.IfNeeded), "favorites", "childSheets", "favorites");
         }
 
         public SheetImageCache CreateSheetImageCache(string server, string site, Func<CacheFreshness, TimeSpan> toTimeSpan)
@@ -138,10 +138,10 @@ namespace Seldavex.Mobile
         public void CreateSheetImageCacheDirectories(string server, string site)
         {
             var path = GetSheetImageCachePath(server, site);
-            FileSystem.RootFolder.GetFolder(path, CreateOption.ReplaceExisting);
+            FileSystem.RootFolder.GetFolder(path, CreateOption.IfNeeded);
 
             var path2 = GetSheetImageThumbnailCachePath(server, site);
-            FileSystem.RootFolder.GetFolder(path2, CreateOption.ReplaceExisting);
+            FileSystem.RootFolder.GetFolder(path2, CreateOption.IfNeeded);
         }
 
         public async Task<SheetOfflineVizFetcher> CreateSheetOfflineVizFetcher(IServerPortal serverPortal, IHttpClientSession httpClientSession, string originalServer, ServerInfo serverInfo)
@@ -193,7 +193,7 @@ namespace Seldavex.Mobile
         {
             var path = GetCachePath(server, site);
             var subDirectory = Path.Combine(path, "sheetvizzes");
-            return FileSystem.RootFolder.GetFolder(subDirectory, CreateOption.ReplaceExisting);
+            return FileSystem.RootFolder.GetFolder(subDirectory, CreateOption.IfNeeded);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace Seldavex.Mobile
         {
             var path = GetCachePath(server);
             var subDirectory = Path.Combine(path, "serverstaticassets");
-            return FileSystem.RootFolder.GetFolder(subDirectory, CreateOption.ReplaceExisting);
+            return FileSystem.RootFolder.GetFolder(subDirectory, CreateOption.IfNeeded);
         }
 
         /// <summary>

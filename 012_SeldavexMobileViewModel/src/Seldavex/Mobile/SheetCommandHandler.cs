@@ -397,7 +397,7 @@ namespace Seldavex.Mobile
 
     private void HandleIntentUrl(string urlString)
     {
-      Analytics.Instance.Track(Marker.OpenExternal, "Url", urlString);
+      Analytics.Instance.Track(Marker.HandleIntentUrl, "Url", urlString);
       var potentialScheme = urlString;
       var paramList = potentialScheme.Split(';');
       foreach (string param in paramList)

@@ -126,7 +126,7 @@ namespace Seldavex.Mobile.UI
 				}
 
 				// Analytics - track useful info from enroll API
-				Analytics.Instance.Track(Marker.EnrollDevice, new Dictionary<string, string>
+				Analytics.Instance.Track(Marker.ServerParameters, new Dictionary<string, string>
 				{
 					{"SheetImageCachingAllowed", enrollDeviceInfo.SheetImageCachingAllowed.ToString()},
 					{"SheetImageMaxAgeCeiling", enrollDeviceInfo.SheetImageMaxAgeCeiling?.ToString()},
@@ -198,7 +198,7 @@ namespace Seldavex.Mobile.UI
 			{
 				return new NonCachingSheetItemFetchingStrategy((query, cancellationToken) =>
 				{
-					var sortOrder = new[] {new SortField(FieldIdentifier.LastViewedTime, SortDirection.Descending)};
+					var sortOrder = new[] {new SortField(FieldIdentifier.LastAccessedAt, SortDirection.Descending)};
 					// Only search and filters are kept from the caller's query; the sort is always
 					// forced to last viewed, newest first.
 					var recentsQuery = (query == null) ? new Query(null, null, sortOrder) : new Query(query.Search, query.Filters, sortOrder);
