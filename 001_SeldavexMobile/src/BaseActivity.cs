@@ -229,12 +229,12 @@ namespace Seldavex.Mobile
 									// action exists.
 									if (actions.Any())
 									{
-										var header = AppNavigator.Menu.Add(Resource.Id.nav_action_group, NORESOURCE, 0, GetString(Resource.String.actions));
+										var header = AppNavigator.Menu.Add(Resource.Id.app_menu_server_site_actions_group, NORESOURCE, 0, GetString(Resource.String.actions));
 										header?.SetEnabled(false);
 									}
 									foreach (SelectAction sessionAction in actions)
 									{
-										AppNavigator.Menu.Add(Resource.Id.nav_action_group, NORESOURCE, 0, sessionAction.Caption)
+										AppNavigator.Menu.Add(Resource.Id.app_menu_server_site_actions_group, NORESOURCE, 0, sessionAction.Caption)
 													.SetOnMenuItemClickListener(new MenuItemClickListener(() =>
 													{
 														// Don't await async action because we want the nav drawer close animation to play.
@@ -277,16 +277,16 @@ namespace Seldavex.Mobile
 				{
 					switch (eventPattern.EventArgs.MenuItem.ItemId)
 					{
-						case Resource.Id.nav_switch_server:
+						case Resource.Id.app_menu_sign_out:
 							await sessionViewModel.SignOut();
 							break;
-						case Resource.Id.nav_settings:
+						case Resource.Id.app_menu_settings:
 							OnSettingsSelected();
 							break;
-						case Resource.Id.nav_help:
+						case Resource.Id.app_menu_open_help:
 							await sessionViewModel.OpenHelp();
 							break;
-						case Resource.Id.nav_feedback:
+						case Resource.Id.app_menu_send_feedback:
 							OnSendFeedbackSelected();
 							break;
 					}
@@ -300,7 +300,7 @@ namespace Seldavex.Mobile
 
 			// Removes the site action items on pause so the next resume does not add them a second
 			// time.
-			var cleanupDisposable = Disposable.Create(() => { AppNavigator.Menu.RemoveGroup(Resource.Id.nav_action_group); });
+			var cleanupDisposable = Disposable.Create(() => { AppNavigator.Menu.RemoveGroup(Resource.Id.app_menu_server_site_actions_group); });
 			return new CompositeDisposable(menuActionViewDisposable, navItemSelectedDisposable, menuActionDisposable, cleanupDisposable);
 		}
 
@@ -312,14 +312,14 @@ namespace Seldavex.Mobile
 				// base.OnCreate, because it is read here.
 				this.Title = sessionViewModel.ServerName;
 
-				AppDrawer = inflater.Inflate(Resource.Layout.app_drawer, rootLayout) as DrawerLayout;
-				AppNavigator = AppDrawer.FindViewById<NavigationView>(Resource.Id.app_navigator);
+				AppDrawer = inflater.Inflate(Resource.Layout.navigation_drawer, rootLayout) as DrawerLayout;
+				AppNavigator = AppDrawer.FindViewById<NavigationView>(Resource.Id.navigation_drawer_navigation_view);
 				HeaderView = AppNavigator.GetHeaderView(0);
 				rootLayout = AppDrawer;
 
-				appDrawerTitle = HeaderView.FindViewById<TextView>(Resource.Id.nav_username);
-				appDrawerServerTitle = AppNavigator.GetHeaderView(0).FindViewById<TextView>(Resource.Id.nav_server_title);
-				appDrawerSiteTitle = AppNavigator.GetHeaderView(0).FindViewById<TextView>(Resource.Id.nav_site_title);
+				appDrawerTitle = HeaderView.FindViewById<TextView>(Resource.Id.navigation_drawer_header_title);
+				appDrawerServerTitle = AppNavigator.GetHeaderView(0).FindViewById<TextView>(Resource.Id.navigation_drawer_header_server);
+				appDrawerSiteTitle = AppNavigator.GetHeaderView(0).FindViewById<TextView>(Resource.Id.navigation_drawer_header_site);
 				appDrawerTitle.Text = sessionViewModel.UserName;
 				appDrawerServerTitle.Text = sessionViewModel.ServerName;
 				appDrawerSiteTitle.Text = ": " + sessionViewModel.SiteName;
@@ -328,7 +328,7 @@ namespace Seldavex.Mobile
 
 		private void InitCoordinatorLayout(LayoutInflater inflater, ref ViewGroup rootLayout, out CoordinatorLayout coordinatorLayout)
 		{
-			coordinatorLayout = inflater.Inflate(Resource.Layout.activity_base, null) as CoordinatorLayout;
+			coordinatorLayout = inflater.Inflate(Resource.Layout.coordinator_layout, null) as CoordinatorLayout;
 			if (AppDrawer == null)
 			{
 				rootLayout = coordinatorLayout;
@@ -345,11 +345,11 @@ namespace Seldavex.Mobile
 		{
 			if (ToolbarEnabled)
 			{
-				AppBar = coordinatorLayout.FindViewById<AppBarLayout>(Resource.Id.appBarLayout);
+				AppBar = coordinatorLayout.FindViewById<AppBarLayout>(Resource.Id.coordinator_layout_appbar);
 
 				// Inflating against AppBar without attaching yields AppBarLayout.LayoutParams,
 				// whose scroll flags can then be changed before the view is added.
-				Toolbar = inflater.Inflate(Resource.Layout.activity_toolbar, AppBar, false) as Toolbar;
+				Toolbar = inflater.Inflate(Resource.Layout.toolbar, AppBar, false) as Toolbar;
 				AppBar.AddView(Toolbar);
 
 				var appBarLayoutParams = Toolbar.LayoutParameters as AppBarLayout.LayoutParams;
@@ -367,7 +367,7 @@ namespace Seldavex.Mobile
 				SupportActionBar.SetHomeActionContentDescription("Navigate up");
 				if (AppDrawerEnabled)
 				{
-					SupportActionBar.SetHomeAsUpIndicator(Resource.Drawable.ic_hamburger);
+					SupportActionBar.SetHomeAsUpIndicator(Resource.Drawable.ic_menu);
 				}
 			}
 		}
@@ -383,7 +383,7 @@ namespace Seldavex.Mobile
 
 		public override void OnLowMemory()
 		{
-			Analytics.Instance.Track(Marker.OnLowMemory, "Activity", this.GetType().FullName);
+			Analytics.Instance.Track(Marker.MemoryWarning, "Activity", this.GetType().FullName);
 
 			base.OnLowMemory();
 		}
@@ -480,7 +480,7 @@ namespace Seldavex.Mobile
 
 		protected void OnOpenHelpSelected()
 		{
-			var uriString = HelpSystemUriFactory.UriForHelpLink(HelpSystemUriFactory.HelpLink.Mobile);
+			var uriString = HelpSystemUriFactory.UriForHelpLink(HelpSystemUriFactory.HelpLink.MainHelp);
 
 			var uri = global::Android.Net.Uri.Parse(uriString);
 			var intent = new Intent(Intent.ActionView, uri);
@@ -552,7 +552,7 @@ namespace Seldavex.Mobile
 				TryAddEmailAttachment(email);
 
 				// The request code lets OnActivityResult recognise the return from the chooser.
-				StartActivityForResult(Intent.CreateChooser(email, this.Resources.GetString(Resource.String.customer_support_chooser_title)), EmailRequestCode);
+				StartActivityForResult(Intent.CreateChooser(email, this.Resources.GetString(Resource.String.email_chooser)), EmailRequestCode);
 			}
 		}
 
@@ -618,7 +618,7 @@ namespace Seldavex.Mobile
 				using (AlertDialog.Builder builder = new AlertDialog.Builder(this))
 				{
 					builder.SetTitle(Strings.CustomerSupportOnTitle);
-					builder.SetMessage(this.Resources.GetString(Resource.String.customer_support_onboarding_message));
+					builder.SetMessage(this.Resources.GetString(Resource.String.customer_support_alert_message));
 					// Both the button and cancelling mark the alert dismissed for all screens,
 					// since the flag is static.
 					builder.SetNegativeButton(Strings.CustomerSupportOnDismissButton, (sender, evt) =>
@@ -689,7 +689,7 @@ namespace Seldavex.Mobile
 				resettingApp = true;
 			}
 
-			Analytics.Instance.Track(Marker.ResetMobileApp, new Dictionary<string, string> { { "ActivityName", this.GetType().Name } });
+			Analytics.Instance.Track(Marker.ResetApp, new Dictionary<string, string> { { "ActivityName", this.GetType().Name } });
 
 			var intent = new Intent(this, typeof(Android.Launcher.LauncherActivity));
 			// ClearTask with NewTask leaves the launcher as the only activity in the task.

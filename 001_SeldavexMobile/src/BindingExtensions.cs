@@ -12,7 +12,7 @@ namespace Seldavex.Mobile
         /// <summary>
         /// It derives from Java.Lang.Object so it can be passed to Android as a Java listener.
         /// </summary>
-        private class OnClickCommander<T> : Java.Lang.Object, Android.Views.View.IOnClickListener
+        private class OnClickCommander<T> : Java.Lang.Object, global::Android.Views.View.IOnClickListener
         {
             private RelayCommand<T> command;
             private T commandParameter;

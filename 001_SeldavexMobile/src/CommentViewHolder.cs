@@ -29,22 +29,22 @@ namespace Seldavex.Mobile
         CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
 
         ViewGroup vizSnapshotThumbnailContainer;
-        public ViewGroup VizSnapshotThumbnailContainer => vizSnapshotThumbnailContainer ?? (vizSnapshotThumbnailContainer = FindCachedViewById<ViewGroup>(Resource.Id.snapshotImageContainer));
+        public ViewGroup VizSnapshotThumbnailContainer => vizSnapshotThumbnailContainer ?? (vizSnapshotThumbnailContainer = FindCachedViewById<ViewGroup>(Resource.Id.comment_item_viz_snapshot_thumbnail_container));
 
         ImageView vizSnapshotThumbnailImage;
-        public ImageView VizSnapshotThumbnailImage => vizSnapshotThumbnailImage ?? (vizSnapshotThumbnailImage = FindCachedViewById<ImageView>(Resource.Id.snapshotImage));
+        public ImageView VizSnapshotThumbnailImage => vizSnapshotThumbnailImage ?? (vizSnapshotThumbnailImage = FindCachedViewById<ImageView>(Resource.Id.comment_item_viz_snapshot_thumbnail));
 
         ViewGroup vizSnapshotThumbnailOverlayWithProgressBar;
-        public ViewGroup VizSnapshotThumbnailOverlayWithProgressBar => vizSnapshotThumbnailOverlayWithProgressBar ?? (vizSnapshotThumbnailOverlayWithProgressBar = FindCachedViewById<ViewGroup>(Resource.Id.spinnerOverlay));
+        public ViewGroup VizSnapshotThumbnailOverlayWithProgressBar => vizSnapshotThumbnailOverlayWithProgressBar ?? (vizSnapshotThumbnailOverlayWithProgressBar = FindCachedViewById<ViewGroup>(Resource.Id.comment_item_viz_snapshot_thumbnail_overlay));
 
         Button tapToRetryButton;
-        public Button TapToRetryButton => tapToRetryButton ?? (tapToRetryButton = FindCachedViewById<Button>(Resource.Id.tapToRetryButton));
+        public Button TapToRetryButton => tapToRetryButton ?? (tapToRetryButton = FindCachedViewById<Button>(Resource.Id.comment_item_tap_to_retry_button));
 
         TextView timeTextView;
-        public TextView TimeTextView => timeTextView ?? (timeTextView = FindCachedViewById<TextView>(Resource.Id.timeLabel));
+        public TextView TimeTextView => timeTextView ?? (timeTextView = FindCachedViewById<TextView>(Resource.Id.comment_item_time));
 
         ProgressBar commentPendingProgressBar;
-        public ProgressBar PendingCommentProgressBar => commentPendingProgressBar ?? (commentPendingProgressBar = FindCachedViewById<ProgressBar>(Resource.Id.pendingCommentProgressBar));
+        public ProgressBar PendingCommentProgressBar => commentPendingProgressBar ?? (commentPendingProgressBar = FindCachedViewById<ProgressBar>(Resource.Id.comment_item_pending_progressbar));
 
         #endregion
 
@@ -92,7 +92,7 @@ namespace Seldavex.Mobile
                         TapToRetryButton.Visibility = ViewStates.Visible;
                         PendingCommentProgressBar.Visibility = ViewStates.Gone;
                         break;
-                    case CommentStatus.Confirmed:
+                    case CommentStatus.Success:
                         TimeTextView.Visibility = ViewStates.Visible;
                         TapToRetryButton.Visibility = ViewStates.Gone;
                         PendingCommentProgressBar.Visibility = ViewStates.Gone;
@@ -126,7 +126,7 @@ namespace Seldavex.Mobile
             VizSnapshotThumbnailContainer.Visibility = ViewStates.Visible;
 
             //refresh the default image
-            VizSnapshotThumbnailImage.SetImageResource(Resource.Drawable.no_thumbnail);
+            VizSnapshotThumbnailImage.SetImageResource(Resource.Drawable.empty_viz);
         }
 
         public void HideVizSnapshotThumbnail()

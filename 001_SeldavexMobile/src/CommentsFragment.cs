@@ -103,27 +103,27 @@ namespace Seldavex.Mobile
                     break;
             }
             // track analytics
-            Analytics.Instance.Track(Marker.CommentViewInitialOrientation, "Position", orientation.ToString());
+            Analytics.Instance.Track(Marker.RotateComments, "Position", orientation.ToString());
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // Inflate the layout for this fragment
-            return inflater.Inflate(Resource.Layout.fragment_comments, container, false);
+            return inflater.Inflate(Resource.Layout.comments_fragment, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            newComment = view.FindViewById<EditText>(Resource.Id.new_comment);
-            postButton = view.FindViewById<Button>(Resource.Id.post_button);
-            recyclerView = view.FindViewById<RecyclerView>(Resource.Id.recycler_view);
-            noCommentsView = view.FindViewById<LinearLayout>(Resource.Id.no_comments_view);
-            loadingIndicator = view.FindViewById<RelativeLayout>(Resource.Id.loading_indicator);
-            swipeRefreshLayout = view.FindViewById<SwipeRefreshLayout>(Resource.Id.swipe_refresh_layout);
-            errorView = view.FindViewById<ErrorView>(Resource.Id.error_view);
-            usersRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.userRecyclerView);
+            newComment = view.FindViewById<EditText>(Resource.Id.comments_fragment_new_comment);
+            postButton = view.FindViewById<Button>(Resource.Id.comments_fragment_post);
+            recyclerView = view.FindViewById<RecyclerView>(Resource.Id.comments_fragment_message_list);
+            noCommentsView = view.FindViewById<LinearLayout>(Resource.Id.comments_fragment_no_comments);
+            loadingIndicator = view.FindViewById<RelativeLayout>(Resource.Id.loader);
+            swipeRefreshLayout = view.FindViewById<SwipeRefreshLayout>(Resource.Id.comments_fragment_swipe_refresh_layout);
+            errorView = view.FindViewById<ErrorView>(Resource.Id.comments_fragment_error_view);
+            usersRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.comments_fragment_user_list);
 
             swipeRefreshLayout.Refresh += (sender, e) =>
             {
@@ -153,7 +153,7 @@ namespace Seldavex.Mobile
             {
                 DataSource = viewModel.Comments,
                 BindViewHolderDelegate = BindCommentViewHolder,
-                CellLayoutId = Resource.Layout.adapter_comment_details
+                CellLayoutId = Resource.Layout.comment_item
             };
             recyclerView.SetAdapter(adapter);
 
@@ -166,7 +166,7 @@ namespace Seldavex.Mobile
             {
                 DataSource = viewModel.MentionCandidateMatches,
                 BindViewHolderDelegate = BindUserViewHolder,
-                CellLayoutId = Resource.Layout.adapter_mention_user,
+                CellLayoutId = Resource.Layout.user_item,
                 SelectedCommand = viewModel.MentionUserCommand               
             };
             usersRecyclerView.SetAdapter(usersAdapter);
@@ -204,7 +204,7 @@ namespace Seldavex.Mobile
                     // older comments show a header row instead. A header id of 0 removes the
                     // header.
                     swipeRefreshLayout.Refreshing = viewModel.IsLoadingOldComments && viewModel.IsLoadingOldCommentsOnUserRequest;
-                    adapter.HeaderLayoutId = viewModel.IsLoadingOldComments && !viewModel.IsLoadingOldCommentsOnUserRequest ? Resource.Layout.adapter_comment_header : 0;
+                    adapter.HeaderLayoutId = viewModel.IsLoadingOldComments && !viewModel.IsLoadingOldCommentsOnUserRequest ? Resource.Layout.loader : 0;
                     // Swiping is disabled while a load runs or when nothing older exists, so loads
                     // never overlap.
                     swipeRefreshLayout.Enabled = viewModel.AreOlderCommentsAvailable && !viewModel.IsLoadingOldComments;
@@ -356,7 +356,7 @@ namespace Seldavex.Mobile
             base.OnConfigurationChanged(newConfig);
 
             // track analytics
-            Analytics.Instance.Track(Marker.CommentViewInitialOrientation, "Position", newConfig.Orientation.ToString());
+            Analytics.Instance.Track(Marker.RotateComments, "Position", newConfig.Orientation.ToString());
         }
 
         void InitializeUI()
@@ -375,15 +375,15 @@ namespace Seldavex.Mobile
             var ct = holder.CancellationToken;
 
             // A comment with no author shows the removed-user label.
-            holder.FindCachedViewById<TextView>(Resource.Id.AdapterCommentUserTV).Text = commentVM.Author?.DisplayName ?? Strings.CommentsUserRemoved;
-            var time = holder.FindCachedViewById<TextView>(Resource.Id.AdapterCommentTimeTV);
-            var textView = holder.FindCachedViewById<TextView>(Resource.Id.AdapterCommentDescriptionTV);
+            holder.FindCachedViewById<TextView>(Resource.Id.comment_item_author).Text = commentVM.Author?.DisplayName ?? Strings.CommentsUserRemoved;
+            var time = holder.FindCachedViewById<TextView>(Resource.Id.comment_item_time);
+            var textView = holder.FindCachedViewById<TextView>(Resource.Id.comment_item_comment);
             SetCommentText(textView, commentVM);
 
             holder.SaveBinding(time, new Binding<string, string>(commentVM, () => commentVM.CreatedAtDisplay, time, () => time.Text));
 
-            // Both defaults are Succeeded, so a missing status shows the row as sent.
-            holder.SaveBinding(holder.CommentStatus, new Binding<CommentStatus, CommentStatus>(commentVM, () => commentVM.CommentStatus, holder, () => holder.CommentStatus, BindingMode.Default, CommentStatus.Succeeded, CommentStatus.Succeeded));
+            // Both defaults are Success, so a missing status shows the row as sent.
+            holder.SaveBinding(holder.CommentStatus, new Binding<CommentStatus, CommentStatus>(commentVM, () => commentVM.CommentStatus, holder, () => holder.CommentStatus, BindingMode.Default, CommentStatus.Success, CommentStatus.Success));
 
             holder.TapToRetryButton.SetCommandOnClick(viewModel.ShowTapToRetryMenuCommand, commentVM);
 
@@ -428,10 +428,10 @@ namespace Seldavex.Mobile
                 };
             }
             
-            var user = holder.FindCachedViewById<ImageView>(Resource.Id.AdapterCommentUserImage);
+            var user = holder.FindCachedViewById<ImageView>(Resource.Id.comment_item_user_image);
             // The default avatar is set first so a recycled row never shows the previous user's
             // picture while loading.
-            user.SetImageResource(Resource.Drawable.UserAvatar);
+            user.SetImageResource(Resource.Drawable.default_avatar);
 
             if (commentVM.VizSnapshot != null)
             {
@@ -466,7 +466,7 @@ namespace Seldavex.Mobile
             {
                 try
                 {
-                    var image = await viewModel.GetVizSnapshotImage(commentVM.VizSnapshot, ImageType.Default, ct);
+                    var image = await viewModel.GetVizSnapshotImage(commentVM.VizSnapshot, ImageType.Thumbnail, ct);
                     // Checked again after the await because the holder may have been rebound while
                     // the download ran. Without it, another comment's snapshot could appear in
                     // this row.
@@ -487,9 +487,9 @@ namespace Seldavex.Mobile
         {
             holder.ResetCancellation();
             var ct = holder.CancellationToken;
-            holder.FindCachedViewById<TextView>(Resource.Id.UsernameId).Text = user.DisplayName;
-            var userImageView = holder.FindCachedViewById<ImageView>(Resource.Id.UserImageId);    
-            userImageView.SetImageResource(Resource.Drawable.UserAvatar);
+            holder.FindCachedViewById<TextView>(Resource.Id.user_item_display_name).Text = user.DisplayName;
+            var userImageView = holder.FindCachedViewById<ImageView>(Resource.Id.user_item_user_image);    
+            userImageView.SetImageResource(Resource.Drawable.default_avatar);
             try
             {
                 await UpdateUserImage(userImageView, user, ct);
@@ -550,7 +550,7 @@ namespace Seldavex.Mobile
                 // even after state has been saved.
                 FragmentManager.BeginTransaction()
                                .Hide(this)
-                               .Add(Resource.Id.main_content, snapshotFragment, "SnapshotFragment")
+                               .Add(Resource.Id.interactive_activity_fragment_layout, snapshotFragment, "SnapshotFragment")
                                .AddToBackStack(null)
                                .CommitAllowingStateLoss();
 
@@ -588,7 +588,7 @@ namespace Seldavex.Mobile
                 return;
 
             var popup = new global::Android.Support.V7.Widget.PopupMenu(this.Activity, commentView.TapToRetryButton);
-            popup.MenuInflater.Inflate(Resource.Menu.menu_send_comment, popup.Menu);
+            popup.MenuInflater.Inflate(Resource.Menu.comment_retry_menu, popup.Menu);
 
             // Set retry and delete apart
             popup.MenuItemClick += (s, e) =>
@@ -597,10 +597,10 @@ namespace Seldavex.Mobile
                 {
                     // Delete from this menu removes a comment that failed to send. Retry sends it
                     // again.
-                    case Resource.Id.DELETE:
+                    case Resource.Id.comments_delete_comment:
                         viewModel.RemoveComment(commentVM);
                         break;
-                    case Resource.Id.RETRY:
+                    case Resource.Id.comments_retry_comment:
                         viewModel.SendComment(commentVM);
                         break;
                 }

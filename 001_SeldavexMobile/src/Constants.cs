@@ -1,5 +1,5 @@
 using Microsoft.AppCenter;
-using Seldavex.Mobile.Core.Analytics;
+using static Seldavex.Mobile.Core.Analytics;
 
 namespace Seldavex.Mobile
 {
@@ -16,7 +16,7 @@ namespace Seldavex.Mobile
         public const string AnalyticsAppIdKeyAWS = "AWS_ANALYTICS_APP_ID";
         public const string Icon = "@mipmap/icon";
         public const string FeedbackUrl = "https://docs.google.com/forms/d/FEEDBACK_FORM_ID/viewform";
-        public const PrivacyMode AnalyticsMode = PrivacyMode.AnalyticsOnly;
+        public const PrivacyMode AnalyticsMode = PrivacyMode.Anonymous;
         public const string AppNameResource = "@string/app_name";
         public const bool Debuggable = false;
     }

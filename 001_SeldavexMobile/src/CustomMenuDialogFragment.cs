@@ -33,8 +33,8 @@ namespace Seldavex.Mobile
         {
             ShowsDialog = true;
 
-            var root = inflater.Inflate(Resource.Layout.CustomOverflowMenu, container, false);
-            var recyclerView = root.FindViewById<RecyclerView>(Resource.Id.menuList);
+            var root = inflater.Inflate(Resource.Layout.custom_menu, container, false);
+            var recyclerView = root.FindViewById<RecyclerView>(Resource.Id.custom_menu_recycler_view);
             recyclerView.SetAdapter(adapter);
             recyclerView.SetLayoutManager(new LinearLayoutManager(Context));
 

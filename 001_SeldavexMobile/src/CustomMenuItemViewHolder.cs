@@ -26,13 +26,13 @@ namespace Seldavex.Mobile
         public CustomMenuItemViewHolder(View view)
             : base(view)
         {
-            ItemNameTextView = view.FindViewById<TextView>(Resource.Id.itemName);
-            LoadingSpinner = view.FindViewById<ProgressBar>(Resource.Id.loadingSpinner);
+            ItemNameTextView = view.FindViewById<TextView>(Resource.Id.custom_menu_item_name);
+            LoadingSpinner = view.FindViewById<ProgressBar>(Resource.Id.custom_menu_item_progress);
         }
 
         public static CustomMenuItemViewHolder CreateItemViewHolder(ViewGroup parent)
         {
-            var v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.CustomMenuItem, parent, false);
+            var v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.custom_menu_item, parent, false);
             return new CustomMenuItemViewHolder(v);
         }
 

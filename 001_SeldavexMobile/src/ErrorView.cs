@@ -45,10 +45,10 @@ namespace Seldavex.Mobile
         private void Initialize(Context context)
         {
             var inflater = (LayoutInflater)(context.GetSystemService(Context.LayoutInflaterService));
-            inflater.Inflate(Resource.Layout.ErrorView, this, true);
-            TitleView = FindViewById<TextView>(Resource.Id.titleTextView);
-            MessageView = FindViewById<TextView>(Resource.Id.messageTextView);
-            ActionButton = FindViewById<Button>(Resource.Id.actionButton);
+            inflater.Inflate(Resource.Layout.error_view, this, true);
+            TitleView = FindViewById<TextView>(Resource.Id.error_view_fragment_error_title);
+            MessageView = FindViewById<TextView>(Resource.Id.error_view_fragment_error_message);
+            ActionButton = FindViewById<Button>(Resource.Id.error_view_fragment_error_action_button);
         }
     }
 }

@@ -63,8 +63,8 @@ namespace Seldavex.Mobile
             swipeRefreshLayout = new SwipeRefreshLayout(Context);
             View view = inflater.Inflate(Resource.Layout.error_view_fragment, container, false);
             swipeRefreshLayout.AddView(view);
-            errorTitleView = view.FindViewById<TextView>(Resource.Id.error_title);
-            errorMessageView = view.FindViewById<TextView>(Resource.Id.error_message);
+            errorTitleView = view.FindViewById<TextView>(Resource.Id.error_view_fragment_error_title);
+            errorMessageView = view.FindViewById<TextView>(Resource.Id.error_view_fragment_error_message);
             return swipeRefreshLayout;
 		}
 

@@ -8,7 +8,6 @@ using Seldavex.Mobile.UI;
 using Android.Support.Design.Widget;
 using Android.Support.V4.Widget;
 using Android.Views;
-using Seldavex.Mobile.UI.Utils;
 using Seldavex.Mobile.ViewModel;
 
 namespace Seldavex.Mobile
@@ -21,7 +20,7 @@ namespace Seldavex.Mobile
     {
         private InteractiveFragment interactiveFragment;
         private IInteractiveViewModel viewModel;
-        protected override int LayoutResource => Resource.Layout.InteractiveActivityLayout;
+        protected override int LayoutResource => Resource.Layout.interactive_activity;
         protected override bool AppDrawerEnabled => false;
         protected override bool ToolbarEnabled => true;
 
@@ -95,7 +94,7 @@ namespace Seldavex.Mobile
             interactiveFragment.RetainInstance = true;
 
             SupportFragmentManager.BeginTransaction()
-                .Replace(Resource.Id.content_frame, interactiveFragment)
+                .Replace(Resource.Id.interactive_activity_fragment_layout, interactiveFragment)
                 .CommitAllowingStateLoss();
         }
 
@@ -112,7 +111,7 @@ namespace Seldavex.Mobile
             // fragment and shows the same sheet with its state intact.
             SupportFragmentManager.BeginTransaction()
                 .Hide(interactiveFragment)
-                .Add(Resource.Id.content_frame, commentsFragment, "CommentsFragment")
+                .Add(Resource.Id.interactive_activity_fragment_layout, commentsFragment, "CommentsFragment")
                 .AddToBackStack(null)
                 .CommitAllowingStateLoss();
         }

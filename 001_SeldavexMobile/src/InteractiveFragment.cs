@@ -19,7 +19,6 @@ using Seldavex.Mobile.BeigeWall;
 using Seldavex.Mobile.Client;
 using Seldavex.Mobile.Core;
 using Seldavex.Mobile.Core.InternalJSApi;
-using Seldavex.Mobile.Core.Interop;
 using Seldavex.Mobile.Domain;
 using Seldavex.Mobile.Resources;
 using Seldavex.Mobile.UI;
@@ -112,7 +111,7 @@ namespace Seldavex.Mobile
             {
                 LayoutParameters = new FrameLayout.LayoutParams(FrameLayout.LayoutParams.MatchParent, FrameLayout.LayoutParams.MatchParent)
             };
-            progressView = inflater.Inflate(Resource.Layout.WebviewProgress, container, false);
+            progressView = inflater.Inflate(Resource.Layout.loader, container, false);
             progressView.SetBackgroundColor(Color.White);
             errorView = new BeigeWallErrorView(inflater, container, false);
             errorView.View.SetBackgroundColor(Color.White);
@@ -168,20 +167,20 @@ namespace Seldavex.Mobile
 
             if (ViewModel.IsAuthoring)
             {
-                inflater.Inflate(Resource.Menu.InteractiveEditor, menu);
+                inflater.Inflate(Resource.Menu.authoring_menu, menu);
             }
             else
             {
                 inflater.Inflate(ViewModel.Capabilities.CanUseNativeViewingToolbar ?
-                    Resource.Menu.InteractiveViewingReload :
-                    Resource.Menu.InteractiveViewingReloadShareComments, menu);
+                    Resource.Menu.interactive_native_toolbar_menu :
+                    Resource.Menu.interactive_menu, menu);
 
                 // Shared: Sheet Select
-                var item = menu.FindItem(Resource.Id.action_sheet_select);
+                var item = menu.FindItem(Resource.Id.action_sheets);
                 item.SetEnabled(ViewModel.HasSiblingSheets);
 
                 // Shared: Edit
-                var editItem = menu.FindItem(Resource.Id.action_edit_menu);
+                var editItem = menu.FindItem(Resource.Id.action_edit);
 
                 // The undo and redo states used below come from internalJSApiToolbarState, which
                 // is set only when the native toolbar is shown.
@@ -201,7 +200,7 @@ namespace Seldavex.Mobile
                         !ViewModel.DisplaysGallery;
 
                     // Custom menu
-                    item = menu.FindItem(Resource.Id.action_custom_menu);
+                    item = menu.FindItem(Resource.Id.action_custom_overflow_menu);
                     item?.SetEnabled(toolbarStateHasLoaded || isCommentingMockDataEnabled);
                 }
                 else
@@ -278,21 +277,21 @@ namespace Seldavex.Mobile
                     }
                     return true;
 
-                case Resource.Id.action_reload:
+                case Resource.Id.action_refresh:
                     Reload();
                     return true;
 
-                case Resource.Id.action_edit_menu:
+                case Resource.Id.action_edit:
                     EditSheet();
                     return true;
 
-                case Resource.Id.action_sheet_select:
+                case Resource.Id.action_sheets:
                     // dialogFragment is created only when there are sibling sheets; the menu item
                     // is disabled otherwise.
                     dialogFragment.Show(FragmentManager, "DialogFragment");
                     return true;
 
-                case Resource.Id.action_custom_menu:
+                case Resource.Id.action_custom_overflow_menu:
                     customOverflowMenuFragment?.Show(FragmentManager, "CustomMenu");
                     return true;
 
@@ -369,8 +368,8 @@ namespace Seldavex.Mobile
 
             // Edit
             options.Add(new CustomMenuItem(
-                Resource.Id.action_edit_menu,
-                Activity.GetString(Resource.String.menu_edit_title),
+                Resource.Id.action_edit,
+                Activity.GetString(Resource.String.menu_edit),
                 "buttonEditSheetViewerNavigationBarId",
                 true,
                 EditSheet));
@@ -378,7 +377,7 @@ namespace Seldavex.Mobile
             // Share
             options.Add(new CustomMenuItem(
                 Resource.Id.action_share,
-                Activity.GetString(Resource.String.menu_share_title),
+                Activity.GetString(Resource.String.menu_share),
                 "buttonShareSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ShowShareDialog));
@@ -386,7 +385,7 @@ namespace Seldavex.Mobile
             // Comments
             options.Add(new CustomMenuItem(
                 Resource.Id.action_comments,
-                Activity.GetString(Resource.String.menu_comment_title),
+                Activity.GetString(Resource.String.menu_comments),
                 "buttonCommentSheetViewerNavigationBarId",
                 true,
                 container.OnCommentsOptionSelected));
@@ -394,47 +393,47 @@ namespace Seldavex.Mobile
             // Custom Views
             options.Add(new CustomMenuItem(
                 Resource.Id.action_custom_views,
-                Activity.GetString(Resource.String.menu_customviews_title),
+                Activity.GetString(Resource.String.menu_custom_views),
                 "buttonCustomViewsSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ShowCustomViewsDialog));
 
             // Data Alert
             options.Add(new CustomMenuItem(
-                Resource.Id.action_dataalert,
-                Activity.GetString(Resource.String.menu_dataalert_title),
+                Resource.Id.action_data_alert,
+                Activity.GetString(Resource.String.menu_data_alert),
                 "buttonDataAlertSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ShowDataAlertDialog));
 
             // Refresh
             options.Add(new CustomMenuItem(
-                Resource.Id.action_reload,
-                Activity.GetString(Resource.String.menu_reload_title),
+                Resource.Id.action_refresh,
+                Activity.GetString(Resource.String.menu_reload_view),
                 "buttonRefreshSheetViewerNavigationBarId",
                 true,
                 Reload));
 
             // Refresh Data
             options.Add(new CustomMenuItem(
-                Resource.Id.action_refresh,
-                Activity.GetString(Resource.String.menu_refresh_title),
+                Resource.Id.action_refresh_data,
+                Activity.GetString(Resource.String.menu_refresh_data),
                 "buttonRefreshDataSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().RefreshData));
 
             // Pause Data Updates
             options.Add(new CustomMenuItem(
-                Resource.Id.action_pausedataupdates,
-                Activity.GetString(Resource.String.menu_pausedataupdates_title),
+                Resource.Id.action_pause_data_updates,
+                Activity.GetString(Resource.String.menu_pause_data_updates),
                 "buttonPauseDataUpdatesSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ToggleDataUpdates));
 
             // Resume Data Updates
             options.Add(new CustomMenuItem(
-                Resource.Id.action_resumedataupdates,
-                Activity.GetString(Resource.String.menu_resumedataupdates_title),
+                Resource.Id.action_resume_data_updates,
+                Activity.GetString(Resource.String.menu_resume_data_updates),
                 "buttonResumeDataUpdatesSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ToggleDataUpdates));
@@ -442,7 +441,7 @@ namespace Seldavex.Mobile
             // Subscribe
             options.Add(new CustomMenuItem(
                 Resource.Id.action_subscribe,
-                Activity.GetString(Resource.String.menu_subscribe_title),
+                Activity.GetString(Resource.String.menu_subscribe),
                 "buttonSubscribeSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ShowSubscribeDialog));
@@ -450,15 +449,15 @@ namespace Seldavex.Mobile
             // Download
             options.Add(new CustomMenuItem(
                 Resource.Id.action_download,
-                Activity.GetString(Resource.String.menu_download_title),
+                Activity.GetString(Resource.String.menu_download),
                 "buttonDownloadSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ShowDownloadDialog));
 
             // Performance Recorder
             options.Add(new CustomMenuItem(
-                Resource.Id.action_performancerecorder,
-                Activity.GetString(Resource.String.menu_performancerecorder_title),
+                Resource.Id.action_performance,
+                Activity.GetString(Resource.String.menu_performance),
                 "buttonPerformanceSheetViewerNavigationBarId",
                 true,
                 WebView.GetInternalJSApi().ShowPerformanceDialog));
@@ -475,24 +474,24 @@ namespace Seldavex.Mobile
             // Download needs both the server permission and the absence of the feature flag.
             bool canShowDownload = internalJSApiToolbarState.CanShowDownload && !FeatureFlags.DisableDataDownload;
 
-            customMenuAdapter.SetEnabled(Resource.Id.action_edit_menu, ViewModel.CanEditSheet && AuthoringEnabledAndSupported);
+            customMenuAdapter.SetEnabled(Resource.Id.action_edit, ViewModel.CanEditSheet && AuthoringEnabledAndSupported);
             customMenuAdapter.SetEnabled(Resource.Id.action_share, internalJSApiToolbarState.CanShowShare);
             customMenuAdapter.SetEnabled(Resource.Id.action_comments, AppState.Settings.IsCommentingAllowed() &&
                 !(ViewModel is DeepLinkingInteractiveViewModel));
             customMenuAdapter.SetEnabled(Resource.Id.action_custom_views, internalJSApiToolbarState.CanShowCustomViews);
-            customMenuAdapter.SetEnabled(Resource.Id.action_dataalert, internalJSApiToolbarState.CanShowDataAlert);
-            customMenuAdapter.SetEnabled(Resource.Id.action_refresh, internalJSApiToolbarState.CanRefreshData);
+            customMenuAdapter.SetEnabled(Resource.Id.action_data_alert, internalJSApiToolbarState.CanShowDataAlert);
+            customMenuAdapter.SetEnabled(Resource.Id.action_refresh_data, internalJSApiToolbarState.CanRefreshData);
             // Pause and resume are mutually exclusive, driven by the single IsDataPaused flag.
-            customMenuAdapter.SetEnabled(Resource.Id.action_pausedataupdates, !internalJSApiToolbarState.IsDataPaused);
-            customMenuAdapter.SetEnabled(Resource.Id.action_resumedataupdates, internalJSApiToolbarState.IsDataPaused);
+            customMenuAdapter.SetEnabled(Resource.Id.action_pause_data_updates, !internalJSApiToolbarState.IsDataPaused);
+            customMenuAdapter.SetEnabled(Resource.Id.action_resume_data_updates, internalJSApiToolbarState.IsDataPaused);
             customMenuAdapter.SetEnabled(Resource.Id.action_subscribe, internalJSApiToolbarState.CanShowSubscribe);
             customMenuAdapter.SetEnabled(Resource.Id.action_download, canShowDownload);
-            customMenuAdapter.SetEnabled(Resource.Id.action_performancerecorder, internalJSApiToolbarState.CanShowPerformance);
+            customMenuAdapter.SetEnabled(Resource.Id.action_performance, internalJSApiToolbarState.CanShowPerformance);
         }
 
         private void InitializeWebView()
         {
-            webViewLoadingRenderedTimerHandle = Analytics.Instance.TrackTime(Marker.ViewLoaded);
+            webViewLoadingRenderedTimerHandle = Analytics.Instance.TrackTime(Marker.WebViewLoadingRendered);
             webViewLoadingRenderedTimerHandle.Start();
 
             var observableWebViewClient = new ObservableWebViewClient
@@ -720,7 +719,7 @@ namespace Seldavex.Mobile
                 {"Type", webViewLoadNotification.WebViewException.GetType().Name}
             };
             WebView.NotifyError();
-            Analytics.Instance.Track(Marker.ViewLoadFailed, eventProperties);
+            Analytics.Instance.Track(Marker.WebViewLoadError, eventProperties);
         }
 
         public async Task OnWebViewLoadSucceeded(WebViewLoadNotification webViewLoadNotification)
@@ -766,7 +765,7 @@ namespace Seldavex.Mobile
                 // A sheet switch restarts the load timer; the previous timing is aborted instead
                 // of recorded.
                 webViewLoadingRenderedTimerHandle?.AbortTimer(true);
-                webViewLoadingRenderedTimerHandle = Analytics.Instance.TrackTime(Marker.ViewLoaded);
+                webViewLoadingRenderedTimerHandle = Analytics.Instance.TrackTime(Marker.WebViewLoadingRendered);
                 webViewLoadingRenderedTimerHandle.Start();
 
                 LoadUrl(sheet.ViewUrl);
@@ -887,7 +886,7 @@ namespace Seldavex.Mobile
             // this can run after state is saved.
             viewDataFragment.RetainInstance = true;
 
-            Activity.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.replaceableContent, viewDataFragment)
+            Activity.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.interactive_activity_fragment_layout, viewDataFragment)
                     .AddToBackStack(null).CommitAllowingStateLoss();
         }
 

@@ -34,13 +34,13 @@ namespace Seldavex.Mobile
 
 		public ItemViewHolder(View view, Action<int> clickListener, bool isGallery) : base(view)
 		{
-			SheetNameTextView = view.FindViewById<TextView>(Resource.Id.SheetNameCardView);
-			SheetDescriptionTextView = view.FindViewById<TextView>(Resource.Id.SheetDescriptionCardView);
-			OwnerTextView = view.FindViewById<TextView>(Resource.Id.OwnerNameCardView);
-			ModifiedDataTextView = view.FindViewById<TextView>(Resource.Id.ModifiedDateCardView);
-			ProjectTextView = view.FindViewById<TextView>(Resource.Id.ProjectNameCardView);
-			thumbnailImageView = view.FindViewById<ImageView>(Resource.Id.ThumbnailImageView);
-			FavoriteStatusView = view.FindViewById<FavoriteStatusView>(Resource.Id.favorite_widget);
+			SheetNameTextView = view.FindViewById<TextView>(Resource.Id.sheet_navigator_item_sheet_name);
+			SheetDescriptionTextView = view.FindViewById<TextView>(Resource.Id.sheet_navigator_item_sheet_description);
+			OwnerTextView = view.FindViewById<TextView>(Resource.Id.sheet_navigator_item_sheet_owner);
+			ModifiedDataTextView = view.FindViewById<TextView>(Resource.Id.sheet_navigator_item_modified_date);
+			ProjectTextView = view.FindViewById<TextView>(Resource.Id.sheet_navigator_item_project);
+			thumbnailImageView = view.FindViewById<ImageView>(Resource.Id.sheet_navigator_item_thumbnail);
+			FavoriteStatusView = view.FindViewById<FavoriteStatusView>(Resource.Id.sheet_navigator_item_favoriteStatusView);
 
 			InitializeViewVisibility(isGallery);
 
@@ -51,7 +51,7 @@ namespace Seldavex.Mobile
 
 		public static ItemViewHolder CreateItemViewHolder(ViewGroup parent, Action<int> clickListener, bool isGallery=false)
 		{
-			return new ItemViewHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.ItemCardView, parent, false), clickListener, isGallery);
+			return new ItemViewHolder(LayoutInflater.From(parent.Context).Inflate(Resource.Layout.sheet_navigator_item, parent, false), clickListener, isGallery);
 		}
 
 		public void SetImage(int resId)
@@ -76,11 +76,11 @@ namespace Seldavex.Mobile
 		{
 			if (isWorkbook)
 			{
-				thumbnailImageView.SetBackgroundResource(Resource.Drawable.sheetplaceholder);
+				thumbnailImageView.SetBackgroundResource(Resource.Drawable.workbook_background);
 			}
 			else
 			{
-				thumbnailImageView.SetBackgroundResource(Resource.Drawable.bitmap_placeholder);
+				thumbnailImageView.SetBackgroundResource(Resource.Drawable.sheet_background);
 			}
 		}
 

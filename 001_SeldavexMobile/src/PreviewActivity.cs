@@ -37,7 +37,7 @@ namespace Seldavex.Mobile
 			// Retaining the fragment keeps its view model across configuration changes instead of
 			// reloading it from the store.
 			fragment.RetainInstance = true;
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, fragment)
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.preview_activity_fragment_layout, fragment)
 				.CommitAllowingStateLoss();
 		}
     }

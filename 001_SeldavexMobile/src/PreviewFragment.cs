@@ -71,9 +71,9 @@ namespace Seldavex.Mobile
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.preview_holder_fragment, container, false);
+            var view = inflater.Inflate(Resource.Layout.preview_fragment, container, false);
 
-            viewPager = view.FindViewById<ViewPager>(Resource.Id.viewPager);
+            viewPager = view.FindViewById<ViewPager>(Resource.Id.preview_view_pager);
             PreviewPagerAdapter viewPagerAdapter = new PreviewPagerAdapter(ChildFragmentManager, viewModel.SheetItemCollection,
                                                                            viewModel.InteractiveViewCapabilities, viewModel.InteractCommandHandler,
                                                                            viewModel.LoadOfflineCommandHandler);

@@ -70,13 +70,13 @@ namespace Seldavex.Mobile
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var root = inflater.Inflate(Resource.Layout.FullScreenPreviewImageFragment, container, false);
-            titleTextView = root.FindViewById<TextView>(Resource.Id.titleTextView);
-            lastUpdatedTextView = root.FindViewById<TextView>(Resource.Id.lastUpdatedTextView);
-            imageView = root.FindViewById<PhotoView>(Resource.Id.imageView);
-            errorViewFrame = root.FindViewById<ViewGroup>(Resource.Id.errorViewFrame);
-            imageViewFrame = root.FindViewById<ViewGroup>(Resource.Id.imageViewFrame);
-            loadingViewFrame = root.FindViewById<ViewGroup>(Resource.Id.loadingViewFrame);
+            var root = inflater.Inflate(Resource.Layout.preview_image_fragment, container, false);
+            titleTextView = root.FindViewById<TextView>(Resource.Id.preview_image_fragment_title);
+            lastUpdatedTextView = root.FindViewById<TextView>(Resource.Id.preview_image_fragment_last_updated);
+            imageView = root.FindViewById<PhotoView>(Resource.Id.preview_image_fragment_image_view);
+            errorViewFrame = root.FindViewById<ViewGroup>(Resource.Id.preview_image_fragment_error_view_layout);
+            imageViewFrame = root.FindViewById<ViewGroup>(Resource.Id.preview_image_fragment_image_view_layout);
+            loadingViewFrame = root.FindViewById<ViewGroup>(Resource.Id.preview_image_fragment_loading_view_layout);
 
             // The error view is built once per view and hosted inside errorViewFrame. Both the
             // error and image frames start hidden, so the first visible state comes from OnStart.
@@ -141,13 +141,13 @@ namespace Seldavex.Mobile
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
             base.OnCreateOptionsMenu(menu, inflater);
-            var item = menu.FindItem(Resource.Id.refreshItem);
+            var item = menu.FindItem(Resource.Id.action_refresh);
             // Inflate the refresh item only once, because OnCreateOptionsMenu may run again on the
             // same menu.
             if(item == null)
             {
-                inflater.Inflate(Resource.Menu.Refresh, menu);
-                item = menu.FindItem(Resource.Id.refreshItem);
+                inflater.Inflate(Resource.Menu.preview_image_menu, menu);
+                item = menu.FindItem(Resource.Id.action_refresh);
             }
 
             var collection = viewModel?.SheetItemCollection;
@@ -164,7 +164,7 @@ namespace Seldavex.Mobile
         {
             base.OnPrepareOptionsMenu(menu);
 
-            var item = menu.FindItem(Resource.Id.refreshItem);
+            var item = menu.FindItem(Resource.Id.action_refresh);
             // Re-evaluated whenever HandleCanRefreshChanged invalidates the menu.
             item?.SetEnabled(viewModel.CanRefresh);
         }
@@ -172,7 +172,7 @@ namespace Seldavex.Mobile
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
             var id = item.ItemId;
-            if(id == Resource.Id.refreshItem)
+            if(id == Resource.Id.action_refresh)
             {
                 Log.Debug(this, $"OnOptionsItemSelected ({viewModel.PageIndex}, {viewModel.ItemIndex})");
 
@@ -396,7 +396,7 @@ namespace Seldavex.Mobile
             else
             {
                 lastUpdatedTextView.Visibility = ViewStates.Visible;
-                var displayName = Strings.LastFetchLabel(viewModel.Image.ServerUpdateTime.LocalDateTime, DateTemplate.TimeOnly);
+                var displayName = Strings.LastFetchLabel(viewModel.Image.ServerUpdateTime.LocalDateTime, DateTemplate.ShortTime);
                 Log.Debug(this, $"UpdateLastUpdatedText ({viewModel.PageIndex}, {viewModel.ItemIndex}) '{displayName}'");
                 lastUpdatedTextView.Text = displayName;
             }

@@ -46,7 +46,7 @@ namespace Seldavex.Mobile
             }
         }
 
-        public override Android.Support.V4.App.Fragment GetItem(int position)
+        public override global::Android.Support.V4.App.Fragment GetItem(int position)
         {
             var collection = sheetItemCollection;
             // Positions outside the collection yield null instead of throwing.

@@ -42,7 +42,7 @@ namespace Seldavex.Mobile
                     () => imageViewModel));
                 // On recreation this runs again and replaces the restored child, so the container
                 // never holds two of them.
-                ChildFragmentManager.BeginTransaction().Replace(Resource.Id.previewFragmentContent, fragment)
+                ChildFragmentManager.BeginTransaction().Replace(Resource.Id.preview_sheet_fragment, fragment)
                     .Commit();
             }
 

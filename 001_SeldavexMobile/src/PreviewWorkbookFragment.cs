@@ -40,7 +40,7 @@ namespace Seldavex.Mobile
             HasOptionsMenu = true;
         }
 
-        public override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        public override global::Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             var view = inflater.Inflate(Resource.Layout.preview_workbook_fragment, container, false);
 
@@ -49,7 +49,7 @@ namespace Seldavex.Mobile
             {
                 var fragment = PreviewImageFragment.Create(ViewModelStore.Save(
                     () => imageViewModel));
-                ChildFragmentManager.BeginTransaction().Replace(Resource.Id.previewWorkbookContent, fragment)
+                ChildFragmentManager.BeginTransaction().Replace(Resource.Id.preview_workbook_fragment, fragment)
                     .Commit();
             }
 
@@ -70,7 +70,7 @@ namespace Seldavex.Mobile
             base.OnPrepareOptionsMenu(menu);
 
             // Enable menu item.
-            var sheetSelectorMenuItem = menu.FindItem(Resource.Id.sheetSelector);
+            var sheetSelectorMenuItem = menu.FindItem(Resource.Id.action_sheets);
             sheetSelectorMenuItem?.SetEnabled(true);
         }
 
@@ -78,7 +78,7 @@ namespace Seldavex.Mobile
         {
             switch (item.ItemId)
             {
-                case Resource.Id.sheetSelector:
+                case Resource.Id.action_sheets:
                     PresentSheetSelector();
                     return true;
                 default:

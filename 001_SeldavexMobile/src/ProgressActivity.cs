@@ -21,7 +21,7 @@ namespace Seldavex.Mobile
                   Categories = new string[] { Intent.CategoryDefault })]
     public class ProgressActivity : BaseActivity
     {
-        protected override int LayoutResource => Resource.Layout.progress_activity;
+        protected override int LayoutResource => Resource.Layout.loader;
 
         protected override bool AppDrawerEnabled => false;
 

@@ -777,6 +777,18 @@ namespace Seldavex.Mobile {
             // aapt resource value: 0x7f0d012a
             public const int sign_in_menu_settings = 2131558698;
             
+            // aapt resource value: 0x7f0d012b
+            public const int settings_analytics = 2131558699;
+            
+            // aapt resource value: 0x7f0d012c
+            public const int settings_finger_tips = 2131558700;
+            
+            // aapt resource value: 0x7f0d012d
+            public const int settings_customer_support = 2131558701;
+            
+            // aapt resource value: 0x7f0d012e
+            public const int settings_web_auth = 2131558702;
+            
             // aapt resource value: 0x7f0d00a5
             public const int smallLabel = 2131558565;
             
@@ -940,6 +952,9 @@ namespace Seldavex.Mobile {
             
             // aapt resource value: 0x7f0b000a
             public const int grid_cell_columns = 2131427338;
+            
+            // aapt resource value: 0x7f0b000b
+            public const int SheetNavigatorGridItemsPerRow = 2131427339;
             
             // aapt resource value: 0x7f0b0003
             public const int hide_password_duration = 2131427331;
@@ -1473,6 +1488,9 @@ namespace Seldavex.Mobile {
             
             // aapt resource value: 0x7f08007c
             public const int enable_cached_webview = 2131230844;
+            
+            // aapt resource value: 0x7f08007d
+            public const int actions = 2131230845;
             
             // aapt resource value: 0x7f08007b
             public const int enable_commenting_delete = 2131230843;

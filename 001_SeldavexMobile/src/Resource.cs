@@ -332,6 +332,10 @@ namespace Seldavex.Mobile
 			/// </summary>
 			public const int avd_show_password_3 = 2130837655;
 			
+			public const int normal_view_bg = 2130837656;
+			
+			public const int selected_view_bg = 2130837657;
+			
 			// aapt resource value: 0x7f020057
 			public const int beige_wall_icon = 2130837591;
 			

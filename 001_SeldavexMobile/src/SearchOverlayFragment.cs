@@ -31,9 +31,9 @@ namespace Seldavex.Mobile
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var overlay = inflater.Inflate(Resource.Layout.overlay_view, container, false);
+            var overlay = inflater.Inflate(Resource.Layout.search_overlay_fragment, container, false);
 
-            var fl_overlay_btn = overlay.FindViewById(Resource.Id.fl_overlay_btn);
+            var fl_overlay_btn = overlay.FindViewById(Resource.Id.search_overlay_button);
             // The subscription is created per view and disposed in OnDestroyView, so a recreated
             // view never keeps a handler on the old button.
             overlayClickSubscription = Observable.FromEventPattern(

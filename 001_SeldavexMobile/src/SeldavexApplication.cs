@@ -136,7 +136,7 @@ namespace Seldavex.Mobile
             if (args?.Exception != null)
             {
                 Console.WriteLine("Seldavex App Unhandled Exception:");
-                Analytics.Instance.Report(args.Exception, Analytics.SeverityLevel.error);
+                Analytics.Instance.Report(args.Exception, Analytics.SeverityLevel.Error);
             }
         }
         private void InitializeAnalytics()
@@ -152,12 +152,12 @@ namespace Seldavex.Mobile
 
             Analytics.Instance.AddProvider(new AWSAnalytics("<AWS_MOBILE_ANALYTICS_APP_ID>"));
 
-            Analytics.Instance.Initialize(privacyMode: Analytics.PrivacyMode.Full,
-                                          userId: uniqueAndroidId,
-                                          analyticsDebugService: s => Console.WriteLine("{0}", s));
+            Analytics.Instance.Initialize(privacyMode: Analytics.PrivacyMode.Internal,
+                                          deviceId: uniqueAndroidId,
+                                          logger: s => Console.WriteLine("{0}", s));
 
             // Create a timed track instance for app launch.
-            Analytics.Instance.StartSingleInstanceTrackTimed(Marker.kAnalyticsMarkerLaunch, null);
+            Analytics.Instance.StartSingleInstanceTrackTimed(Marker.AppStartup, null);
         }
 
         private static void InitializeFileSystem()
@@ -217,13 +217,13 @@ namespace Seldavex.Mobile
         }
         private void InitializeSheetImageCacheHelper()
         {
-            var actionMenuWidth = Resources.GetDimensionPixelSize(Resource.Dimension.actionMenuWidth);
+            var actionMenuWidth = Resources.GetDimensionPixelSize(Resource.Dimension.grid_cell_image_square_dimension);
 
             webViewUserAgent = WebViewUtilities.UpdateUserAgentString();
 
-            var cacheDir = Android.App.Application.Context.GetDir("sheetImageStorage", FileCreationMode.Private);
+            var cacheDir = global::Android.App.Application.Context.GetDir("sheetImageStorage", FileCreationMode.Private);
             this.sheetImageCacheHelper = new SheetImageCacheHelper(GetImageMetricsForDevice(),
-                                                                   new AndroidPicassoImageFactory(Android.App.Application.Context), 
+                                                                   new AndroidPicassoImageFactory(global::Android.App.Application.Context), 
                                                                    OfflineLocalWebServer.Instance, 
                                                                    actionMenuWidth, 
                                                                    actionMenuWidth, 
@@ -329,9 +329,9 @@ namespace Seldavex.Mobile
 
                     if (!exceptionsWeDontCareAbout)
                     {
-                        Analytics.Instance.Report(e, Analytics.SeverityLevel.warning, new Dictionary<AnalyticsExAttrKey, string>()
+                        Analytics.Instance.Report(e, Analytics.SeverityLevel.Warning, new Dictionary<AnalyticsExAttrKey, string>()
                         {
-                            { AnalyticsExAttrKey.kExAttrKeyFunction, this.GetType().ToString() },
+                            { AnalyticsExAttrKey.Where, this.GetType().ToString() },
                         });
                     }
                 }
@@ -422,7 +422,7 @@ namespace Seldavex.Mobile
 
             appDirector.Direct((sessionViewModel) =>
             {
-                Analytics.Instance.StopSingleInstanceTrackTimed(Marker.kAnalyticsMarkerLaunch, false);
+                Analytics.Instance.StopSingleInstanceTrackTimed(Marker.AppStartup, false);
                 if (sessionViewModel is FakeSessionViewModel) 
                 {
                     return;
@@ -451,7 +451,7 @@ namespace Seldavex.Mobile
             };
 
             //Session clear Image
-            IImageFactory imageFactory = new AndroidPicassoImageFactory(Android.App.Application.Context);
+            IImageFactory imageFactory = new AndroidPicassoImageFactory(global::Android.App.Application.Context);
 
             Func<Task> clearImageCache = async ()=>
             {
@@ -463,7 +463,7 @@ namespace Seldavex.Mobile
             };
 
             Action clearWebViewCache = () => {
-                var handler = new Android.OS.Handler(Looper.MainLooper);
+                var handler = new global::Android.OS.Handler(Looper.MainLooper);
                 handler.Post(new Java.Lang.Runnable(()=> InteractiveWebViewKeeper.DiscardCachedWebView())); 
             };
 

@@ -13,7 +13,7 @@ namespace Seldavex.Mobile
         public static ServerListAdapter NewInstance(ServerListViewModel recentServersViewModel)
         {
             // The application context is used, so the adapter holds no reference to an activity.
-            var instance = new ServerListAdapter(Application.Context, Resource.Layout.text_view_list_item, Resource.Id.cachedServerTextView);
+            var instance = new ServerListAdapter(Application.Context, Resource.Layout.sign_in_choose_server_list_item, Resource.Id.sign_in_choose_server_list_item);
             instance.recentServersViewModel = recentServersViewModel;
             return instance;
         }
@@ -34,10 +34,10 @@ namespace Seldavex.Mobile
             // Recycled rows are reused; only a new row is inflated.
             if (convertView == null)
             {
-                convertView = ((LayoutInflater)Context.GetSystemService("layout_inflater")).Inflate(Resource.Layout.text_view_list_item, parent, false);
+                convertView = ((LayoutInflater)Context.GetSystemService("layout_inflater")).Inflate(Resource.Layout.sign_in_choose_server_list_item, parent, false);
             }
 
-            var item = convertView.FindViewById<TextView>(Resource.Id.cachedServerTextView);
+            var item = convertView.FindViewById<TextView>(Resource.Id.sign_in_choose_server_list_item);
             item.Text = recentServersViewModel.GetServerDisplayName(position);
 
             return convertView;

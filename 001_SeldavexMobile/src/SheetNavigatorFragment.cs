@@ -1,4 +1,5 @@
 using System;
+using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Android.App;
@@ -79,7 +80,7 @@ namespace Seldavex.Mobile
 		public override void OnConfigurationChanged(Configuration newConfig)
 		{
 			base.OnConfigurationChanged(newConfig);
-			Analytics.Instance.Track(Marker.ChangeOrientation, "Position", newConfig.Orientation.ToString());
+			Analytics.Instance.Track(Marker.RotateSheetNavigator, "Position", newConfig.Orientation.ToString());
 		}
 
 		IDisposable InitRefreshSubscriptions()
@@ -164,7 +165,7 @@ namespace Seldavex.Mobile
 
 		void InitRecyclerViewLayoutManager(Context context)
 		{
-			var spanCount = Activity.Resources.GetInteger(Resource.Integer.sheet_navigator_span_count);
+			var spanCount = Activity.Resources.GetInteger(Resource.Integer.grid_cell_columns);
 			layoutManager = new SheetNavigatorGridLayoutManager(context, spanCount);
 			layoutManager.SetSpanSizeLookup(new SheetNavigatorSpanSizeLookup(adapter, context));
 		}

@@ -17,7 +17,7 @@ namespace Seldavex.Mobile
             // The column count is re-read from resources on every layout pass, so a configuration
             // change such as rotation picks up the value for the new screen without recreating the
             // manager.
-            int spanCount = context.Resources.GetInteger(Resource.Integer.sheet_nav_columns_number);
+            int spanCount = context.Resources.GetInteger(Resource.Integer.grid_cell_columns);
             SpanCount = spanCount;
 
             base.OnLayoutChildren(recycler, state);

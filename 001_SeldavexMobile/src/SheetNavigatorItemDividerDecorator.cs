@@ -19,8 +19,8 @@ namespace Seldavex.Mobile
         private Drawable verticalDivider;
 
         public SheetNavigatorItemDividerDecorator(Context context) {
-            horizontalDivider = ContextCompat.GetDrawable (context, Resource.Drawable.sheet_tabs_divider_horizontal);
-            verticalDivider = ContextCompat.GetDrawable (context, Resource.Drawable.sheet_tabs_divider_vertical);
+            horizontalDivider = ContextCompat.GetDrawable (context, Resource.Drawable.sheet_navigator_item_horizontal_divider);
+            verticalDivider = ContextCompat.GetDrawable (context, Resource.Drawable.sheet_navigator_item_vertical_divider);
         }
 
         public override void OnDrawOver(Canvas canvas, RecyclerView parent, RecyclerView.State state) {

@@ -186,7 +186,7 @@ namespace Seldavex.Mobile
 					else
 					{
 						viewHolder.OwnerTextView.Text = Strings.OwnerLabel(sheet.OwnerName);
-						viewHolder.ModifiedDataTextView.Text = Strings.ModifiedLabel(sheet.UpdatedAt, DateTemplate.FullDate);
+						viewHolder.ModifiedDataTextView.Text = Strings.ModifiedLabel(sheet.UpdatedAt, DateTemplate.ShortDate);
 						viewHolder.ProjectTextView.Text = Strings.ProjectLabel(sheet.ProjectName);
 
 						viewHolder.RegisterFavoriteButtonClick((isFavorite, cancellationToken) =>
@@ -201,7 +201,7 @@ namespace Seldavex.Mobile
 					}
 
 					viewHolder.SetImageFrame(sheet.IsWorkbook);
-					viewHolder.SetImage(Resource.Drawable.add_wideviews);
+					viewHolder.SetImage(Resource.Drawable.empty_viz);
 					// Replacing the SerialDisposable drops the cache subscription left over from
 					// the previous bind of this holder.
 					viewHolder.SheetImageCacheUpdatedDisposable.Disposable = collection.SubscribeToItemImageCacheUpdates(sheet, itemIndex, ignoreCurrentCacheData: true);

@@ -21,7 +21,7 @@ namespace Seldavex.Mobile
 		/// </summary>
 		public override int GetSpanSize(int position)
 		{
-			if (adapter.GetItemViewType(position) == (int)AdapterItemType.ContentItem)
+			if (adapter.GetItemViewType(position) == SheetNavigatorRecyclerViewAdapter.DataViewType)
 			{
 				// Read on each call, so a resource qualifier can change the value with
 				// configuration.

@@ -64,7 +64,7 @@ namespace Seldavex.Mobile
             return this.recyclerView;
         }
 
-        private void InitRecyclerView(Android.Content.Context context)
+        private void InitRecyclerView(global::Android.Content.Context context)
         {
             this.recyclerView = new RecyclerView(context);
             this.recyclerView.SetBackgroundColor(Color.White);

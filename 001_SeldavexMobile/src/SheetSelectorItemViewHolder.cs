@@ -17,7 +17,7 @@ namespace Seldavex.Mobile
         public static SheetSelectorItemViewHolder CreateItemViewHolder(ViewGroup parent, Action<int> clickListener)
         {
             var inflater = LayoutInflater.From (parent.Context);
-            var itemView = inflater.Inflate (Resource.Layout.sheet_selector_item_layout, parent, false);
+            var itemView = inflater.Inflate (Resource.Layout.sheet_selector_item, parent, false);
             return new SheetSelectorItemViewHolder (itemView, clickListener);
         }
 
@@ -25,8 +25,8 @@ namespace Seldavex.Mobile
 
         public SheetSelectorItemViewHolder(View view, Action<int> clickListener) : base(view)
         {
-            this.SheetNameTextView = view.FindViewById<TextView>(Resource.Id.sheetSelectorItemTitle);
-            this.FavoriteStatusView = view.FindViewById<FavoriteStatusView>(Resource.Id.sheetSelectorFavoriteStatusView);
+            this.SheetNameTextView = view.FindViewById<TextView>(Resource.Id.sheet_selector_item_sheet_name);
+            this.FavoriteStatusView = view.FindViewById<FavoriteStatusView>(Resource.Id.sheet_selector_item_favoriteStatusView);
             // AdapterPosition is read at click time so the position stays current after rows move.
             view.Click += (sender, e) => clickListener(this.AdapterPosition);
         }

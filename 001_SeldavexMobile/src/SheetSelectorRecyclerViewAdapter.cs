@@ -61,7 +61,7 @@ namespace Seldavex.Mobile
                 {
                     var resId = itemIndex == selectedItemIndex ? Resource.Drawable.selected_view_bg : Resource.Drawable.normal_view_bg;
                     viewHolder.ItemView.SetBackgroundResource(resId);
-                    viewHolder.SheetNameTextView.SetText(item.Name, Android.Widget.TextView.BufferType.Normal);
+                    viewHolder.SheetNameTextView.SetText(item.Name, global::Android.Widget.TextView.BufferType.Normal);
                     // The favourite action and status request capture this position and the
                     // holder's cancellation token, so recycling can cancel a pending request.
                     viewHolder.RegisterFavoriteButtonClick((isFavorite, cancellationToken) => Collection.SetItemFavoriteStatus(itemIndex, isFavorite, cancellationToken));

@@ -22,25 +22,25 @@ namespace Seldavex.Mobile
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			var view = inflater.Inflate(Resource.Layout.snapshot_image_fragment, container, false);
+			var view = inflater.Inflate(Resource.Layout.comments_snapshot_fragment, container, false);
 			return view;
 		}
 
 		public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
 			base.OnViewCreated(view, savedInstanceState);
-            webView = view.FindViewById<WebView>(Resource.Id.snapshot_image);
+            webView = view.FindViewById<WebView>(Resource.Id.comments_snapshot_fragment_webview);
 			LoadImage();
         }
 
-		public override bool OnOptionsItemSelected(Android.Views.IMenuItem item)
+		public override bool OnOptionsItemSelected(global::Android.Views.IMenuItem item)
 		{
 			var itemId = item.ItemId;
 
 			// The toolbar Up button acts like Back.
-			if (itemId == Android.Resource.Id.Home)
+			if (itemId == global::Android.Resource.Id.Home)
 			{
-				((Android.App.Activity)Activity)?.OnBackPressed();
+				((global::Android.App.Activity)Activity)?.OnBackPressed();
 				return true;
 			}
 

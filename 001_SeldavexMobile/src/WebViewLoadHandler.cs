@@ -60,15 +60,15 @@ namespace Seldavex.Mobile
         {
             switch(webViewLoadNotification.Kind)
             {
-                case WebViewLoadNotificationKind.StartedLoading:
+                case WebViewLoadNotificationKind.Started:
                     WebViewLoadStarted(webViewLoadNotification);
                     break;
 
-                case WebViewLoadNotificationKind.FailedLoading:
+                case WebViewLoadNotificationKind.Error:
                     WebViewLoadFailed(webViewLoadNotification);
                     break;
 
-                case WebViewLoadNotificationKind.SucceededLoading:
+                case WebViewLoadNotificationKind.Success:
                     await WebViewLoadSucceeded(webViewLoadNotification);
                     break;
             }

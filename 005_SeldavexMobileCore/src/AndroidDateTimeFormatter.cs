@@ -73,19 +73,22 @@ namespace Seldavex.Mobile.Core
         {
             switch (template)
             {
-                case DateTemplate.YearMonthDay:
+                case DateTemplate.ShortDate:
                     return "yyMMd";
 
-                case DateTemplate.HourMinute:
+                case DateTemplate.ShortTime:
                     // In these skeletons "j" stands for the locale's preferred hour format, 12 or
                     // 24 hour.
                     return "j:mm";
 
-                case DateTemplate.YearMonthDayHourMinute:
+                case DateTemplate.ShortDateTime:
                     return "yyMMd j:mm";
 
-                case DateTemplate.MonthDayHourMinute:
+                case DateTemplate.ShortDateTimeNoYear:
                     return "MMMd j:mm";
+
+                case DateTemplate.CommentsDate:
+                    return "MMMd";
 
                 default:
                     throw new ArgumentOutOfRangeException("template");

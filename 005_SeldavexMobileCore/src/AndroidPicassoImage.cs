@@ -223,8 +223,8 @@ namespace Seldavex.Mobile.Core
             using (var source = context.Assets.Open(Path))
             {
                 PlatformFileFactory platformFileFactory = new PlatformFileFactory();
-                using (var destination = platformFileFactory.GetFile(path, CreateOption.ReplaceExisting)
-                    .OpenStream(OpenOption.Create).Result)
+                using (var destination = platformFileFactory.GetFile(path, CreateOption.IfNeeded)
+                    .OpenStream(OpenOption.ReadWrite).Result)
                 {
                     source.CopyTo(destination);
                 }

@@ -144,7 +144,7 @@ namespace Seldavex.Mobile.Core
                 {
                     Analytics.Instance.Report(ex, Analytics.SeverityLevel.Warning, new System.Collections.Generic.Dictionary<AnalyticsExAttrKey, string>
                     {
-                        { AnalyticsExAttrKey.ExceptionMessage, "Failure while attempting to clear temp folder." },
+                        { AnalyticsExAttrKey.FailureReason, "Failure while attempting to clear temp folder." },
                         { AnalyticsExAttrKey.ExceptionType, typeof(AndroidPicassoImageFactory).Name }
                     });
                 }
@@ -175,7 +175,7 @@ namespace Seldavex.Mobile.Core
         {
             // Only the header is decoded, so no pixel memory is allocated. An undecodable file
             // reports dimensions that pass both checks.
-            Android.Graphics.BitmapFactory.Options options = new BitmapFactory.Options();
+            global::Android.Graphics.BitmapFactory.Options options = new BitmapFactory.Options();
             options.InJustDecodeBounds = true;
             BitmapFactory.DecodeFile(filePath, options);
 
@@ -193,52 +193,52 @@ namespace Seldavex.Mobile.Core
         /// </summary>
         private int GetMaxDisplayableImageDimension()
         {
-            EGLDisplay display = Android.Opengl.EGL14.EglGetDisplay(Android.Opengl.EGL14.EglDefaultDisplay);
+            EGLDisplay display = global::Android.Opengl.EGL14.EglGetDisplay(global::Android.Opengl.EGL14.EglDefaultDisplay);
             int[] version = new int[2];
-            Android.Opengl.EGL14.EglInitialize(display, version, 0, version, 1);
+            global::Android.Opengl.EGL14.EglInitialize(display, version, 0, version, 1);
 
             int[] attribList = new int[] { 
-                Android.Opengl.EGL14.EglColorBufferType, Android.Opengl.EGL14.EglRgbBuffer,
-                Android.Opengl.EGL14.EglLevel, 0,
-                Android.Opengl.EGL14.EglRenderableType, Android.Opengl.EGL14.EglOpenglEs2Bit,
-                Android.Opengl.EGL14.EglSurfaceType, Android.Opengl.EGL14.EglPbufferBit,
-                Android.Opengl.EGL14.EglNone
+                global::Android.Opengl.EGL14.EglColorBufferType, global::Android.Opengl.EGL14.EglRgbBuffer,
+                global::Android.Opengl.EGL14.EglLevel, 0,
+                global::Android.Opengl.EGL14.EglRenderableType, global::Android.Opengl.EGL14.EglOpenglEs2Bit,
+                global::Android.Opengl.EGL14.EglSurfaceType, global::Android.Opengl.EGL14.EglPbufferBit,
+                global::Android.Opengl.EGL14.EglNone
             };
 
             var configs = new EGLConfig[1];
             var numConfigs = new int[1];
-            Android.Opengl.EGL14.EglChooseConfig(display, attribList, 0, configs, 0, 1, numConfigs, 0);
+            global::Android.Opengl.EGL14.EglChooseConfig(display, attribList, 0, configs, 0, 1, numConfigs, 0);
             if (numConfigs[0] == 0)
             {
-                Android.Opengl.EGL14.EglTerminate(display);
+                global::Android.Opengl.EGL14.EglTerminate(display);
                 return AndroidPicassoImageFactory.defaultMaxDisplayableImageDimension;
             }
 
             var config = configs[0];
             int[] surfaceAttrs = new int[] {
-                Android.Opengl.EGL14.EglWidth, 64,
-                Android.Opengl.EGL14.EglHeight, 64,
-                Android.Opengl.EGL14.EglNone
+                global::Android.Opengl.EGL14.EglWidth, 64,
+                global::Android.Opengl.EGL14.EglHeight, 64,
+                global::Android.Opengl.EGL14.EglNone
             };
-            var surface = Android.Opengl.EGL14.EglCreatePbufferSurface(display, config, surfaceAttrs, 0);
+            var surface = global::Android.Opengl.EGL14.EglCreatePbufferSurface(display, config, surfaceAttrs, 0);
 
             int[] ctxAttrs = new int[]
             {
-                Android.Opengl.EGL14.EglContextClientVersion, 2,
-                Android.Opengl.EGL14.EglNone
+                global::Android.Opengl.EGL14.EglContextClientVersion, 2,
+                global::Android.Opengl.EGL14.EglNone
             };
-            var ctx = Android.Opengl.EGL14.EglCreateContext(display, config, Android.Opengl.EGL14.EglNoContext, ctxAttrs, 0);
-            Android.Opengl.EGL14.EglMakeCurrent(display, surface, surface, ctx);
+            var ctx = global::Android.Opengl.EGL14.EglCreateContext(display, config, global::Android.Opengl.EGL14.EglNoContext, ctxAttrs, 0);
+            global::Android.Opengl.EGL14.EglMakeCurrent(display, surface, surface, ctx);
 
             int[] maxSizeArray = new int[1];
-            Android.Opengl.GLES10.GlGetIntegerv(Android.Opengl.GLES10.GlMaxTextureSize, maxSizeArray, 0);
+            global::Android.Opengl.GLES10.GlGetIntegerv(global::Android.Opengl.GLES10.GlMaxTextureSize, maxSizeArray, 0);
 
             // The context is released and destroyed before termination so that the probe leaves no
             // EGL state bound to this thread.
-            Android.Opengl.EGL14.EglMakeCurrent(display, Android.Opengl.EGL14.EglNoSurface, Android.Opengl.EGL14.EglNoSurface, Android.Opengl.EGL14.EglNoContext);
-            Android.Opengl.EGL14.EglDestroySurface(display, surface);
-            Android.Opengl.EGL14.EglDestroyContext(display, ctx);
-            Android.Opengl.EGL14.EglTerminate(display);
+            global::Android.Opengl.EGL14.EglMakeCurrent(display, global::Android.Opengl.EGL14.EglNoSurface, global::Android.Opengl.EGL14.EglNoSurface, global::Android.Opengl.EGL14.EglNoContext);
+            global::Android.Opengl.EGL14.EglDestroySurface(display, surface);
+            global::Android.Opengl.EGL14.EglDestroyContext(display, ctx);
+            global::Android.Opengl.EGL14.EglTerminate(display);
 
             if (maxSizeArray[0] > 0)
             {

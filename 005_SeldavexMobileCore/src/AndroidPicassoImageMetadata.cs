@@ -63,7 +63,7 @@ namespace Seldavex.Mobile.Core
             var platformFileFactory = new PlatformFileFactory();
             // OpenExisting is expected to yield null when no .meta file exists, which gives the
             // null return.
-            IFile metaFile = platformFileFactory.GetFile(MetadataPath(path), CreateOption.OpenExisting);
+            IFile metaFile = platformFileFactory.GetFile(MetadataPath(path), CreateOption.Never);
 
             if (metaFile != null)
             {
@@ -100,13 +100,13 @@ namespace Seldavex.Mobile.Core
         {
             PlatformFileFactory platformFileFactory = new PlatformFileFactory();
             // The write is blocked on, so a following read sees the file.
-            platformFileFactory.GetFile(MetadataPath(path), CreateOption.ReplaceExisting).WriteObject(metadata).Wait();
+            platformFileFactory.GetFile(MetadataPath(path), CreateOption.IfNeeded).WriteObject(metadata).Wait();
         }
 
         public static void RemoveMetadataForPath(string path)
         {
             PlatformFileFactory platformFileFactory = new PlatformFileFactory();
-            IFile metaFile = platformFileFactory.GetFile(MetadataPath(path), CreateOption.OpenExisting);
+            IFile metaFile = platformFileFactory.GetFile(MetadataPath(path), CreateOption.Never);
 
             if (metaFile != null)
             {

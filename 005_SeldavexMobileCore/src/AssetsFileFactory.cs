@@ -31,7 +31,7 @@ namespace Seldavex.Mobile.Core
 
         /// <see cref="IFileFactory.GetFile"/>
         /// <exception cref="ArgumentException">Thrown when <paramref name="filePath"/> is empty</exception>
-        /// <exception cref="NotSupportedException">Thrown when <paramref name="createOption"/> is <see cref="CreateOption.CreateNew"/></exception>
+        /// <exception cref="NotSupportedException">Thrown when <paramref name="createOption"/> is <see cref="CreateOption.IfNeeded"/></exception>
         public IFile GetFile(string filePath, CreateOption createOption)
         {
             // Null and empty paths fail differently: ArgumentNullException for null,
@@ -45,7 +45,7 @@ namespace Seldavex.Mobile.Core
                 throw new ArgumentException("File Path cannot be empty.", "filePath");
             }
             // Assets are read-only, so only options that open an existing file are accepted.
-            if (createOption == CreateOption.CreateNew)
+            if (createOption == CreateOption.IfNeeded)
             {
                 throw new NotSupportedException(string.Format("Creating an asset file is not supported: '{0}'", filePath));
             }

@@ -5,7 +5,7 @@ namespace Seldavex.Mobile.Core
     /// </summary>
     public interface IPlatformImage: Domain.IImage, System.IDisposable
     {
-        void LoadIntoView(Android.Widget.ImageView imageView, System.Action successCallback = null, System.Action errorCallback = null);
-        Android.Graphics.Bitmap GetBitmap();
+        void LoadIntoView(global::Android.Widget.ImageView imageView, System.Action successCallback = null, System.Action errorCallback = null);
+        global::Android.Graphics.Bitmap GetBitmap();
     }
 }

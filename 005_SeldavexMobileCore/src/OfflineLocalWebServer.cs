@@ -280,7 +280,7 @@ namespace Seldavex.Mobile.Core
                     assetsFolder = serverStaticAssetCache.GetAssetsFolder(serverStaticResourceVersion);
                     // The leading slash is removed so the path resolves relative to the version's
                     // asset folder.
-                    fileContent = assetsFolder?.GetFile(uri.AbsolutePath.Substring(1), CreateOption.None);
+                    fileContent = assetsFolder?.GetFile(uri.AbsolutePath.Substring(1), CreateOption.Never);
                     // Versioned assets are not expected to change, so browsers may cache them for
                     // one year.
                     httpListenerContext.Response.AddHeader("Cache-Control", "max-age=31536000");
@@ -293,7 +293,7 @@ namespace Seldavex.Mobile.Core
                 // for offline views; a path that climbs out with ".." gets an empty response.
                 if (fileContent != null && IsInsideFolder(fileContent.FilePath, assetsFolder != null ? assetsFolder.FolderPath : FileSystem.RootFolder.FolderPath))
                 {
-                    using (var fileStream = await fileContent.OpenStream(OpenOption.None, CancellationToken.None).ConfigureAwait(false))
+                    using (var fileStream = await fileContent.OpenStream(OpenOption.ReadOnly, CancellationToken.None).ConfigureAwait(false))
                     {
                         await fileStream.CopyToAsync(httpListenerContext.Response.OutputStream).ConfigureAwait(false);
                         return;

@@ -16,7 +16,7 @@ namespace Seldavex.Mobile.Core
 
             if (!File.Exists(filePath))
             {
-                if (createOption == CreateOption.None)
+                if (createOption == CreateOption.Never)
                     return null;
 
                 // Creates an empty file on demand and releases the handle straight away.
@@ -48,9 +48,9 @@ namespace Seldavex.Mobile.Core
 
             public Task<Stream> OpenStream(OpenOption openOption, CancellationToken cancellationToken)
             {
-                // OpenOption.None opens for reading only; any other option opens an existing file
+                // OpenOption.ReadOnly opens for reading only; any other option opens an existing file
                 // for read and write. Opening runs on the thread pool.
-                return Task.Run(() => openOption == OpenOption.None ? File.OpenRead(filePath) : File.Open(filePath, FileMode.Open, FileAccess.ReadWrite));
+                return Task.Run<Stream>(() => openOption == OpenOption.ReadOnly ? File.OpenRead(filePath) : File.Open(filePath, FileMode.Open, FileAccess.ReadWrite));
             }
 
             public void DeleteFile()

@@ -84,7 +84,7 @@ namespace Seldavex.Mobile.Core
 
             if (!Directory.Exists(folderFullPath))
             {
-                if (createOption == CreateOption.None)
+                if (createOption == CreateOption.Never)
                     return null;
 
                 Directory.CreateDirectory(folderFullPath);
@@ -169,7 +169,7 @@ namespace Seldavex.Mobile.Core
 
             // EnumerateFiles returns full paths; Path.Combine keeps a rooted second argument as it
             // is, so GetFile still resolves them correctly.
-            return filePaths.Select(filePath => GetFile(filePath, CreateOption.None));
+            return filePaths.Select(filePath => GetFile(filePath, CreateOption.Never));
         }
 
         #endregion

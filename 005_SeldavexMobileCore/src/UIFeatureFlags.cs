@@ -149,8 +149,8 @@ namespace Seldavex.Mobile.Core
             {
                 Dictionary<AnalyticsExAttrKey, string> exAttr = new Dictionary<AnalyticsExAttrKey, string>
                 {
-                    {AnalyticsExAttrKey.FeatureFlagsNonReleaseClassName, "UIFeatureFlags"},
-                    {AnalyticsExAttrKey.FeatureFlagsNonReleaseKeyName, key},
+                    {AnalyticsExAttrKey.Where, "UIFeatureFlags"},
+                    {AnalyticsExAttrKey.Context, key},
                    
                 };
 

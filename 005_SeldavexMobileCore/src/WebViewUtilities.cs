@@ -17,7 +17,7 @@ namespace Seldavex.Mobile.Core
                 // A throwaway WebView is built only to read navigator.userAgent; JavaScript must
                 // be on for the evaluation to run. WebView construction has to happen on the UI
                 // thread.
-                new Android.Webkit.WebView(DeviceAttributes.ApplicationContext)
+                new global::Android.Webkit.WebView(DeviceAttributes.ApplicationContext)
                     {Settings = {JavaScriptEnabled = true}}
                     .EvaluateJavascript("navigator.userAgent", new UserAgentParser());                    
             }

@@ -214,6 +214,11 @@ namespace Seldavex.Mobile.Resources
 			get { return GetString("OkButtonTitle"); }
 		}
 
+		public static string SiteUrlPrompt
+		{
+			get { return GetString("SiteUrlPrompt"); }
+		}
+
 		public static string CancelButtonTitle
 		{
 			get { return GetString("CancelButtonTitle"); }

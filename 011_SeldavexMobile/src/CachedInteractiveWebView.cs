@@ -26,11 +26,11 @@ namespace Seldavex.Mobile
         private InternalJSApi internalJSApi;
         private WebViewInternalJSApiMessagingInfrastructure internalJSApiMessagingInfrastructure;
 
-        public CachedInteractiveWebView(Android.Support.V4.App.FragmentActivity activity, bool useSwitchViz)
+        public CachedInteractiveWebView(global::Android.Support.V4.App.FragmentActivity activity, bool useSwitchViz)
         {
             if (activity == null)
             {
-                throw new ArgumentNullException(nameof(Android.Support.V4.App.FragmentActivity));
+                throw new ArgumentNullException(nameof(global::Android.Support.V4.App.FragmentActivity));
             }
 
             this.useSwitchViz = useSwitchViz;
@@ -263,7 +263,7 @@ namespace Seldavex.Mobile
     {
         private static CachedInteractiveWebView cachedWebView;
 
-        public static CachedInteractiveWebView GetCachedWebView(Android.Support.V4.App.FragmentActivity activity)
+        public static CachedInteractiveWebView GetCachedWebView(global::Android.Support.V4.App.FragmentActivity activity)
         {
             // Later calls return the existing view, ignoring the activity passed in.
             if (cachedWebView == null)

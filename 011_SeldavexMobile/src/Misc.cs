@@ -164,7 +164,7 @@ namespace Seldavex.Mobile.UI
 
 	public static class EmailIntentHelper
 	{
-		public static Intent GetEmailIntent(Android.Net.Uri uri)
+		public static Intent GetEmailIntent(global::Android.Net.Uri uri)
 		{
 			if (uri == null)
 			{
@@ -174,7 +174,7 @@ namespace Seldavex.Mobile.UI
 			var emailIntent = new Intent(Intent.ActionSend);
 			// The mailto: data is set before SetType; SetType clears data on an Intent, so the
 			// type is what remains on the sent intent.
-			emailIntent.SetData(Android.Net.Uri.Parse("mailto:"));
+			emailIntent.SetData(global::Android.Net.Uri.Parse("mailto:"));
 			emailIntent.SetType("text/html");
 
 			var queryParams = uri.Query.ParseQueryString();
@@ -191,7 +191,7 @@ namespace Seldavex.Mobile.UI
 			{
 				// The body is wrapped as a link whose text and target are both the unescaped body,
 				// so it is expected to hold a URL.
-				if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
+				if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.N)
 				{
 					// From Android N onward FromHtml needs an explicit mode; legacy mode matches
 					// the older single-argument overload used below.

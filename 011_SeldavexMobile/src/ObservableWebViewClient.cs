@@ -10,7 +10,6 @@ using Java.Lang;
 using Seldavex.Mobile.Core;
 using Debug = System.Diagnostics.Debug;
 using Uri = System.Uri;
-using Seldavex.Mobile.Core.Utility;
 
 namespace Seldavex.Mobile
 {
@@ -51,13 +50,13 @@ namespace Seldavex.Mobile
 		/// Used by the Android runtime when it rebuilds the managed wrapper for an existing Java
 		/// object.
 		/// </summary>
-		public ObservableWebViewClient(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
+		public ObservableWebViewClient(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer)
 			: base(javaReference, transfer)
 		{
 			_shouldOverrideUrlLoading = DefaultShouldOverrideUrlLoading;
 
 			var analytics = Analytics.Instance;
-			analytics.Track(Marker.Normal, "DefaultConstructor", "called");
+			analytics.Track(Marker.ObservableWebViewClient, "DefaultConstructor", "called");
 		}
 
 		public IObservable<WebViewLoadNotification> LoadNotifications {
@@ -88,7 +87,7 @@ namespace Seldavex.Mobile
 		    if (isCached && EnableWebViewAnalytics)
 		    {
 		        cachedWebViewLoadingTimeHandle
-		            = Analytics.Instance.TrackTime(Marker.WebViewLoadingTime,
+		            = Analytics.Instance.TrackTime(Marker.WebViewLoading,
 		                new Dictionary<string, string> {{AnalyticsAttrKey.WebViewLoadCondition.ToString(), "CachedWebView"}});
 		        cachedWebViewLoadingTimeHandle.Start();
 		    }
@@ -138,7 +137,7 @@ namespace Seldavex.Mobile
 				_running = 1;
 				if (EnableWebViewAnalytics)
 				{
-				    startLoadingTimeHandle = Analytics.Instance.TrackTime(Marker.WebViewLoadingTime,
+				    startLoadingTimeHandle = Analytics.Instance.TrackTime(Marker.WebViewLoading,
 				        new Dictionary<string, string>
 				        {
 				            {AnalyticsAttrKey.WebViewLoadCondition.ToString(), "NonCachedWebView"}
@@ -237,7 +236,7 @@ namespace Seldavex.Mobile
 		/// </remarks>
 		/// <param name="view">The <see cref="T:Android.Webkit.WebView" />.</param>
 		/// <param name="request">The <see cref="T:Android.Webkit.IWebResourceRequest" />.</param>
-		[TargetApi(Value = (int) Android.OS.BuildVersionCodes.N)]
+		[TargetApi(Value = (int) global::Android.OS.BuildVersionCodes.N)]
 		public override bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request)
 		{
 			_running += 1;
@@ -257,8 +256,8 @@ namespace Seldavex.Mobile
 				// Completes the stream so subscribers such as SamlWebViewHandler end their
 				// subscriptions.
 				loadNotificationSubject.OnCompleted();
-			    startLoadingTimeHandle?.AbortTimer(dispose: true);
-			    cachedWebViewLoadingTimeHandle?.AbortTimer(dispose: true);
+			    startLoadingTimeHandle?.AbortTimer(abortTimer: true);
+			    cachedWebViewLoadingTimeHandle?.AbortTimer(abortTimer: true);
                 startLoadingTimeHandle?.Dispose();
 			    cachedWebViewLoadingTimeHandle?.Dispose();
 			}
@@ -282,7 +281,7 @@ namespace Seldavex.Mobile
 	        catch (FormatException ex)
 	        {
 	            ex.Data.Add("Fromurl", $"{newUrl}");
-	            Analytics.Instance.Report(ex, Analytics.SeverityLevel.Low);
+	            Analytics.Instance.Report(ex, Analytics.SeverityLevel.Warning);
                 Log.Debug(this, $"Unable to create Uri from {newUrl}.");
                 // A null result makes HandleError send an error notification with no Uri.
                 return null;

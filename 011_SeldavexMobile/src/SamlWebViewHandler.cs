@@ -30,7 +30,7 @@ namespace Seldavex.Mobile
 		void InitializeSamlWebView(WebView webview)
 		{
 			webview.Settings.JavaScriptEnabled = true;
-			webview.LayoutParameters = new Android.Widget.FrameLayout.LayoutParams(Android.Widget.FrameLayout.LayoutParams.MatchParent, Android.Widget.FrameLayout.LayoutParams.MatchParent);
+			webview.LayoutParameters = new global::Android.Widget.FrameLayout.LayoutParams(global::Android.Widget.FrameLayout.LayoutParams.MatchParent, global::Android.Widget.FrameLayout.LayoutParams.MatchParent);
 		}
 
 		/// <summary>
@@ -54,16 +54,16 @@ namespace Seldavex.Mobile
 				var urlNew = new Uri(url);
 
 				SamlUrlStatus urlStatus = samlSuccessFunc(urlNew);
-				if (urlStatus == SamlUrlStatus.MATCHED)
+				if (urlStatus == SamlUrlStatus.Success)
 				{
 					samlWebviewCallbacks.OnSamlSuccess(urlNew);
 					// Returning true stops the web view from loading the matched URL once the
 					// result is known.
 					return true;
 				}
-				else if (urlStatus == SamlUrlStatus.ERROR_IF_MATCHED)
+				else if (urlStatus == SamlUrlStatus.Failure)
 				{
-					samlWebviewCallbacks.OnSamlFailure(new ClientException(ClientErrorCode.SAMLIdentityProviderError));
+					samlWebviewCallbacks.OnSamlFailure(new ClientException(ClientErrorCode.SamlAuthenticationFailed));
 
 					return true;
 				}

@@ -22,13 +22,13 @@ namespace Seldavex.Mobile
         public void Hide()
         {
             // Invisible keeps the view's layout space, unlike Gone.
-            webView.Visibility = Android.Views.ViewStates.Invisible;
+            webView.Visibility = global::Android.Views.ViewStates.Invisible;
         }
 
         public void Show()
         {
 
-            webView.Visibility = Android.Views.ViewStates.Visible;
+            webView.Visibility = global::Android.Views.ViewStates.Visible;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Seldavex.Mobile.BeigeWall
 {
 	public class BeigeWallErrorView
 	{
-		static readonly int layoutId = Resource.Layout.BeigeWall;
+		static readonly int layoutId = Resource.Layout.error_view;
 
 		public View View { get; private set; }
 
@@ -65,11 +65,11 @@ namespace Seldavex.Mobile.BeigeWall
 
 			View = inflater.Inflate(layoutId, root, attachToRoot);
 
-			titleView = View.FindViewById<TextView>(Resource.Id.BeigeWallErrorTitle);
+			titleView = View.FindViewById<TextView>(Resource.Id.error_view_fragment_error_title);
 
-			messageView = View.FindViewById<TextView>(Resource.Id.BeigeWallErrorMessage);
+			messageView = View.FindViewById<TextView>(Resource.Id.error_view_fragment_error_message);
 
-			actionButton = View.FindViewById<Button>(Resource.Id.BeigeWallErrorButton);
+			actionButton = View.FindViewById<Button>(Resource.Id.error_view_fragment_error_action_button);
 			// Emits the ActionType current at click time, not at subscribe time. Each subscription
 			// adds its own click handler and removes it on dispose.
 			ActionButtonClicked = Observable.FromEvent<EventHandler, BeigeWallErrorActionType>(

@@ -61,10 +61,10 @@ namespace Seldavex.Mobile.Widgets
 
 			// The layout is attached to this FrameLayout, so FindViewById below searches the
 			// inflated children.
-			var controlView = layoutInflater.Inflate(Resource.Layout.ShowHidePasswordControl, this, attachToRoot: true);
+			var controlView = layoutInflater.Inflate(Resource.Layout.show_hide_password, this, attachToRoot: true);
 
-			EditText = FindViewById<EditText>(Resource.Id.WidgetEditText);
-			Button = FindViewById<Button>(Resource.Id.WidgetButton);
+			EditText = FindViewById<EditText>(Resource.Id.show_hide_password_edit_text);
+			Button = FindViewById<Button>(Resource.Id.show_hide_password_button);
 
 			var displayMetrics = Resources.DisplayMetrics;
 
@@ -121,14 +121,14 @@ namespace Seldavex.Mobile.Widgets
 
 			// The current mode is read from the button's text; any text other than ShowPassword is
 			// treated as the revealed state.
-			if ((Button.Text).ToString().Equals(this.Resources.GetString(Resource.String.ShowPassword)))
+			if ((Button.Text).ToString().Equals(this.Resources.GetString(Resource.String.show)))
 			{
-				Button.Text = this.Resources.GetString(Resource.String.HidePassword);
+				Button.Text = this.Resources.GetString(Resource.String.hide);
 				EditText.InputType = InputTypes.ClassText | InputTypes.TextVariationVisiblePassword;
 			}
 			else
 			{
-				Button.Text = this.Resources.GetString(Resource.String.ShowPassword);
+				Button.Text = this.Resources.GetString(Resource.String.show);
 				EditText.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
 			}
 

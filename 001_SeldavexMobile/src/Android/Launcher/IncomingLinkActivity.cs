@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.OS;
 using Seldavex.Mobile.Client;
 using Seldavex.Mobile.Core;
-using Seldavex.Mobile.Domain.Interfaces;
 using Seldavex.Mobile.ViewModel;
 
 namespace Seldavex.Mobile.Android.Launcher
@@ -74,11 +73,11 @@ namespace Seldavex.Mobile.Android.Launcher
 				// Any scheme other than the custom one is counted as Universal.
 				if (incomingLink.Scheme.Equals(SeldavexScheme, System.StringComparison.OrdinalIgnoreCase))
 				{
-					Analytics.Instance.Track(Marker.DeepLinking_Entered, "Mode", "Seldavex");
+					Analytics.Instance.Track(Marker.DeepLinking, "Mode", "Seldavex");
 				}
 				else
 				{
-					Analytics.Instance.Track(Marker.DeepLinking_Entered, "Mode", "Universal");
+					Analytics.Instance.Track(Marker.DeepLinking, "Mode", "Universal");
 				}
 
 				// The flag is set before the load is queued, so it is already true when the load

@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Seldavex.Mobile.Client;
-using Seldavex.Mobile.Core.Android;
 using Seldavex.Mobile.Core;
 
 namespace Seldavex.Mobile.Android.Launcher
@@ -15,7 +14,7 @@ namespace Seldavex.Mobile.Android.Launcher
 	{
 		protected override int LayoutResource
 		{
-			get { return Resource.Layout.ActivityLauncher; }
+			get { return Resource.Layout.launcher_activity; }
 		}
 
 		protected override bool AppDrawerEnabled { get { return false; } }

@@ -74,19 +74,19 @@ namespace Seldavex.Mobile.Android.SignIn
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            return inflater.Inflate(R.Layout.slim_choose_server, container, false);
+            return inflater.Inflate(Resource.Layout.sign_in_choose_server_fragment, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            progressBar = view.FindViewById<ProgressBar>(R.Id.progressBar);
-            chooseServerView = view.FindViewById<View>(R.Id.chooseServerView);
-            serverName = view.FindViewById<EditText>(R.Id.serverName);
-            connectButton = view.FindViewById<Button>(R.Id.connectButton);
-            clearView = view.FindViewById<TextView>(R.Id.Clear);
-            recentsView = view.FindViewById<ListView>(R.Id.recentServers);
+            progressBar = view.FindViewById<ProgressBar>(Resource.Id.sign_in_choose_server_fragment_progressbar);
+            chooseServerView = view.FindViewById<View>(Resource.Id.sign_in_choose_server_fragment_linearlayout);
+            serverName = view.FindViewById<EditText>(Resource.Id.sign_in_choose_server_fragment_server_name);
+            connectButton = view.FindViewById<Button>(Resource.Id.sign_in_choose_server_fragment_connect);
+            clearView = view.FindViewById<TextView>(Resource.Id.sign_in_choose_server_fragment_clear_text_view);
+            recentsView = view.FindViewById<ListView>(Resource.Id.sign_in_choose_server_fragment_recents_list);
             serverName.SetImeActionLabel(R.Strings.ConnectTitle, ImeAction.Go);
             
             // These subscriptions live only as long as the view and are disposed in OnDestroyView.
@@ -389,8 +389,8 @@ namespace Seldavex.Mobile.Android.SignIn
                 input.InputType = InputTypes.ClassText;
                 input.SetHint(R.Strings.SiteUrlPrompt);
 
-                var horizontalMargin = Resources.GetDimensionPixelOffset(R.Dimen.margin_settings_edit_text_horizontal);
-                var verticalMargin = Resources.GetDimensionPixelOffset(R.Dimen.margin_settings_edit_text_vertical);
+                var horizontalMargin = Resources.GetDimensionPixelOffset(Resource.Dimension.sign_in_choose_user_text_horizontal_padding);
+                var verticalMargin = Resources.GetDimensionPixelOffset(Resource.Dimension.sign_in_choose_user_text_vertical_padding);
 
                 alertDialogBuilder.SetPositiveButton(R.Strings.OkButtonTitle, (_, __) =>
                 {

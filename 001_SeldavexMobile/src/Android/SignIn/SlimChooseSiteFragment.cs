@@ -69,7 +69,7 @@ namespace Seldavex.Mobile.Android.SignIn
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstance)
         {
-            return inflater.Inflate(R.Layout.slim_choose_site, container, false);
+            return inflater.Inflate(Resource.Layout.sign_in_choose_site_fragment, container, false);
         }
   
         public override void OnViewCreated(View view, Bundle savedInstanceState)
@@ -91,11 +91,11 @@ namespace Seldavex.Mobile.Android.SignIn
                 siteList = viewModel.Sites.ToList();
             }
 
-            siteListAdapter = new ArrayAdapter<Site>(Activity, R.Layout.site_item_row, R.Id.primaryText, siteList);
+            siteListAdapter = new ArrayAdapter<Site>(Activity, Resource.Layout.sign_in_choose_site_list_item, Resource.Id.sign_in_choose_site_item_name, siteList);
             this.ListAdapter = siteListAdapter;
             cleanUpSpinningProgressBar = () => { };
 
-            backIcon = view.FindViewById<ImageView>(R.Id.backIcon);
+            backIcon = view.FindViewById<ImageView>(Resource.Id.sign_in_choose_site_fragment_back_icon);
             backClickSubscription = Observable.FromEventPattern(
                     handler => backIcon.Click += handler,
                     handler => backIcon.Click -= handler)
@@ -147,7 +147,7 @@ namespace Seldavex.Mobile.Android.SignIn
 
         public override void OnListItemClick(ListView l, View v, int position, long id)
         {
-            var progresBar = v.FindViewById<ProgressBar>(R.Id.progressBar);
+            var progresBar = v.FindViewById<ProgressBar>(Resource.Id.sign_in_choose_site_item_progress);
 
             progresBar.Visibility = ViewStates.Visible;
             ListView.Enabled = false;
@@ -161,7 +161,7 @@ namespace Seldavex.Mobile.Android.SignIn
  
             viewModel?.SetResult(viewModel.Sites[position]);
 
-            Analytics.Instance.Track(Marker.AtLogonGoBack, "Action", "AtLogon");
+            Analytics.Instance.Track(Marker.SiteSelected, "Action", "AtLogon");
         }
     }
 }

@@ -114,7 +114,7 @@ namespace Seldavex.Mobile.Android.SignIn
         public void HandleWebViewLoadNotification(WebViewLoadNotification webViewLoadNotification)
         {
             // Only web-view exceptions are handled here. All other load notifications are ignored.
-            if (webViewLoadNotification.Kind != WebViewLoadNotificationKind.WebViewException)
+            if (webViewLoadNotification.Kind != WebViewLoadNotificationKind.Error)
             {
                 return;
             }
@@ -126,7 +126,7 @@ namespace Seldavex.Mobile.Android.SignIn
 
             // The raw exception is replaced by a generic client error for the view model. The
             // details go only to the log and analytics.
-            authenticationViewModel.SetException(new ClientException(ClientErrorCode.WebExceptionNoReason));
+            authenticationViewModel.SetException(new ClientException(ClientErrorCode.Unspecified));
 
             Activity.SupportFragmentManager.PopBackStack();
 
@@ -135,7 +135,7 @@ namespace Seldavex.Mobile.Android.SignIn
                 {"Exception", webViewLoadNotification.WebViewException.ToString()},
                 {"Type", webViewLoadNotification.WebViewException.GetType().Name}
             };
-            Analytics.Instance.Track(Marker.SamlLoginWebExceptionError, errorData);
+            Analytics.Instance.Track(Marker.SamlWebViewLoadError, errorData);
         }
 
         private void BeginSamlAuthenticationCommand()

@@ -82,7 +82,7 @@ namespace Seldavex.Mobile.Android.SignIn
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             authenticationViewModel = this.container.GetLocalAuthenticationViewModel();
-            return inflater.Inflate(Resource.Layout.SignIn__LocalAuth, container, false);
+            return inflater.Inflate(Resource.Layout.sign_in_local_auth_fragment, container, false);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Seldavex.Mobile.Android.SignIn
             // configure for http if needed
             if (!localAuthViewModel.ServerUri.StartsWith("https:", StringComparison.OrdinalIgnoreCase))
             {
-                lockText.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_lock_open_24dp, 0, 0, 0);
+                lockText.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.sign_in_http_lock_icon, 0, 0, 0);
                 lockText.Text = Seldavex.Mobile.Resources.Strings.SignInHttpWarning;
             }
             rememberMeSwitch.Checked = localAuthViewModel.RememberMe;
@@ -108,18 +108,18 @@ namespace Seldavex.Mobile.Android.SignIn
             base.OnViewCreated(view, savedInstanceState);
 
             // Fetch Views
-            progressBar = view.FindViewById<ProgressBar>(Resource.Id.local_auth_progress_bar);
-            localAuthView = view.FindViewById<View>(Resource.Id.local_auth_view);
+            progressBar = view.FindViewById<ProgressBar>(Resource.Id.sign_in_local_auth_fragment_progressbar);
+            localAuthView = view.FindViewById<View>(Resource.Id.sign_in_local_auth_fragment_scrollview);
 
-            userName = view.FindViewById<EditText>(Resource.Id.local_auth_username);
-            var passwordArea = view.FindViewById<ShowHidePassword>(Resource.Id.local_auth_password_entry);
+            userName = view.FindViewById<EditText>(Resource.Id.sign_in_local_auth_fragment_username);
+            var passwordArea = view.FindViewById<ShowHidePassword>(Resource.Id.sign_in_local_auth_fragment_password);
             password = passwordArea.EditText;
-            signInButton = view.FindViewById<Button>(Resource.Id.local_auth_sign_in_button);
-            rememberMeSwitch = view.FindViewById<Switch>(Resource.Id.local_auth_remember_me_switch);
+            signInButton = view.FindViewById<Button>(Resource.Id.sign_in_local_auth_fragment_sign_in);
+            rememberMeSwitch = view.FindViewById<Switch>(Resource.Id.sign_in_local_auth_fragment_remember_me_switch);
 
-            title = view.FindViewById<TextView>(Resource.Id.local_auth_title);
-            lockText = view.FindViewById<TextView>(Resource.Id.local_auth_lock_text);
-            var backIcon = view.FindViewById<ImageView>(Resource.Id.local_auth_back_button);
+            title = view.FindViewById<TextView>(Resource.Id.sign_in_local_auth_fragment_title);
+            lockText = view.FindViewById<TextView>(Resource.Id.sign_in_local_auth_fragment_lock_icon_text);
+            var backIcon = view.FindViewById<ImageView>(Resource.Id.sign_in_local_auth_fragment_back_icon);
 
             // Disable Background SignInButton
             signInButton.Enabled = false;
@@ -197,7 +197,7 @@ namespace Seldavex.Mobile.Android.SignIn
                 // ResetUIToInitialState then restores visibility and the button state.
                 UpdateUIFromViewModel(authenticationViewModel);
                 ResetUIToInitialState();
-                Analytics.Instance.Track(Marker.SignInBegin, AnalyticsAttrKey.AuthMethod.ToString(), "Local");
+                Analytics.Instance.Track(Marker.LoginType, AnalyticsAttrKey.Type.ToString(), "Local");
             }
         }
 
@@ -237,7 +237,7 @@ namespace Seldavex.Mobile.Android.SignIn
                 return;
             }
             authenticationViewModel.RememberMe = args.IsChecked;
-            Analytics.Instance.Track(Marker.SignInOptionToggled, "Enabled", args.IsChecked.ToString());
+            Analytics.Instance.Track(Marker.LogonRememberChanged, "Enabled", args.IsChecked.ToString());
         }
 
         /// <summary>

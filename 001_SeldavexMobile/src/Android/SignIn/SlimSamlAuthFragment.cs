@@ -89,11 +89,11 @@ namespace Seldavex.Mobile.Android.SignIn
             };
 
             // Loading SwirlyService
-            progressView = inflater.Inflate(Resource.Layout.DesignSwitcher__Loading, container, false);
+            progressView = inflater.Inflate(Resource.Layout.loader, container, false);
             progressView.SetBackgroundColor(Color.White);
 
             // Error / Retry 
-            errorView = new BeigeWallErrorView(inflater, container, cancelEnabled: false);
+            errorView = new BeigeWallErrorView(inflater, container, false);
             errorView.View.SetBackgroundColor(Color.White);
             handleBeigeWallErrorActionDisposable = errorView.ActionButtonClicked
                 .Subscribe((actionType) => HandleBeigeWallErrorAction(actionType));
@@ -127,7 +127,7 @@ namespace Seldavex.Mobile.Android.SignIn
             {
                 BeginSamlAuthenticationCommand();
 
-                Analytics.Instance.Track(Marker.SignInBegin, AnalyticsAttrKey.AuthMethod.ToString(), "SAML");
+                Analytics.Instance.Track(Marker.LoginType, AnalyticsAttrKey.Type.ToString(), "SAML");
             }
         }
 
@@ -184,12 +184,12 @@ namespace Seldavex.Mobile.Android.SignIn
                     );
                 // Any failure other than an HTTP error is reported to the view model as a
                 // connection issue. The original exception goes only to the log and analytics.
-                authenticationViewModel.SetException(new ClientException(ClientErrorCode.ConnectionIssue));
+                authenticationViewModel.SetException(new ClientException(ClientErrorCode.SamlConnectionFailed));
 
                 var loadErrorMetaData = new System.Collections.Generic.Dictionary<string, string>();
                 loadErrorMetaData.Add("Exception", webViewLoadNotification.WebViewException.ToString());
                 loadErrorMetaData.Add("Type", webViewLoadNotification.WebViewException.GetType().Name);
-                Analytics.Instance.Track(Marker.SignInError, loadErrorMetaData);
+                Analytics.Instance.Track(Marker.SamlWebViewLoadError, loadErrorMetaData);
             }
         }
 

@@ -10,10 +10,8 @@ using Android.Graphics;
 using Microsoft.AppCenter.Crashes;
 using Seldavex.Mobile.Core;
 using Seldavex.Mobile.Client;
-using Seldavex.Mobile.Core.Analytics;
 using Seldavex.Mobile.UI;
 using Seldavex.Mobile.ViewModel;
-using Seldavex.Mobile.Client.Android;
 using Seldavex.Mobile.Domain;
 using Analytics = Microsoft.AppCenter.Analytics.Analytics;
 using Activity = Android.App.Activity;
@@ -27,13 +25,14 @@ namespace Seldavex.Mobile.Android.SignIn
     /// Each action routes to InitializeUI, which loads the matching view model from ViewModelStore
     /// using the key in the intent extras; every action except ActionDismissAuth needs that extra.
     /// </summary>
-    [IntentFilter(new[] {IntentParams.ActionChooseServer}, Categories = new[] {"android.intent.category.DEFAULT"})]
-    [IntentFilter(new[] {IntentParams.ActionLocalAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
-    [IntentFilter(new[] {IntentParams.ActionSamlAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
-    [IntentFilter(new[] {IntentParams.ActionHiddenSamlAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
-    [IntentFilter(new[] {IntentParams.ActionSelectSite }, Categories = new[] { "android.intent.category.DEFAULT" })]
-    [IntentFilter(new[] {IntentParams.ActionDismissAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
-    [IntentFilter(new[] { IntentParams.ActionPromptSiteSamlUsername }, Categories = new[]
+    [Activity]
+    [IntentFilter(new[] {Intents.ActionChooseServer}, Categories = new[] {"android.intent.category.DEFAULT"})]
+    [IntentFilter(new[] {Intents.ActionLocalAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
+    [IntentFilter(new[] {Intents.ActionSamlAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
+    [IntentFilter(new[] {Intents.ActionHiddenSamlAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
+    [IntentFilter(new[] {Intents.ActionSelectSite }, Categories = new[] { "android.intent.category.DEFAULT" })]
+    [IntentFilter(new[] {Intents.ActionDismissAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
+    [IntentFilter(new[] { Intents.ActionPromptSiteSamlUsername }, Categories = new[]
     {
         "android.intent.category.DEFAULT"
     })]
@@ -53,7 +52,7 @@ namespace Seldavex.Mobile.Android.SignIn
 
         protected override int LayoutResource
         {
-            get { return Resource.Layout.welcome; }
+            get { return Resource.Layout.sign_in_activity; }
         }
 
         protected override bool AppDrawerEnabled
@@ -68,7 +67,7 @@ namespace Seldavex.Mobile.Android.SignIn
 
         protected override int MenuResource
         {
-            get { return Resource.Menu.slim_signin; }
+            get { return Resource.Menu.sign_in_menu; }
         }
 
         private LinearLayout progressBarRootLayout;
@@ -79,7 +78,7 @@ namespace Seldavex.Mobile.Android.SignIn
         {
             base.OnCreate(savedInstanceState);
 
-            progressBarRootLayout = FindViewById<LinearLayout>(Resource.Id.progressBarRootLayout);
+            progressBarRootLayout = FindViewById<LinearLayout>(Resource.Id.sign_in_activity_progress_root);
             CustomizeToolbar();
 
             if (savedInstanceState == null)
@@ -135,7 +134,7 @@ namespace Seldavex.Mobile.Android.SignIn
 
             switch (intent.Action)
             {
-                case IntentParams.ActionChooseServer:
+                case Intents.ActionChooseServer:
                     {
                         var viewModelKey = intent.Extras.GetString(IntentParams.ViewModelStoreKey);
                         ServerPortalConnectionViewModel =
@@ -144,7 +143,7 @@ namespace Seldavex.Mobile.Android.SignIn
                         PresentServerSelector();
                         break;
                     }
-                case IntentParams.ActionLocalAuth:
+                case Intents.ActionLocalAuth:
                     {
                         var viewModelKey = intent.Extras.GetString(IntentParams.ViewModelStoreKey);
                         authenticationViewModel =
@@ -153,7 +152,7 @@ namespace Seldavex.Mobile.Android.SignIn
                         PresentLocalAuth();
                         break;
                     }
-                case IntentParams.ActionSelectSite:
+                case Intents.ActionSelectSite:
                     {
                         var viewModelKey = intent.Extras.GetString(IntentParams.ViewModelStoreKey);
                         siteSelectionViewModel =
@@ -162,7 +161,7 @@ namespace Seldavex.Mobile.Android.SignIn
                         PresentSiteSelector();
                         break;
                     }
-                case IntentParams.ActionSamlAuth:
+                case Intents.ActionSamlAuth:
                     {
                         var viewModelKey = intent.Extras.GetString(IntentParams.ViewModelStoreKey);
                         samlAuthenticationViewModel =
@@ -171,7 +170,7 @@ namespace Seldavex.Mobile.Android.SignIn
                         PresentSamlAuth();
                         break;
                     }
-                case IntentParams.ActionHiddenSamlAuth:
+                case Intents.ActionHiddenSamlAuth:
                     {
                         var viewModelKey = intent.Extras.GetString(IntentParams.ViewModelStoreKey);
                         hiddenSamlAuthenticationViewModel =
@@ -180,14 +179,14 @@ namespace Seldavex.Mobile.Android.SignIn
                         PresentHiddenSamlAuth();
                         break;
                     }
-                case IntentParams.ActionDismissAuth:
+                case Intents.ActionDismissAuth:
                     {
                         // ActionDismissAuth closes the sign-in screen without loading any view
                         // model.
                         Finish();
                         break;
                     }
-                case IntentParams.ActionPromptSiteSamlUsername:
+                case Intents.ActionPromptSiteSamlUsername:
                     {
                         var viewModelKey = intent.Extras.GetString(IntentParams.ViewModelStoreKey);
                         siteSamlUsernameViewModel =
@@ -202,7 +201,7 @@ namespace Seldavex.Mobile.Android.SignIn
         private void CustomizeToolbar()
         {
             // Set toolbar logo
-            Toolbar.SetLogo(Resource.Mipmap.SeldavexToolbarLogo);
+            Toolbar.SetLogo(Resource.Drawable.seldavex_appbar_logo);
             SupportActionBar.Title = "";
             SupportActionBar.SetDisplayHomeAsUpEnabled(false);
 
@@ -216,13 +215,13 @@ namespace Seldavex.Mobile.Android.SignIn
         {
             switch (item.ItemId)
             {
-                case Resource.Id.open_help:
+                case Resource.Id.sign_in_menu_help:
                     OnOpenHelpSelected();
                     return true;
-                case Resource.Id.open_settings:
+                case Resource.Id.sign_in_menu_settings:
                     OnSettingsSelected();
                     return true;
-                case Resource.Id.send_feedback:
+                case Resource.Id.sign_in_menu_send_feedback:
                     OnSendFeedbackSelected();
                     return true;
                 default:
@@ -246,7 +245,7 @@ namespace Seldavex.Mobile.Android.SignIn
         private void SetUpGalleryButton()
         {
             Button galleryButton = new Button(this);
-            galleryButton.Text = Resources.GetString(Resource.String.open_gallery_prompt);
+            galleryButton.Text = Resources.GetString(Resource.String.gallery_button);
             galleryButton.SetTextColor(Color.White);
             galleryButton.ContentDescription = "buttonOpenGallery";
             Toolbar.AddView(galleryButton);
@@ -366,7 +365,7 @@ namespace Seldavex.Mobile.Android.SignIn
                 // state.
                 chooseServerFragment.RetainInstance = true;
                 SupportFragmentManager.BeginTransaction()
-                    .Replace(Resource.Id.contentFrame, chooseServerFragment, "SlimChooseServerFragment")
+                    .Replace(Resource.Id.sign_in_activity_fragment_layout, chooseServerFragment, "SlimChooseServerFragment")
                     .AddToBackStack("SlimChooseServerFragment")
                     .CommitAllowingStateLoss();
 
@@ -394,7 +393,7 @@ namespace Seldavex.Mobile.Android.SignIn
             {
                 localAuthFragment = new SlimLocalAuthFragment();
                 SupportFragmentManager.BeginTransaction()
-                    .Replace(Resource.Id.contentFrame, localAuthFragment, "SlimLocalAuthFragment")
+                    .Replace(Resource.Id.sign_in_activity_fragment_layout, localAuthFragment, "SlimLocalAuthFragment")
                     .AddToBackStack("SlimLocalAuthFragment")
                     .CommitAllowingStateLoss();
             }
@@ -416,7 +415,7 @@ namespace Seldavex.Mobile.Android.SignIn
             {
                 samlAuthFragment = new SlimSamlAuthFragment();
                 SupportFragmentManager.BeginTransaction()
-                    .Replace(Resource.Id.contentFrame, samlAuthFragment, "SlimSamlAuthFragment")
+                    .Replace(Resource.Id.sign_in_activity_fragment_layout, samlAuthFragment, "SlimSamlAuthFragment")
                     .AddToBackStack("SlimSamlAuthFragment")
                     .CommitAllowingStateLoss();
             }
@@ -440,7 +439,7 @@ namespace Seldavex.Mobile.Android.SignIn
                 // Added rather than replaced, so the hidden fragment runs on top of the current
                 // content and the content stays visible.
                 SupportFragmentManager.BeginTransaction()
-                    .Add(Resource.Id.contentFrame, hiddenSamlAuthFragment, "SlimHiddenSamlAuthFragment")
+                    .Add(Resource.Id.sign_in_activity_fragment_layout, hiddenSamlAuthFragment, "SlimHiddenSamlAuthFragment")
                     .AddToBackStack("SlimHiddenSamlAuthFragment")
                     .CommitAllowingStateLoss();
             }
@@ -462,7 +461,7 @@ namespace Seldavex.Mobile.Android.SignIn
             {
                 chooseSiteFragment = new SlimChooseSiteFragment();
                 SupportFragmentManager.BeginTransaction()
-                    .Replace(Resource.Id.contentFrame, chooseSiteFragment, "SlimChooseSiteFragment")
+                    .Replace(Resource.Id.sign_in_activity_fragment_layout, chooseSiteFragment, "SlimChooseSiteFragment")
                     .AddToBackStack("SlimChooseSiteFragment")
                     .CommitAllowingStateLoss();
             }
@@ -484,10 +483,10 @@ namespace Seldavex.Mobile.Android.SignIn
                 var usernameField = new EditText(this);
                 usernameField.ContentDescription = "textFieldSiteSamlUsernameId";
                 usernameField.InputType = global::Android.Text.InputTypes.ClassText;
-                usernameField.SetHint(Resource.String.UsernameText);
+                usernameField.SetHint(Resource.String.username);
                 
-                var paddingVertical = Resources.GetDimensionPixelOffset(Resource.Dimension.comments_text_edit_padding_vertical);
-                var paddingHorizontal = Resources.GetDimensionPixelOffset(Resource.Dimension.comments_text_edit_padding_horizontal);
+                var paddingVertical = Resources.GetDimensionPixelOffset(Resource.Dimension.sign_in_choose_user_text_vertical_padding);
+                var paddingHorizontal = Resources.GetDimensionPixelOffset(Resource.Dimension.sign_in_choose_user_text_horizontal_padding);
                 
                 messageBuilder.SetPositiveButton(Strings.OkButtonTitle, (sender, e) =>
                 {

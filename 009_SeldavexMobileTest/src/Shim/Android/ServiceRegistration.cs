@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 
 using Android.App;
 using Android.Accounts;
@@ -46,6 +49,11 @@ namespace Seldavex.Mobile.Test.Shim.Android
         /// </summary>
         WeakReference applicationContext;
 
+        /// <summary>
+        /// The app's account type (Constants.AccountType), so the shims see the tokens the app keeps.
+        /// </summary>
+        const string AccountType = "com.Seldavex.SeldavexAppStore";
+
         public TokenKeychainStorage(WeakReference context)
         {
             applicationContext = context;
@@ -59,15 +67,51 @@ namespace Seldavex.Mobile.Test.Shim.Android
                 Context context = (Context) applicationContext.Target;
                 // Tokens go to AccountManager under this fixed account type, so every caller
                 // shares one store.
-                return OAuthTokenStorageFactory.CreateTokenStorage(new AccountManagerSecureStorage(AccountManager.Get(context), "com.Seldavex.SeldavexApp.Next"), context);
+                return OAuthTokenStorageFactory.CreateTokenStorage(new AccountManagerSecureStorage(AccountManager.Get(context), AccountType), context);
             }
             
             return null;
         }
 
-        public HttpMessageHandlerFactory CreatePlatformHttpMessageHandlerFactory() 
+        public IHttpMessageHandlerFactory CreatePlatformHttpMessageHandlerFactory() 
         {
-            return new NativePlatformHttpMessageHandlerFactory();
+            return new SimpleHttpMessageHandlerFactory();
+        }
+
+        public void ClearClientTokens(string clientIdentifier)
+        {
+            var tokenStorage = CreateTokenStorage();
+            foreach (var serverUri in GetTokenServers())
+            {
+                tokenStorage.ClearToken(serverUri, clientIdentifier, CancellationToken.None).Wait();
+            }
+        }
+
+        /// <summary>
+        /// The server address under which the client has a token on this host, or "None".
+        /// </summary>
+        public string GetServerInfo(string server, string clientIdentifier)
+        {
+            var tokenStorage = CreateTokenStorage();
+            var serverUri = GetTokenServers().FirstOrDefault(uri => uri.Host == server
+                && tokenStorage.GetToken(uri, clientIdentifier, CancellationToken.None).Result != null);
+            return serverUri?.ToString() ?? "None";
+        }
+
+        /// <summary>
+        /// The servers that have an account in the store: those accounts are named by server address.
+        /// </summary>
+        private IEnumerable<ServerUri> GetTokenServers()
+        {
+            if (!applicationContext.IsAlive)
+            {
+                return Enumerable.Empty<ServerUri>();
+            }
+
+            return AccountManager.Get((Context)applicationContext.Target).GetAccountsByType(AccountType)
+                .Where(account => Uri.IsWellFormedUriString(account.Name, UriKind.Absolute))
+                .Select(account => (ServerUri)new Uri(account.Name))
+                .ToList();
         }
     }
 }
