@@ -13,6 +13,7 @@ using Android.Accounts;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Android.Preferences;
 using Android.Provider;
 using Android.Runtime;
 using Android.Support.V4.Content;
@@ -72,6 +73,30 @@ namespace Seldavex.Mobile
             InitializeAnalytics();
         }
         
+        public override void OnCreate()
+        {
+            base.OnCreate();
+            instance = this;
+
+            InitializeLogging();
+            InitializeFileSystem();
+            InitializeCryptographyFactory();
+            InitializeVectorResourcesSupport();
+            InitializeMediator();
+            InitializeLoadUriController();
+            InitializeNetworking();
+            InitializeSlimAuthDependencies();
+            InitializeWebkit();
+            InitializeDateTimeFormatter();
+            InitializeSheetImageCacheHelper();
+            LoadSettings();
+            PreferenceManager.GetDefaultSharedPreferences(ApplicationContext).RegisterOnSharedPreferenceChangeListener(this);
+            this.webViewLoadNotificationSubscription = SubscribeWebViewClientNotifications();
+            InitializeSignInUISubscriptions();
+            TryCleanupExternalStorage();
+            LoadTestShims();
+        }
+
         private void InitializeSlimAuthDependencies()
         {
             var secureStorage = new AccountManagerSecureStorage(AccountManager.Get(ApplicationContext), "com.Seldavex.SeldavexAppStore");

@@ -9,9 +9,9 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
-namespace Seldavex.StandIn.Server
+namespace StandIn.Server
 {
-	using Seldavex.StandIn.Server.Model;
+	using StandIn.Server.Model;
 
 	public sealed partial class StandInServer
 	{

@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using System.Threading;
 
-namespace Seldavex.StandIn.Server
+namespace StandIn.Server
 {
 	static class Program
 	{

@@ -8,7 +8,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace Seldavex.StandIn.Server
+namespace StandIn.Server
 {
 	/// <summary>values(item, field) gives an item's values for a field name (which may be null), null for a
 	/// field it does not know (such clauses and sort keys are left out); text(item) gives what "matches" searches.</summary>

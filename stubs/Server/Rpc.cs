@@ -8,9 +8,9 @@ using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
 
-namespace Seldavex.StandIn.Server
+namespace StandIn.Server
 {
-	using Seldavex.StandIn.Server.Model;
+	using StandIn.Server.Model;
 
 	public sealed partial class StandInServer
 	{

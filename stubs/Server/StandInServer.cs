@@ -16,9 +16,9 @@ using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace Seldavex.StandIn.Server
+namespace StandIn.Server
 {
-	using Seldavex.StandIn.Server.Model;
+	using StandIn.Server.Model;
 
 	public sealed partial class StandInServer : IDisposable
 	{
@@ -134,7 +134,7 @@ namespace Seldavex.StandIn.Server
 			var m = Regex.Match(path, "^/t/([^/]+)(/.*)$");
 			if (m.Success)
 			{
-				c.SiteHint = Uri.UnescapeDataString(m.Groups[1].Value);
+				c.SiteHint = m.Groups[1].Value;
 				path = m.Groups[2].Value;
 			}
 			string Setting(string name) => ((string)(Store.Settings[name] is JObject o ? o["url"] : Store.Settings[name]) ?? "").Split('?')[0];
@@ -392,7 +392,7 @@ namespace Seldavex.StandIn.Server
 
 		void ViewPage(Ctx c, string path)
 		{
-			var parts = path.Split('/').Select(Uri.UnescapeDataString).ToArray();
+			var parts = path.Split('/');
 			var site = Store.SiteOf(c.SiteHint ?? "");
 			var view = parts.Length >= 2 ? Store.Views.FirstOrDefault(v => v.Site == site && string.Equals(v.Path, parts[0] + "/" + parts[1], StringComparison.OrdinalIgnoreCase)) : null;
 			if (view == null)

@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
-namespace Seldavex.StandIn.Server.Model
+namespace StandIn.Server.Model
 {
 	public sealed class Site { public int Id; public string UrlName, Name, SamlAuthSettings; }
 
@@ -35,9 +35,9 @@ namespace Seldavex.StandIn.Server.Model
 	public sealed class Token { public string Access, Refresh, Xsrf, ClientId, DeviceId, DeviceName; public Session Session; public DateTime Expires; }
 }
 
-namespace Seldavex.StandIn.Server
+namespace StandIn.Server
 {
-	using Seldavex.StandIn.Server.Model;
+	using StandIn.Server.Model;
 
 	/// <summary>The server's state; requests are answered under lock (store), so readers on other threads lock it too.</summary>
 	public sealed class Store
