@@ -101,6 +101,7 @@ namespace Android.App
 	{
 		private protected Application() { }
 		protected Application(nint javaReference, Android.Runtime.JniHandleOwnership transfer) { AndroidHost.Application = this; }
+		public virtual void OnCreate() { }
 		public static Context Context => AndroidHost.Application;
 		public static SynchronizationContext SynchronizationContext => AndroidHost.MainLoop ?? SynchronizationContext.Current ?? new SynchronizationContext();
 	}

@@ -234,13 +234,13 @@ namespace Android.Content.Res
 		private protected Resources() { }
 		static int Number(string kind, int id)
 		{
-			var v = AndroidHost.Value(kind, AndroidHost.ResName(kind == "dimen" ? "Dimension" : "Integer", id) ?? "");
-			var digits = new string((v ?? "").TakeWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
-			return double.TryParse(digits, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? (int)(d * (v.EndsWith("px") ? 1 : DisplayMetricsValue.Density)) : 0;
+			var v = AndroidHost.Value(kind, AndroidHost.ResName(kind == "dimen" ? "Dimension" : "Integer", id) ?? "") ?? "";
+			var digits = new string(v.TakeWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
+			return double.TryParse(digits, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? (int)(d * (kind == "dimen" && !v.EndsWith("px") ? DisplayMetricsValue.Density : 1)) : 0;
 		}
 		public virtual int GetDimensionPixelOffset(int id) => Number("dimen", id);
 		public virtual int GetDimensionPixelSize(int id) => Number("dimen", id);
-		public virtual int GetInteger(int id) => Number("integer", id) / (int)DisplayMetricsValue.Density;
+		public virtual int GetInteger(int id) => Number("integer", id);
 		public string GetString(int id) => AndroidHost.String(id);
 		public virtual Configuration Configuration { get; } = new Configuration(Orientation.Portrait);
 		internal static readonly Android.Util.DisplayMetrics DisplayMetricsValue = new Android.Util.DisplayMetrics(1080, 1920, 1f);

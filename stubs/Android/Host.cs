@@ -63,7 +63,8 @@ namespace StandIn
 			return d;
 		});
 		public static int ResId(string kind, string name) => name != null && Ids(kind).TryGetValue(name, out var v) ? v : 0;
-		public static string ResName(string kind, int id) => Ids(kind).FirstOrDefault(p => p.Value == id).Key;
+		public static string ResName(string kind, int id) => Ids(kind).FirstOrDefault(p => p.Value == id).Key ?? (kind == "Id" ? AndroidIds.FirstOrDefault(p => p.Value == id).Key : null);
+		public static readonly Dictionary<string, int> AndroidIds = new Dictionary<string, int> { ["android:home"] = Android.Resource.Id.Home, ["android:list"] = 16908298 };
 
 		static readonly ConcurrentDictionary<string, XElement> xml = new ConcurrentDictionary<string, XElement>();
 		internal static XElement Xml(string kind, int id)
@@ -101,7 +102,7 @@ namespace StandIn
 			var i = s.IndexOf("id/");
 			if (i < 0) return 0;
 			var n = s.Substring(i + 3);
-			return s.StartsWith("@android:") ? (n == "home" ? Android.Resource.Id.Home : 0) : ResId("Id", n);
+			return s.StartsWith("@android:") ? AndroidIds.GetValueOrDefault("android:" + n) : ResId("Id", n);
 		}
 	}
 

@@ -106,6 +106,7 @@ namespace UK.CO.Senab.Photoview
 	{
 		private protected PhotoView() { }
 		public virtual PhotoViewAttacher.IOnPhotoTapListener OnPhotoTapListener { get; set; }
+		public override bool HasClickHandler => OnPhotoTapListener != null || base.HasClickHandler;
 		internal override void DoClick() { if (OnPhotoTapListener != null) OnPhotoTapListener.OnPhotoTap(this, 0.5f, 0.5f); else base.DoClick(); }
 	}
 	public class PhotoViewAttacher : Java.Lang.Object

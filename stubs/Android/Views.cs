@@ -229,7 +229,7 @@ namespace Android.Views
 			else if (click != null) click(this, EventArgs.Empty);
 			else DefaultClick?.Invoke();
 		}
-		public bool HasClickHandler => onClick != null || click != null || DefaultClick != null;
+		public virtual bool HasClickHandler => onClick != null || click != null || DefaultClick != null || Touch != null;
 		public void PerformClick()
 		{
 			if (Touch == null) { DoClick(); return; }

@@ -94,6 +94,7 @@ namespace Android.Widget
 			set { if (isChecked == value) return; isChecked = value; CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value)); }
 		}
 		internal override void DoClick() { Checked = !Checked; base.DoClick(); }
+		public override bool HasClickHandler => true;
 		public class CheckedChangeEventArgs : EventArgs
 		{
 			private protected CheckedChangeEventArgs() { }
