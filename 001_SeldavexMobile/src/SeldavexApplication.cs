@@ -77,6 +77,7 @@ namespace Seldavex.Mobile
         {
             base.OnCreate();
             instance = this;
+            DeviceAttributes.ApplicationContext = this;
 
             InitializeLogging();
             InitializeFileSystem();

@@ -146,7 +146,8 @@ namespace Android.Webkit
 		public virtual void EvaluateJavascript(string script, IValueCallback resultCallback)
 		{
 			AndroidHost.Record(AndroidHost.Scripts, script);
-			if (resultCallback != null) AndroidHost.Post(() => resultCallback.OnReceiveValue(null));
+			var value = script.Trim().TrimEnd(';') == "navigator.userAgent" ? new Java.Lang.String(System.Text.Json.JsonSerializer.Serialize(Settings.UserAgentString)) : null;
+			if (resultCallback != null) AndroidHost.Post(() => resultCallback.OnReceiveValue(value));
 		}
 		public virtual void GoBack() { if (CanGoBack()) Load(history[--index], false); }
 		public virtual void LoadUrl(string url) => Load(url, true);

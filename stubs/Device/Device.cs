@@ -49,10 +49,14 @@ namespace StandIn
 			AndroidHost.AppAssembly = app;
 			AndroidHost.ResourcesDir = resourcesDir ?? (app == null ? null : Path.Combine(Path.GetDirectoryName(app.Location), "Resources"));
 			AndroidHost.DataDir = dataDir;
+			Directory.CreateDirectory(Path.Combine(dataDir, "files"));
+			Environment.SetEnvironmentVariable("HOME", Path.Combine(dataDir, "files"));
+			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(dataDir, "files"));
 			AndroidHost.Host = this;
 			AndroidHost.MainLoop = loop = new MainLoop(Crash);
 			AndroidHost.Dialogs.Clear();
 			AndroidHost.Popup = null;
+			CookieManager.Instance.RemoveAllCookie();
 			foreach (var l in new[] { AndroidHost.Messages, AndroidHost.Scripts, AndroidHost.Downloads }) AndroidHost.Take(l);
 			var types = Types();
 			activities = types.Where(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract)
@@ -60,9 +64,11 @@ namespace StandIn
 			return Execute(() =>
 			{
 				var at = types.Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract).OrderBy(t => t.GetCustomAttribute<ApplicationAttribute>() == null).FirstOrDefault();
+				AndroidHost.Application = null;
 				if (at != null)
 					AndroidHost.Application = (Application)Activator.CreateInstance(at, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
 						new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer }, null);
+				AndroidHost.Application?.OnCreate();
 				var main = activities.FirstOrDefault(a => a.Attr?.MainLauncher == true);
 				if (main == null) { Print("no MainLauncher activity"); return; }
 				Launch(main.Type, new Intent(Intent.ActionMain) { Component = main.Type }.AddCategory(Intent.CategoryLauncher), null, -1);
@@ -93,7 +99,7 @@ namespace StandIn
 				if (!done.Wait(60000)) Print("! the main loop is blocked");
 			}
 			if (waitMs > 0) Thread.Sleep(waitMs);
-			loop.Settle(150, 5000);
+			loop.Settle(150, 3000);
 			lock (output)
 			{
 				foreach (var m in AndroidHost.Take(AndroidHost.Messages)) { Print("message: " + m); recent.Add("message: " + m); }
@@ -130,7 +136,10 @@ namespace StandIn
 			switch (cmd)
 			{
 				case "screen": Screen(); break;
-				case "tap": v.PerformClick(); break;
+				case "tap":
+					var target = new[] { v }.Concat(Ancestors(v)).FirstOrDefault(x => x.HasClickHandler) ?? v;
+					if (!target.Enabled) Print(arg + " is disabled"); else target.PerformClick();
+					break;
 				case "longtap": if (!v.PerformLongClick()) Print(arg + " has no long-press action"); break;
 				case "type":
 					v.RequestFocus();
@@ -166,7 +175,7 @@ namespace StandIn
 		}
 
 		static IEnumerable<View> Ancestors(View v) { for (var p = v.Parent as View; p != null; p = p.Parent as View) yield return p; }
-		static int IdOf(string name) => name == null ? 0 : name == "home" ? Android.Resource.Id.Home : int.TryParse(name, out var n) ? n : AndroidHost.ResId("Id", name);
+		static int IdOf(string name) => name == null ? 0 : name == "home" ? Android.Resource.Id.Home : int.TryParse(name, out var n) ? n : AndroidHost.AndroidIds.GetValueOrDefault(name, AndroidHost.ResId("Id", name));
 		IEnumerable<View> Roots()
 		{
 			List<Android.App.Dialog> ds;
