@@ -5,8 +5,7 @@ using Seldavex.Mobile.UI;
 namespace Seldavex.Mobile
 {
 	/// <summary>
-	/// The app's activities for ActivityTransitionManager. SheetNavigatorActivityType stays null
-	/// until the sheet navigator activity exists.
+	/// The app's activities for ActivityTransitionManager.
 	/// </summary>
 	public sealed class ActivityTypes : IActivityTypes
 	{
@@ -14,7 +13,7 @@ namespace Seldavex.Mobile
 
 		public Type PreviewActivityType => typeof(PreviewActivity);
 
-		public Type SheetNavigatorActivityType => null;
+		public Type SheetNavigatorActivityType => typeof(SheetNavigatorActivity);
 
 		public Type SignInActivityType => typeof(SlimSignInActivity);
 	}

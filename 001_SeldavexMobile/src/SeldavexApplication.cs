@@ -125,6 +125,25 @@ namespace Seldavex.Mobile
 
         private void LoadTestShims()
         {
+            var actionServer = Test.Shims.TestActionServer.Instance;
+            var context = new WeakReference(ApplicationContext);
+            var discoveryClient = new SlimPortalDiscoveryClient(this.httpClientSessionFactory.CreateClientSession());
+            actionServer.Register(new Test.Shims.TestCore(new Test.Shims.SlimAuthLoginTestShim(this.credentialStorage, slimAuthSavedSession.Value, discoveryClient),
+                                                          new Test.Shim.Android.DeviceInfoFetcher(), new Test.Shims.DeviceNetworkInfoFetcher()));
+            actionServer.Register(new Test.Shims.TestMemory(new Test.Shim.Android.Memory()));
+            actionServer.Register(new Test.Shims.TestStorage(new Test.Shim.Android.Storage(this.sheetImageCacheHelper)));
+            actionServer.Register(new Test.Shims.TestFeatureFlags(new Test.Shim.Android.FeatureFlagHandler(context)));
+            actionServer.Register(new Test.Shims.SlimTestTokenStorage(new Test.Shim.Android.TokenKeychainStorage(context), slimAuthSavedSession.Value));
+            actionServer.Register(new Test.Shims.TestBackgroundRefresh(new Test.Shim.Android.BackgroundFetcher(this.sheetImageCacheHelper, slimAuthSavedSession.Value, this.httpClientSessionFactory, new AndroidPicassoImageFactory(ApplicationContext))));
+            this.httpClientSessionFactory = new Test.Shims.TestHttpClientSessionFactory(actionServer, this.httpClientSessionFactory);
+
+            // The shortcut sign-in saved a session and the shortcut sign-out cleared it: restart from the launcher,
+            // which opens a saved session without a prompt and otherwise shows the sign-in screens.
+            MessageManager.Singleton.GetObservable<TestShimShortcutSignInMessage>().Select(_ => Unit.Default)
+                .Merge(MessageManager.Singleton.GetObservable<TestShimShortcutSignOutMessage>().Select(_ => Unit.Default))
+                .ObserveOnMainThread().Subscribe(_ => (BaseActivity.VisibleActivity as BaseActivity)?.ResetApp());
+
+            actionServer.StartSocketListener(new Test.Shims.SocketListener(), new Test.Shims.SocketClient());
         }
 
         private void InitializeNetworking()

@@ -316,11 +316,9 @@ namespace Seldavex.Mobile.Client
                 var cachedSheetItems = await persistentSheetItemStorage
                     .GetSheetItems(ct, workbook.Id)
                     .ConfigureAwait(false);
-                // hasMorePages is true even though page 0 is the only one; a second fetch would
-                // throw above. The true comes from the shown code; what PagedCollection does with
-                // it is not shown here.
+                // The whole cached list is page 0, the last page.
                 return ((cachedSheetItems != null) ?
-                    Page.Create(cachedSheetItems, isLastPage: false) :
+                    Page.Create(cachedSheetItems, isLastPage: true) :
                     Page.Empty<ISheetItem>());
             });
         }
@@ -334,7 +332,7 @@ namespace Seldavex.Mobile.Client
             {
                 var page = ApplyQueryOnSheetItemCache(cachedSheetItems, query);
                 // Same page-0-only paging as in GetCachedChildCollection.
-                return Page.Create(page, isLastPage: false);
+                return Page.Create(page, isLastPage: true);
             }
             // Null means nothing is stored yet, which callers keep apart from an empty stored
             // list.

@@ -54,7 +54,7 @@ namespace Seldavex.Mobile.Test.Shims
         async Task CreateSlimTestSavedSession(LogonData data)
         {
             var serverUri = new ServerUri(data.Server, data.IsSecure, data.Port);
-            var user = new AuthenticatedUser(data.UserName, data.UserDisplayName, null, null);
+            var user = new AuthenticatedUser(data.UserDisplayName, data.UserName, null, null);
 
             var serverInfo = await portalDiscoveryClient.GetConnectionInfo(serverUri);
             var siteInfo = GetSiteInfoAndCreateCacheFolder(data);

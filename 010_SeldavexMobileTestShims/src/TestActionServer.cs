@@ -177,7 +177,7 @@ namespace Seldavex.Mobile.Test.Shims
             {                
                 var data = shimMessage.Split('#');
                 // Message cannot be null and length must be atleast 4. Message Structure : SHIM#CORE#<shim name>#<action id>#[value,variable]*
-                if (data.Length >= 4 || data[1] == "TESTACKBAR")
+                if (data.Length >= 4 || data.Length > 1 && data[1] == "TESTACKBAR")
                 {
                     // Fix the variable only if there are any
                     Dictionary<string, string> value = new Dictionary<string, string>();

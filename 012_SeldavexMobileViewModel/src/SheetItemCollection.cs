@@ -331,6 +331,16 @@ namespace Seldavex.Mobile.ViewModel
 					getThumbnail
 					? (Func<ISheetItem, CancellationToken, CacheFreshness, Task<IImage>>)itemCollectionModel.GetThumbnailImage
 					: itemCollectionModel.GetImage;
+
+				cachedImage = TryGetCachedImage(itemCollectionModel, item, getThumbnail);
+				if (publishCachedImage && cachedImage != null)
+				{
+					publishImageAction(cachedImage);
+				}
+
+				getImageFunction(item, operationCancellationToken, cacheFreshness).ToObservable()
+					.Catch<IImage, Exception>(CatchExceptionAndReturnNullImage)
+					.Subscribe(publishImageAction);
 			}
 
 			return cachedImage;

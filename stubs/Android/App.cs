@@ -305,6 +305,7 @@ namespace Android.Support.V4.App
 		public abstract FragmentTransaction Remove(Fragment fragment);
 		public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag);
 		public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment);
+		public abstract FragmentTransaction Show(Fragment fragment);
 	}
 	public class ListFragment : Fragment
 	{
@@ -347,6 +348,7 @@ namespace Android.Support.V4.App
 			public override FragmentTransaction Remove(Fragment fragment) => Do('r', 0, fragment, null);
 			public override FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => Do('p', containerViewId, fragment, tag);
 			public override FragmentTransaction Replace(int containerViewId, Fragment fragment) => Do('p', containerViewId, fragment, null);
+			public override FragmentTransaction Show(Fragment fragment) => Do('s', 0, fragment, null);
 		}
 		readonly FragmentActivity activity;
 		readonly Fragment parent;
@@ -397,6 +399,7 @@ namespace Android.Support.V4.App
 						break;
 					case 'r': RemoveF(o.F, r.Stacked); break;
 					case 'h': SetHidden(o.F, true); break;
+					case 's': SetHidden(o.F, false); break;
 				}
 			if (r.Stacked) stack.Add(r);
 			Menus(r);
@@ -410,6 +413,7 @@ namespace Android.Support.V4.App
 					case 'p': RemoveF(o.F, false); foreach (var f in o.Removed) AddF(f, o.Container, f.tag); break;
 					case 'r': AddF(o.F, o.F.containerId, o.F.tag); break;
 					case 'h': SetHidden(o.F, false); break;
+					case 's': SetHidden(o.F, true); break;
 				}
 			Menus(r);
 		}

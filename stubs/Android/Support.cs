@@ -153,7 +153,7 @@ namespace Android.Support.V7.Widget
 		readonly List<OnScrollListener> scroll = new List<OnScrollListener>();
 		readonly SortedDictionary<int, ViewHolder> holders = new SortedDictionary<int, ViewHolder>();
 		readonly List<ViewHolder> pool = new List<ViewHolder>();
-		int first;
+		int first, laidCount;
 		bool laying, again, placed;
 		private protected RecyclerView() { }
 		public RecyclerView(Context context) : base(context) { }
@@ -202,7 +202,7 @@ namespace Android.Support.V7.Widget
 					if (adapter == null) break;
 					Clear();
 					if (lm == null) break;
-					var n = adapter.ItemCount;
+					var n = laidCount = adapter.ItemCount;
 					if (!placed && n > 0) { placed = true; if ((lm as LinearLayoutManager)?.StackFromEnd == true) first = n; }
 					first = Math.Max(0, Math.Min(first, n - Span));
 					lm.OnLayoutChildren(new Recycler(), new State());
@@ -223,6 +223,7 @@ namespace Android.Support.V7.Widget
 		}
 		internal void Rebind(int start, int count, Java.Lang.Object payload)
 		{
+			if (adapter.ItemCount != laidCount) { Layout(); return; }
 			for (int i = start; i < start + count; i++)
 				if (holders.TryGetValue(i, out var h)) adapter.OnBindViewHolder(h, i, payload == null ? new List<Java.Lang.Object>() : new List<Java.Lang.Object> { payload });
 		}
@@ -360,7 +361,12 @@ namespace Android.Support.Design.Widget
 		string text;
 		private Snackbar() { }
 		public static Snackbar Make(Views.View view, int resId, int duration) => Make(view, AndroidHost.String(resId), duration);
-		public static Snackbar Make(Views.View view, string text, int duration) => new Snackbar { text = text, View = new FrameLayout(view?.Context) };
+		public static Snackbar Make(Views.View view, string text, int duration)
+		{
+			var layout = new FrameLayout(view?.Context);
+			layout.AddView(new TextView(view?.Context) { Id = AndroidHost.ResId("Id", "snackbar_text"), Text = text });
+			return new Snackbar { text = text, View = layout };
+		}
 		public void Show() => AndroidHost.Record(AndroidHost.Messages, text);
 		public Views.View View { get; private set; }
 	}

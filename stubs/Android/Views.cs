@@ -111,6 +111,7 @@ namespace Android.Views
 			if (id != 0) v.Id = id;
 			if (a["text"] != null && v is TextView tv) tv.Text = AndroidHost.Text(a["text"]);
 			if (a["hint"] != null && v is TextView th) th.Hint = AndroidHost.Text(a["hint"]);
+			if (a["inputType"] == "textPassword" && v is TextView ti) ti.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationPassword;
 			if (a["contentDescription"] != null) v.ContentDescription = AndroidHost.Text(a["contentDescription"]);
 			if (a["visibility"] != null) v.Visibility = a["visibility"] == "gone" ? ViewStates.Gone : a["visibility"] == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
 			if (a["checked"] != null && v is CompoundButton cb) cb.Checked = a["checked"] == "true";

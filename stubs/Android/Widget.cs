@@ -190,7 +190,7 @@ namespace Android.Widget
 	{
 		string text = "";
 		private protected TextView() { }
-		private protected TextView(Context c) : base(c) { }
+		protected internal TextView(Context c) : base(c) { }
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public virtual int Length() => Text.Length;
@@ -365,7 +365,11 @@ namespace Android.Text.Format
 	public class DateFormat : Java.Lang.Object
 	{
 		private protected DateFormat() { }
-		public static string GetBestDateTimePattern(Java.Util.Locale locale, string skeleton) => skeleton;
+		// The en-US order of the skeleton's fields: month, day, year ("/" between numbers, a space after a named month);
+		// "j" is the 12-hour clock with its marker.
+		public static string GetBestDateTimePattern(Java.Util.Locale locale, string skeleton) => string.Join(", ", skeleton.Split(' ').Select(p => p.Contains(':')
+			? p.Replace("j", "h") + " a"
+			: string.Join(p.Contains("MMM") ? " " : "/", "Mdy".Select(f => new string(f, p.Count(c => c == f))).Where(f => f.Length > 0))));
 	}
 	public class DateUtils : Java.Lang.Object
 	{

@@ -130,6 +130,8 @@ namespace StandIn
 				if (v == null) { Print("no view " + arg); return; }
 				if (!v.IsShown) { Print(arg + " is not shown"); return; }
 				if (!v.Enabled && cmd != "scroll" && cmd != "page") { Print(arg + " is disabled"); return; }
+				if (cmd == "item" || cmd == "longitem" || cmd == "scroll") v = v.Descendants().FirstOrDefault(x => x.IsShown && (x is RecyclerView || x is AdapterView || x is Android.Support.Design.Widget.TabLayout)) ?? v;
+				if (cmd == "check") v = v.Descendants().OfType<CompoundButton>().FirstOrDefault(x => x.IsShown) ?? v;
 			}
 			int n = 0;
 			if ((cmd == "item" || cmd == "longitem" || cmd == "page") && !int.TryParse(rest, out n)) { Print("usage: " + cmd + " ID N"); return; }
@@ -152,6 +154,7 @@ namespace StandIn
 				case "item":
 					if (v is RecyclerView r) { if (!r.PerformItemClick(n)) Print("no item " + n); }
 					else if (v is AdapterView av) { if (!av.PerformItemClick(n)) Print("no item handler"); }
+					else if (v is Android.Support.Design.Widget.TabLayout tl && tl.GetTabAt(n) is { } tab) tab.Select();
 					else Print(arg + " is not a list");
 					break;
 				case "longitem": if (!(v is RecyclerView lr) || !lr.PerformItemLongClick(n)) Print("no long-press action on item " + n); break;
@@ -185,8 +188,7 @@ namespace StandIn
 		View Find(string name)
 		{
 			var id = IdOf(name);
-			if (id == 0) return null;
-			var all = Roots().SelectMany(r => r.Descendants()).Where(x => x.Id == id).ToList();
+			var all = Roots().SelectMany(r => r.Descendants()).Where(x => id != 0 ? x.Id == id : name != null && x.ContentDescription == name).ToList();
 			return all.FirstOrDefault(x => x.IsShown) ?? all.FirstOrDefault();
 		}
 		IEnumerable<StandIn.Menu> Menus() =>
@@ -264,13 +266,13 @@ namespace StandIn
 		}
 		static string Describe(View v)
 		{
-			var name = AndroidHost.ResName("Id", v.Id);
+			var name = AndroidHost.ResName("Id", v.Id) ?? v.ContentDescription;
 			var p = new List<string>();
 			switch (v)
 			{
 				case CompoundButton c: p.Add(c.Checked ? "[x]" : "[ ]"); if (c.Text.Length > 0) p.Add("\"" + c.Text + "\""); break;
 				case EditText e:
-					var secret = (e.InputType & Android.Text.InputTypes.TextVariationPassword) != 0 && e.InputType != Android.Text.InputTypes.TextVariationVisiblePassword;
+					var secret = ((int)e.InputType & 0xff0) == (int)Android.Text.InputTypes.TextVariationPassword;
 					p.Add("\"" + (secret ? new string('*', e.Text.Length) : e.Text) + "\"");
 					if (e.Text.Length == 0 && e.Hint != null) p.Add("hint:\"" + e.Hint + "\"");
 					break;

@@ -14,9 +14,13 @@ namespace StandIn.Server
 
 	public sealed partial class StandInServer
 	{
+		/// <summary>The portal calls received, in order: the method and its params as compact JSON.</summary>
+		public List<string> Calls { get; } = new List<string>();
+
 		void Rpc(Ctx c, string method)
 		{
 			var p = (Query.Parse(c.Body) as JObject)?["params"] as JObject ?? new JObject();
+			Calls.Add(method + " " + p.ToString(Newtonsoft.Json.Formatting.None));
 			switch (method)
 			{
 				case "generatePublicKey":

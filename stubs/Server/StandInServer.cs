@@ -24,6 +24,7 @@ namespace StandIn.Server
 	{
 		HttpListener listener;
 		readonly Dictionary<string, RSA> keys = new Dictionary<string, RSA>();
+		bool refusedOnce;
 
 		public StandInServer(string dataDir = null, int port = 0)
 		{
@@ -215,14 +216,18 @@ namespace StandIn.Server
 		Site TargetSite(Ctx c) => c.QueryAll("target_site").Select(Store.SiteOf).FirstOrDefault(x => x != null);
 
 		/// <summary>The stand-in identity provider: signs in SamlUser (or ?user=) at once, setting the
-		/// session cookie on its redirect to /auth/saml_success, or redirects to /auth/saml_failure.</summary>
+		/// session cookie on its redirect to /auth/saml_success, or redirects to /auth/saml_failure (every other time).</summary>
 		void IdentityProvider(Ctx c)
 		{
 			var user = Store.UserNamed(c.QueryAll("user").FirstOrDefault() ?? SamlUser);
 			var site = TargetSite(c);
 			if (user == null || user.Refused || (site != null && !user.In(site)))
 			{
-				c.Redirect("/auth/saml_failure?reason=" + (user == null ? "unknown_user" : "refused"));
+				// After a refusal the app clears its cookies and comes back: a real IdP then waits on its sign-in page.
+				if (refusedOnce = !refusedOnce)
+					c.Redirect("/auth/saml_failure?reason=" + (user == null ? "unknown_user" : "refused"));
+				else
+					c.Html("Sign in", "Sign in to the identity provider.");
 				return;
 			}
 			var session = Store.NewSession(user, site ?? Store.SiteOf(user.Sites[0]));

@@ -37,6 +37,21 @@ namespace Seldavex.Mobile.Tests
 			return new Transcript(text);
 		}
 
+		// Starts the device and keeps it running: commands go to its standard input ("quit" ends it), what it
+		// prints is appended to output.
+		public Process StartDevice(System.Text.StringBuilder output)
+		{
+			var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Device.dll")}\" --data \"{DataDir}\"")
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+			});
+			process.OutputDataReceived += (_, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
+			process.ErrorDataReceived += (_, __) => { };
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			return process;
+		}
+
 		public void Dispose()
 		{
 			Server.Dispose();

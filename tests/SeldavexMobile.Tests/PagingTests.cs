@@ -50,6 +50,36 @@ namespace Seldavex.Mobile.Tests
 			Assert.StartsWith("https://reports.example.com/t/finance/views/Book/v100?", ((Sheet)views[100]).ViewUrl);
 		}
 
+		// Views and workbooks come from two paged sources and are merged by name, page by page; a type filter asks one source.
+		[Fact]
+		public async Task ViewsAndWorkbooksMergeByNameAcrossPagesAndATypeFilterAsksOneSource()
+		{
+			var asked = new List<string>();
+			ItemPage<T> Page<T>(string kind, int page, int total, Func<int, T> make)
+			{
+				asked.Add(kind + page);
+				var items = Enumerable.Range((page - 1) * 100, Math.Max(0, Math.Min(100, total - (page - 1) * 100))).Select(make).ToList();
+				return new ItemPage<T>(total, 100, page, items);
+			}
+			var fetch = SheetItemFetchingStrategyHelper.CreateMergedPagedCollectionFetcher(
+				(q, page, ct) => Task.FromResult(Page("views", page, 150, i => new Sheet { Name = "s" + i.ToString("000") })),
+				(q, page, ct) => Task.FromResult(Page("workbooks", page, 2, i => new Workbook(new Sheet[0]) { Name = i == 0 ? "a" : "t" })));
+
+			var merged = fetch(null);
+			Assert.Equal(100, await merged.FetchNextPage(CancellationToken.None));
+			Assert.Equal(new[] { "a", "s000" }, new[] { merged[0].Name, merged[1].Name });
+			Assert.True(merged.HasMorePages);
+			Assert.Equal(52, await merged.FetchNextPage(CancellationToken.None));
+			Assert.Equal(new[] { "s149", "t" }, new[] { merged[150].Name, merged[151].Name });
+			Assert.False(merged.HasMorePages);
+			Assert.Equal(new[] { "views1", "workbooks1", "views2" }, asked.Distinct());
+
+			asked.Clear();
+			var workbooks = fetch(new Query(null, new FilterExpression[] { new SheetItemTypeFilterExpression(SheetItemType.Workbook) }, new SortField[0]));
+			Assert.Equal(2, await workbooks.FetchNextPage(CancellationToken.None));
+			Assert.Equal(new[] { "workbooks1" }, asked);
+		}
+
 		[Fact]
 		public async Task EmptyListIsOneLastPage()
 		{

@@ -1,3 +1,4 @@
+using Seldavex.Mobile.Resources;
 using Xunit;
 
 namespace Seldavex.Mobile.Tests
@@ -15,11 +16,10 @@ namespace Seldavex.Mobile.Tests
 				"wait 2000",
 				"screen");
 
-			var first = run.Of("screen");
 			Assert.Contains("activity: SlimSignInActivity", run.Text);
 			Assert.Contains("sign_in_choose_server_fragment_connect Button \"Connect\"", run.Text);
 			Assert.Contains("sign_in_choose_server_fragment_recents_list", run.Text);
-			Assert.Contains("message:", run.Text);
+			Assert.Contains("message: " + Strings.SignInNoServerFound, run.Text);
 		}
 	}
 }

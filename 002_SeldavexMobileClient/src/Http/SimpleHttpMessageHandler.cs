@@ -25,6 +25,13 @@ namespace Seldavex.Mobile.Client.Http
                 // can show a meaningful error message for some common cases to users.
                 throw ex.InnerException;
             }
+            catch (System.Net.Http.HttpRequestException ex) when (ex.HttpRequestError is System.Net.Http.HttpRequestError.NameResolutionError
+                or System.Net.Http.HttpRequestError.ConnectionError or System.Net.Http.HttpRequestError.SecureConnectionError)
+            {
+                // .NET reports these by HttpRequestError, without a WebException inside.
+                throw new WebException(ex.Message, ex, ex.HttpRequestError == System.Net.Http.HttpRequestError.NameResolutionError ? WebExceptionStatus.NameResolutionFailure
+                    : ex.HttpRequestError == System.Net.Http.HttpRequestError.ConnectionError ? WebExceptionStatus.ConnectFailure : WebExceptionStatus.SecureChannelFailure, null);
+            }
 
         }
 

@@ -25,7 +25,7 @@ namespace Seldavex.Mobile.Android.SignIn
     /// Each action routes to InitializeUI, which loads the matching view model from ViewModelStore
     /// using the key in the intent extras; every action except ActionDismissAuth needs that extra.
     /// </summary>
-    [Activity]
+    [Activity(LaunchMode = global::Android.Content.PM.LaunchMode.SingleTask)]
     [IntentFilter(new[] {Intents.ActionChooseServer}, Categories = new[] {"android.intent.category.DEFAULT"})]
     [IntentFilter(new[] {Intents.ActionLocalAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
     [IntentFilter(new[] {Intents.ActionSamlAuth}, Categories = new[] {"android.intent.category.DEFAULT"})]
