@@ -62,7 +62,7 @@ namespace Seldavex.Mobile
                 // A plain sheet starts at its own position in the top-level collection and has no
                 // siblings to choose between.
                 var hasSiblingSheets = false;
-                return PreviewSheetFragment.Create(ViewModelStore.Save(
+                return PreviewSheetFragment.Create(ViewModelStore.Save<Func<IImageViewModel>>(
                     () => new ImageViewModel(position, collection, position, viewModel, hasSiblingSheets, interactiveViewCapabilities, interactCommandHandler, offlineCommandHandler)));
             }
 
@@ -74,7 +74,7 @@ namespace Seldavex.Mobile
                 // the sheet selector.
                 const int childCurrentIndex = 0;
                 var hasSiblingSheets = true;
-                return PreviewWorkbookFragment.Create(ViewModelStore.Save(
+                return PreviewWorkbookFragment.Create(ViewModelStore.Save<Func<IImageViewModel>>(
                     () => new ImageViewModel(position, childCollection, childCurrentIndex, viewModel, hasSiblingSheets, interactiveViewCapabilities, interactCommandHandler, offlineCommandHandler)));
             }
 

@@ -38,7 +38,7 @@ namespace Seldavex.Mobile
             // the container empty.
             if (viewModel is ImageViewModel imageViewModel)
             {
-                var fragment = PreviewImageFragment.Create(ViewModelStore.Save(
+                var fragment = PreviewImageFragment.Create(ViewModelStore.Save<Func<IImageViewModel>>(
                     () => imageViewModel));
                 // On recreation this runs again and replaces the restored child, so the container
                 // never holds two of them.

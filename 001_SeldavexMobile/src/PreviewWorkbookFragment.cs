@@ -47,7 +47,7 @@ namespace Seldavex.Mobile
             // The child image fragment is created only for a concrete ImageViewModel.
             if (viewModel is ImageViewModel imageViewModel)
             {
-                var fragment = PreviewImageFragment.Create(ViewModelStore.Save(
+                var fragment = PreviewImageFragment.Create(ViewModelStore.Save<Func<IImageViewModel>>(
                     () => imageViewModel));
                 ChildFragmentManager.BeginTransaction().Replace(Resource.Id.preview_workbook_fragment, fragment)
                     .Commit();

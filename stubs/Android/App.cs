@@ -67,7 +67,7 @@ namespace Android.App
 		}
 		public void PerformPause() { Resumed = false; Fm?.Dispatch(3); OnPause(); }
 		public void PerformStop() { Fm?.Dispatch(2); OnStop(); }
-		public void PerformDestroy() { Fm?.Dispatch(0); content?.AttachToWindow(false); IsDestroyed = true; }
+		public void PerformDestroy() { Fm?.Dispatch(0); content?.AttachToWindow(false); IsDestroyed = true; lock (AndroidHost.Dialogs) AndroidHost.Dialogs.RemoveAll(d => d.Context == this); }
 		public void PerformNewIntent(Intent intent) => OnNewIntent(intent);
 		public void PerformBackPressed() => OnBackPressed();
 		public void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);

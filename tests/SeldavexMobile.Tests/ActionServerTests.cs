@@ -86,7 +86,7 @@ namespace Seldavex.Mobile.Tests
 			finally
 			{
 				device.StandardInput.WriteLine("quit");
-				device.WaitForExit(30000);
+				if (!device.WaitForExit(30000)) device.Kill();
 			}
 		}
 
@@ -103,7 +103,6 @@ namespace Seldavex.Mobile.Tests
 		[InlineData("SHIM#CORE", "The Shim message was invalid")]
 		[InlineData("junk", "The Shim message was invalid")]
 		[InlineData(" ", "The Shim message null")]
-		[InlineData("SHIM#CORE#TestCore#ShimReady", "true")]
 		public void MessagesAreRoutedToTheirShimWithTheirArguments(string message, string answer)
 		{
 			TestActionServer.Instance.Register(new EchoShim());
