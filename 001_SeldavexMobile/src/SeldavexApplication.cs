@@ -114,6 +114,7 @@ namespace Seldavex.Mobile
         private void LoadSettings()
         {
             UIFeatureFlags.LoadFromSettings(ApplicationContext);
+            UIFeatureFlags.LoadInternalSettingsForNonReleaseBuildsOnly(ApplicationContext);
             LoadCustomerSupportSetting();
         }
 
@@ -258,6 +259,11 @@ namespace Seldavex.Mobile
                     });
                 });
             });
+
+            // The progress screen shows while a link loads and closes after.
+            MessageManager.Singleton.GetObservable<ShowProgressViewMessage>().Select(_ => Intents.ActionShowProgress)
+                .Merge(MessageManager.Singleton.GetObservable<DismissProgressViewMessage>().Select(_ => Intents.ActionDismissProgress))
+                .ObserveOnMainThread().Subscribe(action => BaseActivity.VisibleActivity?.StartActivity(new Intent(action).SetPackage(PackageName)));
             
         }
         private void InitializeSheetImageCacheHelper()

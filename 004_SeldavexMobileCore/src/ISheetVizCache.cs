@@ -12,6 +12,8 @@ namespace Seldavex.Mobile.Core
     /// </summary>
     public interface ISheetVizCache
     {
+        IFolder Folder { get; }
+
         /// <summary>
         /// The document stream is read by the implementation; the caller keeps ownership of it.
         /// </summary>

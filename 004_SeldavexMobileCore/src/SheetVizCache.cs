@@ -28,6 +28,8 @@ namespace Seldavex.Mobile.Core
 			this.sheetVizDocumentCacheFolder = sheetVizDocumentCacheFolder;
 		}
 
+		public IFolder Folder => sheetVizDocumentCacheFolder;
+
 		public async Task SaveVizDocument(string sheetId, long version, Stream document,
 			CancellationToken cancellationToken)
 		{

@@ -289,9 +289,9 @@ namespace Seldavex.Mobile.Core
                     httpListenerContext.Response.AddHeader("Expires", now.AddYears(1).ToString("R"));
                 }
 
-                // The resolved path must stay inside the assets folder, or inside the root folder
-                // for offline views; a path that climbs out with ".." gets an empty response.
-                if (fileContent != null && IsInsideFolder(fileContent.FilePath, assetsFolder != null ? assetsFolder.FolderPath : FileSystem.RootFolder.FolderPath))
+                // The resolved path must stay inside the assets folder, or inside the viz cache
+                // folder for offline views; a path that climbs out with ".." gets an empty response.
+                if (fileContent != null && IsInsideFolder(fileContent.FilePath, assetsFolder != null ? assetsFolder.FolderPath : sheetVizCache.Folder.FolderPath))
                 {
                     using (var fileStream = await fileContent.OpenStream(OpenOption.ReadOnly, CancellationToken.None).ConfigureAwait(false))
                     {

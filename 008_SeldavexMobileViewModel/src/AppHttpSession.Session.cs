@@ -38,6 +38,7 @@ namespace Seldavex.Mobile.ViewModel
             var favoriteStatusService = new FavoriteStatusService(serverPortal);
 
             AppState.Initialize(serverId, siteIdentifier);
+            CommentsCacheManager.Initialize();
             InteractiveViewFavoriteManagerFactory.Singleton.Initialize(serverPortal, favoriteStatusService);
             CommentsViewModelFactory.Singleton.Initialize(serverPortal);
             SheetCommandHandlerFactory.Init(serverInfo.AuthInfo.Version.MobileApiVersion);
@@ -84,6 +85,7 @@ namespace Seldavex.Mobile.ViewModel
                 InteractiveViewFavoriteManagerFactory.Singleton.Reset();
                 CommentsViewModelFactory.Singleton.Reset();
                 AppState.Reset();
+                CommentsCacheManager.Reset();
             };
 
             return new SlimSessionViewModel(serverInfo, repository, capabilities, signOut, selectSite);

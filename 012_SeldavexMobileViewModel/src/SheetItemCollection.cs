@@ -462,20 +462,23 @@ namespace Seldavex.Mobile.ViewModel
 		}
 
 		/// <summary>
-		/// Requests the item's thumbnail again, publishing the cached one, each time the image cache
-		/// reports the item updated, and at once unless ignoreCurrentCacheData is set.
+		/// Publishes the item's cached thumbnail each time the image cache reports the item updated,
+		/// and at once unless ignoreCurrentCacheData is set. Nothing is fetched: the cache already
+		/// holds the new image, and a fetch would itself report an update.
 		/// </summary>
 		public IDisposable SubscribeToItemImageCacheUpdates(ISheetItem item, int index, bool ignoreCurrentCacheData = false)
 		{
-			var cancellation = new CancellationDisposable();
 			var updates = itemImageCacheUpdated.Where(sheetId => sheetId == item.Id);
 			if (!ignoreCurrentCacheData)
 			{
 				updates = updates.StartWith(item.Id);
 			}
 
-			var subscription = updates.Subscribe(_ => RequestItemThumbnailImage(index, cancellation.Token, CacheFreshness.Recent, publishCachedImage: true));
-			return new CompositeDisposable(subscription, cancellation);
+			var itemCollectionModel = this.itemCollectionModel;
+			return updates
+				.Select(_ => TryGetCachedImage(itemCollectionModel, item, true))
+				.Where(image => image != null)
+				.Subscribe(image => itemImageLoadedSubject.OnNext(new ItemImageLoadedEventArgs(index, image)));
 		}
 
 		private void OnErrorRaised(Exception error)

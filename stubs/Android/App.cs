@@ -163,7 +163,7 @@ namespace Android.App
 			readonly List<string> headers = new List<string>();
 			private protected Request() { }
 			public Request(Android.Net.Uri uri) { this.uri = uri; }
-			public virtual Request AddRequestHeader(string header, string value) { headers.Add(header); return this; }
+			public virtual Request AddRequestHeader(string header, string value) { headers.Add(header + ": " + value); return this; }
 			public virtual Request SetNotificationVisibility(DownloadVisibility visibility) => this;
 			public override string ToString() => uri + (headers.Count > 0 ? " (headers: " + string.Join(", ", headers) + ")" : "");
 		}

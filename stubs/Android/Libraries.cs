@@ -72,6 +72,7 @@ namespace Square.Picasso
 				try
 				{
 					using var s = Path.StartsWith("http") ? Picasso.Http.GetStreamAsync(Path).GetAwaiter().GetResult()
+						: Path.StartsWith("file:///android_asset/") ? Android.Content.Res.AssetManager.Instance.Open(Path.Substring(22))
 						: File.Exists(Path.Replace("file://", "")) ? File.OpenRead(Path.Replace("file://", "")) : null;
 					b = s == null ? null : BitmapFactory.DecodeStream(s);
 				}
@@ -241,6 +242,7 @@ namespace GalaSoft.MvvmLight.Helpers
 			{
 				updating = true;
 				try { BindingPath.Set(m, o, convert != null ? convert(v) : v is TTarget t ? t : v == null ? default(TTarget) : typeof(TTarget) == typeof(string) ? (object)v.ToString() : System.Convert.ChangeType(v, typeof(TTarget))); }
+				catch (InvalidCastException) when (convert == null) { } // left for the converter that the caller sets next
 				finally { updating = false; }
 			}
 			callback?.Invoke();

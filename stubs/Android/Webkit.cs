@@ -1,4 +1,5 @@
-// Stands in for Android.Webkit of Mono.Android: the web view fetches pages over HTTP itself (redirects asked of its client, cookies kept in CookieManager), records scripts and renders nothing.
+// Stands in for Android.Webkit of Mono.Android: the web view fetches pages over HTTP itself (redirects asked of its client, cookies kept in CookieManager),
+// runs the page's <script>s and evaluated scripts in Jint (location.href, window.open, postMessage, setTimeout, its JavaScript interfaces), records scripts and renders nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -146,9 +147,38 @@ namespace Android.Webkit
 		public virtual void EvaluateJavascript(string script, IValueCallback resultCallback)
 		{
 			AndroidHost.Record(AndroidHost.Scripts, script);
-			var value = script.Trim().TrimEnd(';') == "navigator.userAgent" ? new Java.Lang.String(System.Text.Json.JsonSerializer.Serialize(Settings.UserAgentString)) : null;
-			if (resultCallback != null) AndroidHost.Post(() => resultCallback.OnReceiveValue(value));
+			var value = Script(script);
+			if (resultCallback != null) AndroidHost.Post(() => resultCallback.OnReceiveValue(value == null ? null : new Java.Lang.String(value)));
 		}
+		Jint.Engine js;
+		int page;
+		const string Prelude = "var window = this, __on = [];" +
+			"var location = { get href() { return __url(); }, set href(u) { __go(String(u)); } };" +
+			"var navigator = { userAgent: __ua };" +
+			"function setTimeout(f, ms) { __later(f, ms || 0); }" +
+			"window.addEventListener = function (t, f) { if (t === 'message') __on.push(f); };" +
+			"window.postMessage = function (d) { setTimeout(function () { for (var i = 0; i < __on.length; i++) __on[i]({ data: d }); }, 0); };" +
+			"window.open = function (u) { location.href = u; };";
+		void NewPage()
+		{
+			var at = ++page;
+			var e = js = new Jint.Engine();
+			e.SetValue("__url", new Func<string>(() => Url)).SetValue("__ua", Settings.UserAgentString)
+				.SetValue("__go", new Action<string>(u => AndroidHost.Post(() => { if (at == page) Follow(new System.Uri(new System.Uri(Url), u).ToString()); })))
+				.SetValue("__later", new Action<Jint.Native.JsValue, double>((f, ms) => Task.Delay((int)ms).ContinueWith(_ => AndroidHost.Post(() => { if (at == page) lock (e) try { e.Invoke(f); } catch (System.Exception) { } }))));
+			foreach (var i in Interfaces) e.SetValue(i.Key, i.Value);
+			e.Execute(Prelude);
+			foreach (Match m in Regex.Matches(Content ?? "", "<script>(.*?)</script>", RegexOptions.Singleline)) Script(m.Groups[1].Value);
+		}
+		string Script(string script)
+		{
+			var e = js;
+			if (e == null) return null;
+			lock (e)
+				try { var r = e.SetValue("__r", e.Evaluate(script)).Evaluate("JSON.stringify(__r)"); return r is Jint.Native.JsString ? r.ToString() : null; }
+				catch (System.Exception) { return null; }
+		}
+		void Follow(string url) { if (!client.ShouldOverrideUrlLoading(this, new WebRequest(url))) Load(url, true); }
 		public virtual void GoBack() { if (CanGoBack()) Load(history[--index], false); }
 		public virtual void LoadUrl(string url) => Load(url, true);
 		public virtual void OnPause() { }
@@ -224,6 +254,7 @@ namespace Android.Webkit
 				if (code >= 400) client.OnReceivedHttpError(this, new WebRequest(url), new WebResourceResponse(code, resp?.ReasonPhrase ?? "Not Found"));
 				if (push) { history.RemoveRange(index + 1, history.Count - index - 1); history.Add(url); index++; }
 				else if (index >= 0) history[index] = url;
+				NewPage();
 				Progress = 100;
 				client.OnPageFinished(this, url);
 				return;

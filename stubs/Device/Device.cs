@@ -52,6 +52,8 @@ namespace StandIn
 			Directory.CreateDirectory(Path.Combine(dataDir, "files"));
 			Environment.SetEnvironmentVariable("HOME", Path.Combine(dataDir, "files"));
 			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(dataDir, "files"));
+			Directory.CreateDirectory(Path.Combine(dataDir, "cache"));
+			Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(dataDir, "cache"));
 			AndroidHost.Host = this;
 			AndroidHost.MainLoop = loop = new MainLoop(Crash);
 			AndroidHost.Dialogs.Clear();
@@ -164,7 +166,7 @@ namespace StandIn
 					break;
 				case "scroll": if (v is RecyclerView sr) sr.PerformScroll(rest == "up" ? -100 : 100); else Print(arg + " does not scroll"); break;
 				case "page": if (v is ViewPager vp) vp.SetCurrentItem(n, true); else Print(arg + " is not a pager"); break;
-				case "menu": Menu(arg); break;
+				case "menu": Menu(rest == null ? arg : arg + " " + rest); break;
 				case "dialog": Dialog(arg + (rest == null ? "" : " " + rest)); break;
 				case "back": Back(); break;
 				case "open":
@@ -172,6 +174,10 @@ namespace StandIn
 					Route(null, new Intent(Intent.ActionView, Android.Net.Uri.Parse(arg)).AddCategory(Intent.CategoryBrowsable).AddFlags(ActivityFlags.NewTask), -1);
 					break;
 				case "shake": Android.Hardware.SensorManager.Shake(); break;
+				case "js":
+					var wv = Roots().SelectMany(r => r.Descendants()).OfType<WebView>().LastOrDefault(x => x.IsShown);
+					if (wv == null) Print("no web view"); else wv.EvaluateJavascript(line.Substring(3), null);
+					break;
 				case "quit": foreach (var e in stack.ToArray().Reverse()) Destroy(e); stack.Clear(); Quit = true; break;
 				default: Print("unknown command: " + line); break;
 			}
@@ -194,17 +200,19 @@ namespace StandIn
 		IEnumerable<StandIn.Menu> Menus() =>
 			new[] { AndroidHost.Popup }.Concat(Roots().SelectMany(r => r.Descendants()).OfType<Android.Support.Design.Widget.NavigationView>().Select(x => (StandIn.Menu)x.Menu))
 				.Append(Current?.OptionsMenu).Where(m => m != null);
-		StandIn.MenuItem MenuItem(string name) { var id = IdOf(name); return id == 0 ? null : Menus().Select(m => m.All().FirstOrDefault(i => i.ItemId == id)).FirstOrDefault(i => i != null); }
+		// An item is named by its id name, or by its title when it has no id (items added in code).
+		static Func<StandIn.MenuItem, bool> Named(string name) { var id = IdOf(name); return i => id != 0 ? i.ItemId == id : name != null && string.Equals(i.Title, name, StringComparison.OrdinalIgnoreCase); }
+		StandIn.MenuItem MenuItem(string name) => Menus().Select(m => m.All().FirstOrDefault(Named(name))).FirstOrDefault(i => i != null);
 		void Menu(string name)
 		{
 			if (name == null) { foreach (var m in Menus()) Print("menu: " + Items(m)); return; }
 			var id = IdOf(name);
-			var menu = Menus().FirstOrDefault(m => m.All().Any(i => i.ItemId == id));
-			var item = menu?.All().First(i => i.ItemId == id);
+			var menu = Menus().FirstOrDefault(m => m.All().Any(Named(name)));
+			var item = menu?.All().First(Named(name));
 			if (item != null && (!item.Visible || !item.Enabled)) { Print(name + " is not available"); return; }
-			if (id == 0) { Print("no menu item " + name); return; }
+			if (id == 0 && item == null) { Print("no menu item " + name); return; }
 			if (menu != null && menu != Current.OptionsMenu) menu.Select(item);
-			else if (!Current.PerformOptionsItemSelected(id) && item == null) Print("no menu item " + name);
+			else if (!Current.PerformOptionsItemSelected(item?.ItemId ?? id) && item == null) Print("no menu item " + name);
 		}
 		static string Items(StandIn.Menu m) => string.Join(", ", m.All().Where(i => i.Visible).Select(i => (i.Name ?? "-") + " \"" + i.Title + "\"" + (i.Checkable ? i.Checked ? " [x]" : " [ ]" : "") + (i.Enabled ? "" : " disabled")));
 		void Dialog(string name)
@@ -350,7 +358,7 @@ namespace StandIn
 			stack.Add(e);
 			a.PerformCreate(null);
 			e.State = 1;
-			if (!a.IsFinishing) { a.PerformStart(); e.State = 3; a.PerformResume(); e.State = 4; }
+			if (!a.IsFinishing) { a.PerformStart(); e.State = 3; a.PerformResume(); e.State = 4; lock (output) recent.Add("shown: " + t.Name); }
 			if (prev != null && prev.State == 3) { prev.A.PerformStop(); prev.State = 2; }
 		}
 		void Remove(Activity a)

@@ -1,6 +1,6 @@
 // Stands in for the reporting server's offline viz export: GET {sitePrefix}/vizql/offlineviz/{sheetId}
 // answers the view as an HTML document with the headers X-Static-Asset-Version and
-// X-Static-Asset-Urls; GET of each asset URL answers a zip of the assets under it.
+// X-Static-Asset-Urls; GET of each asset URL answers a zip of the assets under it, each in a folder.
 using System;
 using System.Globalization;
 using System.IO;
@@ -35,8 +35,8 @@ namespace StandIn.Server
 					var png = Images.Chart(Math.Clamp(Arg("w", 320) * ratio, 1, 1024), Math.Clamp(Arg("h", 480) * ratio, 1, 1024), view.Id);
 					c.Headers["X-Static-Asset-Version"] = AssetVersion;
 					c.Headers["X-Static-Asset-Urls"] = AssetUrl;
-					c.Html(view.Name, view.Workbook.Name + " / " + view.Name, 200, "<link rel=\"stylesheet\" href=\"" + AssetUrl + "/viz.css\"><script src=\"" + AssetUrl
-						+ "/viz.js\"></script><img class=\"viz\" src=\"data:image/png;base64," + Convert.ToBase64String(png) + "\">");
+					c.Html(view.Name, view.Workbook.Name + " / " + view.Name, 200, "<link rel=\"stylesheet\" href=\"" + AssetUrl + "/css/viz.css\"><script src=\"" + AssetUrl
+						+ "/js/viz.js\"></script><img class=\"viz\" src=\"data:image/png;base64," + Convert.ToBase64String(png) + "\">");
 				}
 				return true;
 			}
@@ -44,7 +44,7 @@ namespace StandIn.Server
 				return false;
 			var zip = new MemoryStream();
 			using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-				foreach (var (name, text) in new[] { ("viz.css", "img.viz{width:100%;height:auto}body{margin:0;font-family:sans-serif}"), ("viz.js", "document.title += ' (offline)';") })
+				foreach (var (name, text) in new[] { ("css/viz.css", "img.viz{width:100%;height:auto}body{margin:0;font-family:sans-serif}"), ("js/viz.js", "document.title += ' (offline)';") })
 					using (var w = new StreamWriter(archive.CreateEntry(name).Open(), new UTF8Encoding(false)))
 						w.Write(text);
 			c.Bytes(zip.ToArray(), "application/zip");

@@ -155,8 +155,8 @@ namespace StandIn.Server
 				Snapshot(c, int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), m.Groups[2].Success);
 			else if ((m = Regex.Match(path, "^/userimages/([0-9]+)$")).Success)
 				UserImage(c, int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture));
-			else if (path.StartsWith("/views/", StringComparison.Ordinal))
-				ViewPage(c, path.Substring("/views/".Length));
+			else if (path.StartsWith("/views/", StringComparison.Ordinal) || path.StartsWith("/authoring/", StringComparison.Ordinal))
+				ViewPage(c, path.Substring(path.IndexOf('/', 1) + 1));
 			else if (path == Setting("loginUrl") || path == "/vizportal/api/saml" || path == Setting("siteSamlUrl"))
 				c.Redirect("/idp/sso" + c.QueryString);
 			else if (path == "/idp/sso")
@@ -405,10 +405,30 @@ namespace StandIn.Server
 				c.Html("Not found", "There is no view " + path + ".", 404);
 				return;
 			}
-			var who = Principal(c)?.User.DisplayName;
-			c.Html(view.Name, view.Workbook.Name + " / " + view.Name + " (" + view.Project.Name + ", " + view.Owner.DisplayName + ")" + (who != null ? "; signed in as " + who : ""),
-				200, "<img src=\"" + (site.UrlName.Length == 0 ? "" : "/t/" + site.UrlName) + "/thumb/views/" + view.Id + "\" alt=\"" + WebUtility.HtmlEncode(view.Name) + "\">");
+			var who = Principal(c)?.User;
+			if (who == null)
+				c.Redirect("/auth/signin?path=" + Uri.EscapeDataString(c.Path));
+			else if (parts.Length > 2 && parts[2] == "data")
+				c.Html(view.Name + " data", "Underlying data of " + view.Name, 200, "<a href=\"data.csv?download=true\">Download</a>");
+			else
+				c.Html(view.Name, view.Workbook.Name + " / " + view.Name + " (" + view.Project.Name + ", " + view.Owner.DisplayName + "); signed in as " + who.DisplayName,
+					200, "<img src=\"" + (site.UrlName.Length == 0 ? "" : "/t/" + site.UrlName) + "/thumb/views/" + view.Id + "\" alt=\"" + WebUtility.HtmlEncode(view.Name) + "\">"
+					+ "<script>" + PageScript.Replace("NAME", JsonConvert.SerializeObject(view.Name)).Replace("PATH", view.Path).Replace("OWNER", who == view.Owner ? "true" : "false") + "</script>");
 		}
+
+		// The viz page's own script: its config, the command executor that answers the app's toolbar requests,
+		// the in-page sheet switch and authoring launch, and the "completed" message once rendered.
+		const string PageScript = @"var tsConfig = { current_sheet_name: NAME, current_sheet_type: 'worksheet', allow_authoring: OWNER, previewMode: false, isPublic: false };
+var seldavex = { ApiCommandExecutor: { state: { canUndo: false, canRedo: false, isPaused: false, canRefreshData: true, canShowShare: true, canShowCustomViews: true,
+    canShowDownload: true, canShowDataAlert: true, canShowSubscribe: true, canShowPerformance: true },
+  installResponderOverride: function (f) { this.respond = f; },
+  execute: function (name) {
+    if (name === 'api.ToggleUpdates') this.state.isPaused = !this.state.isPaused;
+    if (this.respond) this.respond({ get_name: function () { return name; } }, JSON.stringify({ 'api.commandResult': 'api.success', 'api.commandData': this.state }));
+  } } };
+var tab = { SessionServerCommands: { switchToViz: function (p) { location.href = location.href.replace(/\/views\/[^?]*/, '/views/' + p); } },
+  AckbarEventsHelper: { get: function () { return { add_newLayoutId: function () { }, onAuthoringLaunchRequested: function () { window.open('/authoring/PATH'); } }; } } };
+setTimeout(function () { window.postMessage('seldavex.completed', '*'); }, 500);";
 
 		/// <summary>One request and its reply, sent by Send.</summary>
 		sealed class Ctx

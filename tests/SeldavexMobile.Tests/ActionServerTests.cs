@@ -13,7 +13,7 @@ namespace Seldavex.Mobile.Tests
 	public class ActionServerTests
 	{
 		// One message a connection, as the test tool sends it; retried while the app's listener is not up yet.
-		static string Send(string message)
+		internal static string Send(string message)
 		{
 			for (var tries = 0; ; tries++)
 			{
@@ -29,7 +29,7 @@ namespace Seldavex.Mobile.Tests
 			}
 		}
 
-		static string Until(Func<string> read, Func<string, bool> done)
+		internal static string Until(Func<string> read, Func<string, bool> done)
 		{
 			var text = read();
 			for (var i = 0; i < 20 && !done(text); i++) { Thread.Sleep(500); text = read(); }
@@ -79,7 +79,7 @@ namespace Seldavex.Mobile.Tests
 				Assert.DoesNotContain("Test Shim forcing", Device("refresh viewCollectionViewSheetNavigatorId"));
 
 				Assert.Equal("Logout", Send("TestCore#Logout"));
-				Assert.Contains("sign_in_choose_server_fragment_server_name", Until(() => Device("screen"), s => s.Contains("SlimSignInActivity")));
+				Assert.Contains("sign_in_choose_server_fragment_server_name", Until(() => Device("screen"), s => s.Contains("sign_in_choose_server_fragment_server_name")));
 				Assert.Equal("Shim not found: Nope", Send("Nope#Logon"));
 				Assert.StartsWith("#EXCEPTION#", Send("TestCore#Nope"));
 			}
