@@ -60,8 +60,7 @@ namespace Seldavex.Mobile.Client
 
         public static bool SupportsZoomReload(this Version mobileApiVersion)
         {
-            // This tests OAuthVersion (2.0), not ZoomReloadVersion (2.2).
-            return mobileApiVersion >= MobileApiVersion.OAuthVersion;
+            return mobileApiVersion >= MobileApiVersion.ZoomReloadVersion;
         }
 
         public static bool SupportsUnifiedApi(Version mobileApiVersion)

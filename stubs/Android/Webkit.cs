@@ -172,8 +172,8 @@ namespace Android.Webkit
 		}
 		string Script(string script)
 		{
+			if (js == null) NewPage(); // a web view that loaded nothing yet holds a blank page
 			var e = js;
-			if (e == null) return null;
 			lock (e)
 				try { var r = e.SetValue("__r", e.Evaluate(script)).Evaluate("JSON.stringify(__r)"); return r is Jint.Native.JsString ? r.ToString() : null; }
 				catch (System.Exception) { return null; }

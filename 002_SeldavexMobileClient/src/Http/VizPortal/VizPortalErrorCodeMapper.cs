@@ -39,8 +39,7 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
                     return new VizPortalException(errors, ClientErrorCode.SiteSuspended);
                 case VizPortalErrorCode.UserLoginFailedUnlicensedOnSite:
                     return new VizPortalException(errors, ClientErrorCode.SiteUnlicensedForUser);
-                // The Kerberos single sign-on failure maps to KerberosLoginFailed, the only case
-                // whose client name differs from the server name.
+                // The Kerberos single sign-on failure maps to KerberosAuthenticationFailed.
                 case VizPortalErrorCode.KerberosSsoFailure:
                     return new VizPortalException(errors, ClientErrorCode.KerberosAuthenticationFailed);
                 case VizPortalErrorCode.CommentingPermissionsDenied:
