@@ -950,6 +950,8 @@ namespace Seldavex.Mobile
 
         public void LaunchAuthoring(string url)
         {
+            // The handler goes with the native toolbar, which authoring hides: pages load plainly, not by sheet switch.
+            WebView.SetSheetCommandHandler(null);
             LoadUrl(url);
         }
 

@@ -34,8 +34,10 @@ namespace StandIn
 		public bool Quit { get; private set; }
 		public List<string> Outside { get; } = new List<string>();
 
-		public Device(string dataDir = null, string resourcesDir = null, Assembly app = null)
+		readonly bool tablet;
+		public Device(string dataDir = null, string resourcesDir = null, Assembly app = null, bool tablet = false)
 		{
+			this.tablet = tablet;
 			this.dataDir = Path.GetFullPath(dataDir ?? Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N")));
 			this.resourcesDir = resourcesDir;
 			this.app = app;
@@ -70,6 +72,7 @@ namespace StandIn
 				if (at != null)
 					AndroidHost.Application = (Application)Activator.CreateInstance(at, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
 						new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer }, null);
+				if (tablet && at != null) AndroidHost.Application.Resources.Configuration.ScreenLayout = Android.Content.Res.ScreenLayout.SizeLarge;
 				AndroidHost.Application?.OnCreate();
 				var main = activities.FirstOrDefault(a => a.Attr?.MainLauncher == true);
 				if (main == null) { Print("no MainLauncher activity"); return; }

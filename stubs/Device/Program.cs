@@ -8,9 +8,10 @@ namespace StandIn
 		static int Main(string[] args)
 		{
 			string data = "device-data", res = null;
-			for (int i = 0; i + 1 < args.Length; i += 2)
-				if (args[i] == "--data") data = args[i + 1]; else if (args[i] == "--resources") res = args[i + 1];
-			using var device = new Device(data, res);
+			bool tablet = false;
+			for (int i = 0; i < args.Length; i++)
+				if (args[i] == "--tablet") tablet = true; else if (i + 1 < args.Length && args[i] == "--data") data = args[++i]; else if (i + 1 < args.Length && args[i] == "--resources") res = args[++i];
+			using var device = new Device(data, res, tablet: tablet);
 			Console.Write(device.Start());
 			string line;
 			while ((line = Console.ReadLine()) != null)

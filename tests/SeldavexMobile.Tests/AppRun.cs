@@ -20,9 +20,11 @@ namespace Seldavex.Mobile.Tests
 
 		public string Address => "127.0.0.1:" + Server.Port;
 
+		public bool Tablet { get; init; }
+
 		public Transcript Device(params string[] commands)
 		{
-			var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Device.dll")}\" --data \"{DataDir}\"")
+			var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Device.dll")}\" --data \"{DataDir}\"" + (Tablet ? " --tablet" : ""))
 			{
 				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
 			};

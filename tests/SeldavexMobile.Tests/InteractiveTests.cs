@@ -107,6 +107,20 @@ namespace Seldavex.Mobile.Tests
 		}
 
 		[Fact]
+		public void EditOnATabletWithAuthoringOnOpensTheAuthoringPageAndBackLeavesIt()
+		{
+			using var app = new AppRun { Tablet = true };
+			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(app.DataDir, "shared_prefs"));
+			System.IO.File.WriteAllText(System.IO.Path.Combine(app.DataDir, "shared_prefs", "com.seldavex.mobile_preferences.json"), "{\"uiAuthoring\":true}");
+			var run = Open(app, 1, Interactive("menu action_custom_overflow_menu", "tap action_edit", "wait 1500", "screen", "back", "wait 1500", "screen Left"));
+
+			Assert.Contains("WebView url:http://" + app.Address + "/authoring/Superstore/Overview?", run.Of("screen"));
+			Assert.DoesNotContain("action_edit", run.Of("screen"));
+			Assert.Contains("WebView url:http://" + app.Address + "/views/Superstore/Overview?", run.Of("screen Left"));
+			Assert.Contains("action_edit \"Edit\"", run.Of("screen Left"));
+		}
+
+		[Fact]
 		public void ViewDataLinkOpensTheDataViewAndItsExportGoesToTheDownloadManagerWithTheSessionCookie()
 		{
 			using var app = new AppRun();
