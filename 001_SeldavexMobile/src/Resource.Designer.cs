@@ -912,10 +912,6 @@ namespace Seldavex.Mobile {
             // aapt resource value: 0x7f0d0118
             public const int visible = 2131558680;
             
-            public const int action_sort = 2131558703;
-            
-            public const int action_filter = 2131558704;
-            
             // aapt resource value: 0x7f0d0055
             public const int withText = 2131558485;
             

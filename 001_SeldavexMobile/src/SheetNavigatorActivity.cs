@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
 using Android.App;
@@ -9,22 +8,18 @@ using Android.Support.Design.Widget;
 using Android.Views;
 using Seldavex.Mobile.Core;
 using Seldavex.Mobile.Domain;
-using Seldavex.Mobile.Resources;
 using Seldavex.Mobile.UI;
 using Seldavex.Mobile.ViewModel;
-using PopupMenu = Android.Support.V7.Widget.PopupMenu;
 
 namespace Seldavex.Mobile
 {
 	/// <summary>
 	/// The collection screen after sign-in: Favorites, Recents and All tabs over the sheet grid,
-	/// with search, sort and filter from the toolbar and the app drawer.
+	/// with search from the toolbar and the app drawer.
 	/// </summary>
 	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
 	public class SheetNavigatorActivity : BaseActivity, ISheetNavigatorCallbacks, ISearchOverlayContainer, IErrorViewFragmentContainer
 	{
-		static readonly FieldIdentifier[] FilterFields = { FieldIdentifier.ProjectName, FieldIdentifier.OwnerName, FieldIdentifier.Tag, FieldIdentifier.Format };
-
 		ISheetNavigatorViewModel viewModel;
 		SheetNavigatorFragment sheetNavigatorFragment;
 		ErrorViewFragment errorViewFragment;
@@ -87,12 +82,6 @@ namespace Seldavex.Mobile
 				case Resource.Id.action_search:
 					OpenSearch();
 					return true;
-				case Resource.Id.action_sort:
-					ShowSortOptions();
-					return true;
-				case Resource.Id.action_filter:
-					ShowFilterFields();
-					return true;
 			}
 			return base.OnOptionsItemSelected(item);
 		}
@@ -130,64 +119,6 @@ namespace Seldavex.Mobile
 			// Detaching the search bar clears the search and hides the overlay.
 			AppBar.RemoveView(searchBar);
 			searchBar = null;
-		}
-
-		void ShowSortOptions()
-		{
-			var sortOptions = viewModel.GetSearchBarViewModel().CreateSortOptionsViewModel();
-			sortOptions.SortChanged.Subscribe(sortField => viewModel.GetSearchBarViewModel().SortField = sortField);
-			var fields = sortOptions.AllSortableFields;
-			var directions = new[] { SortDirection.Ascending, SortDirection.Descending };
-			ShowPopup(
-				fields.Select(SortField.GetDisplayName).Concat(new[] { Strings.SortDirectionAscendingTitle, Strings.SortDirectionDescendingTitle }),
-				index =>
-				{
-					if (index < fields.Count)
-						sortOptions.SetSortField(fields[index]);
-					else
-						sortOptions.SetSortDirection(directions[index - fields.Count]);
-				});
-		}
-
-		void ShowFilterFields()
-		{
-			var searchBarViewModel = viewModel.GetSearchBarViewModel();
-			var filterFields = new FilterFieldsViewModel(FilterFields, searchBarViewModel.Filters, searchBarViewModel.RemoveFilter);
-			// A field that has a filter shows its value; choosing it removes the filter.
-			ShowPopup(
-				filterFields.FilterFields.Select((field, i) => filterFields.GetFieldLabel(i)
-					+ (filterFields.GetFilterForField(i) is FieldValueFilter filter ? ": " + filter.FieldValue.Label : "")),
-				index =>
-				{
-					if (!(filterFields.GetFilterForField(index) is FieldValueFilter filter && filterFields.DeleteFilter(filter)))
-						ShowFieldValues(searchBarViewModel.CreateFilterFieldValuesVieModel(filterFields.FilterFields[index]));
-				});
-		}
-
-		void ShowFieldValues(FilterFieldValuesViewModel fieldValues)
-		{
-			var values = fieldValues.FieldValuesCollectionViewModel;
-			fieldValues.FieldSelected.Take(1).Subscribe(viewModel.GetSearchBarViewModel().AddFilter);
-			Action show = () => ShowPopup(
-				Enumerable.Range(0, values.Count).Select(values.GetItem).Select(value => value.Label + (value.Count != null ? " (" + value.Count + ")" : "")),
-				values.SelectItem);
-			if (values.Count > 0 || !values.HasMorePages)
-			{
-				show();
-				return;
-			}
-			values.PageAdded.Take(1).ObserveOnMainThread().Subscribe(_ => show());
-			values.FetchNextPage();
-		}
-
-		void ShowPopup(System.Collections.Generic.IEnumerable<string> items, Action<int> selected)
-		{
-			var popup = new PopupMenu(this, Toolbar);
-			var index = 0;
-			foreach (var item in items)
-				popup.Menu.Add(0, index++, 0, item);
-			popup.MenuItemClick += (sender, e) => selected(e.Item.ItemId);
-			popup.Show();
 		}
 
 		#region ISheetNavigatorCallbacks

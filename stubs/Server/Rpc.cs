@@ -98,12 +98,6 @@ namespace StandIn.Server
 						Store.AddReferences(r, slice);
 					}
 					break;
-				case "getFieldValues":
-					r = FieldValues(s, p);
-					break;
-				case "getProjects":
-					r = Projects(s, p);
-					break;
 				case "getUsers":
 					Func<User, string, object[]> uv = (x, f) => f == "username" ? new object[] { x.Username } : f == "displayName" || f == "name" ? new object[] { x.DisplayName } : f == "id" ? new object[] { x.Id } : null;
 					var users = Query.Where(Store.Users.Where(x => x.In(s.Site)), p["filter"], uv, x => new[] { x.Username, x.DisplayName });
@@ -219,59 +213,6 @@ namespace StandIn.Server
 		}
 
 		static IEnumerable<string> Text(Item i) => new[] { i.Name, i.Workbook?.Name, i.Owner.DisplayName, i.Owner.Username, i.Project.Name }.Concat(i.Tags);
-
-		JObject FieldValues(Session s, JObject p)
-		{
-			var type = (string)p["resourceType"];
-			var source = type == "workbook" ? Store.Workbooks : type == "view" ? Store.Views : Store.Workbooks.Concat(Store.Views);
-			var items = Query.Where(source.Where(i => i.Site == s.Site), p["resourceCountFilter"], (i, f) => Values(i, f, s.User), Text);
-			Func<Item, IEnumerable<(string value, string label)>> of;
-			switch (((string)p["field"])?.ToLowerInvariant())
-			{
-				case "owner": case "ownerid": case "ownername": case "group": of = i => new[] { (Str(i.Owner.Id), i.Owner.DisplayName) }; break;
-				case "project": case "projectid": case "projectname": of = i => new[] { (Str(i.Project.Id), i.Project.Name) }; break;
-				case "tags": case "tag": of = i => i.Tags.Select(t => (t, t)); break;
-				case "workbook": case "workbookid": case "parentworkbook": of = i => new[] { (Str((i.Workbook ?? i).Id), (i.Workbook ?? i).Name) }; break;
-				default: of = i => new (string, string)[0]; break;
-			}
-			var match = (string)p["labelMatchText"] ?? "";
-			var groups = items.SelectMany(of).GroupBy(x => x).Select(g => (g.Key.value, g.Key.label, count: g.Count()))
-				.Where(g => g.label.IndexOf(match, StringComparison.CurrentCultureIgnoreCase) >= 0).OrderBy(g => g.label, StringComparer.CurrentCultureIgnoreCase);
-			var r = Query.Page(groups, p["page"], out var slice);
-			r["fieldValues"] = new JArray(slice.Select(g => new JObject { ["value"] = g.value, ["label"] = g.label, ["count"] = g.count }));
-			return r;
-		}
-
-		JObject Projects(Session s, JObject p)
-		{
-			Func<Project, string, object[]> pv = (x, f) =>
-			{
-				switch (f?.ToLowerInvariant())
-				{
-					case "name": return new object[] { x.Name };
-					case "id": return new object[] { x.Id };
-					case "parentprojectid": return new object[] { x.Parent ?? 0 };
-					case "toplevelproject": return new object[] { x.Parent == null };
-					case "ownerid": return new object[] { x.Owner.Id };
-					case "owner": case "ownername": return new object[] { x.Owner.DisplayName };
-					case "createdat": return new object[] { x.CreatedAt };
-					case "description": return new object[] { x.Description };
-					default: return null;
-				}
-			};
-			var projects = Query.Where(Store.Projects.Where(x => x.Site == s.Site), p["filter"], pv, x => new[] { x.Name, x.Description });
-			var r = Query.Page(Query.Order(projects, p["order"], pv, ("name", true)), p["page"], out var slice);
-			r["projects"] = new JArray(slice.Select(x => new JObject
-			{
-				["id"] = Str(x.Id), ["name"] = x.Name, ["parentProjectId"] = x.Parent, ["viewCount"] = Store.Views.Count(v => v.Project == x),
-				["workbookCount"] = Store.Workbooks.Count(w => w.Project == x), ["description"] = x.Description, ["ownerId"] = Str(x.Owner.Id),
-				["createdAt"] = Store.Iso(x.CreatedAt), ["topLevelProject"] = x.Parent == null, ["childProjectCount"] = Store.Projects.Count(y => y.Parent == x.Id),
-				["datasourceCount"] = 0, ["controlledPermissionsEnabled"] = false
-			}));
-			r["users"] = new JArray(slice.Select(x => x.Owner).Distinct().Select(o => new JObject { ["id"] = Str(o.Id), ["username"] = o.Username,
-				["displayName"] = o.DisplayName, ["domainName"] = "local", ["hasServerDisplay"] = false, ["readOnly"] = true }));
-			return r;
-		}
 
 		JObject Recents(Session s, JObject p, Func<Item, string, object[]> values)
 		{

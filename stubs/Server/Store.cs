@@ -17,7 +17,7 @@ namespace StandIn.Server.Model
 		public bool In(Site site) => site != null && Sites.Contains(site.UrlName);
 	}
 
-	public sealed class Project { public int Id; public int? Parent; public Site Site; public string Name, Description = ""; public User Owner; public DateTime CreatedAt; }
+	public sealed class Project { public int Id; public Site Site; public string Name; }
 
 	/// <summary>A workbook (Type "workbook", Views filled) or a view (Type "view", Workbook set).</summary>
 	public sealed class Item
@@ -64,8 +64,7 @@ namespace StandIn.Server
 				Users.Add(new User { Id = (int)u["id"], Username = (string)u["username"], Password = (string)u["password"], DisplayName = (string)u["displayName"],
 					Sites = u["sites"].Select(x => (string)x).ToList(), Admin = (bool?)u["admin"] ?? false, Refused = (bool?)u["refused"] ?? false });
 			foreach (var p in c["projects"])
-				Projects.Add(new Project { Id = (int)p["id"], Parent = (int?)p["parent"], Site = SiteOf((string)p["site"]), Name = (string)p["name"],
-					Description = (string)p["description"] ?? "", Owner = UserNamed((string)p["owner"]), CreatedAt = Date(p["createdAt"]) });
+				Projects.Add(new Project { Id = (int)p["id"], Site = SiteOf((string)p["site"]), Name = (string)p["name"] });
 			foreach (var w in c["workbooks"])
 			{
 				var wb = new Item { Type = "workbook", Id = (int)w["id"], Name = (string)w["name"], Site = SiteOf((string)w["site"]), Project = Projects.First(p => p.Id == (int)w["project"]),

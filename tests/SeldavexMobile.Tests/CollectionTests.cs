@@ -44,23 +44,15 @@ namespace Seldavex.Mobile.Tests
 		}
 
 		[Fact]
-		public void SearchSortAndFilterNarrowAndOrderTheList()
+		public void SearchNarrowsTheListAndANoMatchShowsTheEmptyState()
 		{
 			using var app = new AppRun();
-			var run = SignedIn(app, "item sheet_navigator_tabs 2", "wait 2000", "menu action_search", "type search_bar_text Region 0", "wait 2000", "screen",
-				"type search_bar_text zzzz", "wait 2000", "screen Nothing", "type search_bar_text", "wait 2000",
-				"menu action_sort", "dialog Descending", "wait 2000", "screen Sorted",
-				"menu action_filter", "dialog Tag", "wait 2000", "dialog hr (4)", "wait 2000", "screen Filtered");
+			var run = SignedIn(app, "item sheet_navigator_tabs 2", "wait 2000", "screen Menu", "menu action_search", "type search_bar_text Region 0", "wait 2000", "screen",
+				"type search_bar_text zzzz", "wait 2000", "screen Nothing");
 
+			Assert.Contains("menu: action_search \"Search\"", run.Of("screen Menu"));
 			Assert.Equal(Enumerable.Range(1, 9).Select(i => "Region 0" + i), Names(run.Of("screen")));
 			Assert.Contains("No Results Found", run.Of("screen Nothing"));
-			var store = app.Server.Store;
-			lock (store)
-			{
-				var items = store.Views.Concat(store.Workbooks).Where(i => i.Site.UrlName == "").ToList();
-				Assert.Equal(Sorted(items.Select(i => i.Name).ToArray()).Reverse().Take(12), Names(run.Of("screen Sorted")));
-				Assert.Equal(Sorted(items.Where(i => i.Tags.Contains("hr")).Select(i => i.Name).ToArray()).Reverse(), Names(run.Of("screen Filtered")));
-			}
 		}
 
 		[Fact]
