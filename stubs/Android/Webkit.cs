@@ -1,5 +1,5 @@
 // Stands in for Android.Webkit of Mono.Android: the web view fetches pages over HTTP itself (redirects asked of its client, cookies kept in CookieManager),
-// runs the page's <script>s and evaluated scripts in Jint (location.href, window.open, postMessage, setTimeout, its JavaScript interfaces), records scripts and renders nothing.
+// runs the page's <script>s and evaluated scripts in Jint (location.href, window.open, postMessage, setTimeout, document.title, history.replaceState, its JavaScript interfaces), records scripts and renders nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -158,13 +158,17 @@ namespace Android.Webkit
 			"function setTimeout(f, ms) { __later(f, ms || 0); }" +
 			"window.addEventListener = function (t, f) { if (t === 'message') __on.push(f); };" +
 			"window.postMessage = function (d) { setTimeout(function () { for (var i = 0; i < __on.length; i++) __on[i]({ data: d }); }, 0); };" +
-			"window.open = function (u) { location.href = u; };";
+			"window.open = function (u) { location.href = u; };" +
+			"var document = { get title() { return __title(); }, set title(t) { __retitle(String(t)); } };" +
+			"var history = { replaceState: function (s, t, u) { __replace(String(u)); } };";
 		void NewPage()
 		{
 			var at = ++page;
 			var e = js = new Jint.Engine();
 			e.SetValue("__url", new Func<string>(() => Url)).SetValue("__ua", Settings.UserAgentString)
 				.SetValue("__go", new Action<string>(u => AndroidHost.Post(() => { if (at == page) Follow(new System.Uri(new System.Uri(Url), u).ToString()); })))
+				.SetValue("__title", new Func<string>(() => Title)).SetValue("__retitle", new Action<string>(t => { if (at == page) Title = t; }))
+				.SetValue("__replace", new Action<string>(u => { if (at == page && index >= 0) InPage(history[index] = OriginalUrl = Url = new System.Uri(new System.Uri(Url), u).ToString()); }))
 				.SetValue("__later", new Action<Jint.Native.JsValue, double>((f, ms) => Task.Delay((int)ms).ContinueWith(_ => AndroidHost.Post(() => { if (at == page) lock (e) try { e.Invoke(f); } catch (System.Exception) { } }))));
 			foreach (var i in Interfaces) e.SetValue(i.Key, i.Value);
 			e.Execute(Prelude);
@@ -178,6 +182,8 @@ namespace Android.Webkit
 				try { var r = e.SetValue("__r", e.Evaluate(script)).Evaluate("JSON.stringify(__r)"); return r is Jint.Native.JsString ? r.ToString() : null; }
 				catch (System.Exception) { return null; }
 		}
+		// An in-page navigation (the address replaced by the page's script) starts no load; like the web view of the app's era it reports the page finished.
+		void InPage(string url) { var at = page; AndroidHost.Post(() => { if (at == page) client.OnPageFinished(this, url); }); }
 		void Follow(string url) { if (!client.ShouldOverrideUrlLoading(this, new WebRequest(url))) Load(url, true); }
 		public virtual void GoBack() { if (CanGoBack()) Load(history[--index], false); }
 		public virtual void LoadUrl(string url) => Load(url, true);

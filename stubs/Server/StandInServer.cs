@@ -413,11 +413,13 @@ namespace StandIn.Server
 			else
 				c.Html(view.Name, view.Workbook.Name + " / " + view.Name + " (" + view.Project.Name + ", " + view.Owner.DisplayName + "); signed in as " + who.DisplayName,
 					200, "<img src=\"" + (site.UrlName.Length == 0 ? "" : "/t/" + site.UrlName) + "/thumb/views/" + view.Id + "\" alt=\"" + WebUtility.HtmlEncode(view.Name) + "\">"
-					+ "<script>" + PageScript.Replace("NAME", JsonConvert.SerializeObject(view.Name)).Replace("PATH", view.Path).Replace("OWNER", who == view.Owner ? "true" : "false") + "</script>");
+					+ "<script>" + PageScript.Replace("NAME", JsonConvert.SerializeObject(view.Name)).Replace("PATH", view.Path).Replace("OWNER", who == view.Owner ? "true" : "false")
+						.Replace("VIEWS", JsonConvert.SerializeObject(view.Workbook.Views.ToDictionary(v => v.Path, v => v.Name))) + "</script>");
 		}
 
 		// The viz page's own script: its config, the command executor that answers the app's toolbar requests,
-		// the in-page sheet switch and authoring launch, and the "completed" message once rendered.
+		// the in-page sheet switch (a view of the same workbook is shown without a reload, as a viz page does; another one is loaded)
+		// and authoring launch, and the "completed" message once rendered.
 		const string PageScript = @"var tsConfig = { current_sheet_name: NAME, current_sheet_type: 'worksheet', allow_authoring: OWNER, previewMode: false, isPublic: false };
 var seldavex = { ApiCommandExecutor: { state: { canUndo: false, canRedo: false, isPaused: false, canRefreshData: true, canShowShare: true, canShowCustomViews: true,
     canShowDownload: true, canShowDataAlert: true, canShowSubscribe: true, canShowPerformance: true },
@@ -426,9 +428,17 @@ var seldavex = { ApiCommandExecutor: { state: { canUndo: false, canRedo: false, 
     if (name === 'api.ToggleUpdates') this.state.isPaused = !this.state.isPaused;
     if (this.respond) this.respond({ get_name: function () { return name; } }, JSON.stringify({ 'api.commandResult': 'api.success', 'api.commandData': this.state }));
   } } };
-var tab = { SessionServerCommands: { switchToViz: function (p) { location.href = location.href.replace(/\/views\/[^?]*/, '/views/' + p); } },
+var views = VIEWS;
+function completed() { setTimeout(function () { window.postMessage('seldavex.completed', '*'); }, 500); }
+var tab = { SessionServerCommands: { switchToViz: function (p) {
+    var url = location.href.replace(/\/views\/[^?]*/, '/views/' + p);
+    if (!views.hasOwnProperty(p)) { location.href = url; return; }
+    tsConfig.current_sheet_name = document.title = views[p];
+    history.replaceState(null, views[p], url);
+    completed();
+  } },
   AckbarEventsHelper: { get: function () { return { add_newLayoutId: function () { }, onAuthoringLaunchRequested: function () { window.open('/authoring/PATH'); } }; } } };
-setTimeout(function () { window.postMessage('seldavex.completed', '*'); }, 500);";
+completed();";
 
 		/// <summary>One request and its reply, sent by Send.</summary>
 		sealed class Ctx

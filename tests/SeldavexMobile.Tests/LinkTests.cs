@@ -17,20 +17,23 @@ namespace Seldavex.Mobile.Tests
 	public class LinkTests
 	{
 		[Fact]
-		public void ALinkOpensItsViewOnceSignedInAndIsRefusedBefore()
+		public void ALinkIsRefusedBeforeSignInOpensItsViewAfterAndBackFromASecondLinkReachesTheCollection()
 		{
 			using var app = new AppRun();
 			var link = "open seldavex://" + app.Address + "/views/Superstore/Overview";
 			var run = app.Device(link, "wait 500", "screen Out", "dialog OK",
 				"type sign_in_choose_server_fragment_server_name http://" + app.Address, "tap sign_in_choose_server_fragment_connect", "wait 1500",
 				"type sign_in_local_auth_fragment_username ann", "type show_hide_password_edit_text ann-pass", "tap sign_in_local_auth_fragment_sign_in", "wait 2500",
-				link, "wait 1000", "screen", "back", "screen Back", "open seldavex://" + app.Address + "/views/Superstore", "screen NoPath");
+				link, "wait 1000", "screen", "back", "screen Back",
+				"open seldavex://" + app.Address + "/views/Superstore/Product", "wait 1500", "screen Second", "back", "screen Left", "open seldavex://" + app.Address + "/views/Superstore", "screen NoPath");
 			Assert.Contains("activity: SlimSignInActivity", run.Of("screen Out"));
 			Assert.Contains("dialog: \"" + Strings.DeepLinkNotSignedInError + "\"", run.Of("screen Out"));
 			Assert.Contains("activity: InteractiveActivity", run.Of("screen"));
 			Assert.Contains("url:http://" + app.Address + "/views/Superstore/Overview?", run.Of("screen"));
 			Assert.Contains("shown: ProgressActivity", run.Of("screen"));
 			Assert.Contains("activity: SheetNavigatorActivity", run.Of("screen Back"));
+			Assert.Matches("url:http://" + app.Address + "/views/Superstore/Product\\?\\S* title:\"Product\"", run.Of("screen Second"));
+			Assert.Contains("activity: SheetNavigatorActivity", run.Of("screen Left"));
 			Assert.Contains("activity: SheetNavigatorActivity", run.Of("screen NoPath"));
 			Assert.DoesNotContain("dialog:", run.Of("screen NoPath"));
 		}
