@@ -180,8 +180,8 @@ namespace Seldavex.Mobile.Android.SignIn
 
         /// <summary>
         /// Creates a new RecentServersViewModel and selection subscription on each call.
-        /// UpdateConnectionViewModel calls it again without disposing the earlier
-        /// recentsSelectedSubscription.
+        /// UpdateConnectionViewModel calls it again; the earlier recentsSelectedSubscription is
+        /// disposed first.
         /// </summary>
         public void ConfigureRecentsList(View view)
         {
@@ -192,6 +192,7 @@ namespace Seldavex.Mobile.Android.SignIn
 
             recentServersViewModel = new RecentServersViewModel(serverConnectionViewModel.RecentServers, true);
 
+            recentsSelectedSubscription.Dispose();
             recentsSelectedSubscription = new CompositeDisposable
             {
                 recentServersViewModel.ServerSelected.Subscribe(HandleServerSelection),
