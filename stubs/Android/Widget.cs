@@ -41,13 +41,16 @@ namespace Android.Widget
 		private protected ArrayAdapter() { }
 		public ArrayAdapter(Context context, int resource, int textViewResourceId) : this(context, resource, textViewResourceId, new List<T>()) { }
 		public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, (IList)objects) { }
+		public void Add(T item) => items.Add(item);
 	}
 	public class ArrayAdapter : BaseAdapter
 	{
 		readonly int resource, textId;
-		readonly IList items;
+		// The platform copies the given list into its own, so later changes to the caller's list are not seen.
+		private protected readonly IList items;
 		private protected ArrayAdapter() { }
-		private protected ArrayAdapter(Context c, int resource, int textId, IList items) { Context = c; this.resource = resource; this.textId = textId; this.items = items; }
+		private protected ArrayAdapter(Context c, int resource, int textId, IList items) { Context = c; this.resource = resource; this.textId = textId; this.items = new ArrayList(items); }
+		public void Clear() => items.Clear();
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
 			var v = convertView ?? LayoutInflater.From(Context).Inflate(resource, parent, false);

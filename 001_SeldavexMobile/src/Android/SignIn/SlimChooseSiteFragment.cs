@@ -137,10 +137,16 @@ namespace Seldavex.Mobile.Android.SignIn
         {
             viewModel = newViewModel;
 
-            // Refilling the same list instance keeps the adapter bound. The spinner is cleared
+            // The adapter itself is refilled with the new sites. The spinner is cleared
             // only after the new sites are shown.
             siteList.Clear();
             siteList.AddRange(viewModel.Sites);
+            var siteAdapter = (ArrayAdapter<Site>)siteListAdapter;
+            siteAdapter.Clear();
+            foreach (var site in siteList)
+            {
+                siteAdapter.Add(site);
+            }
             siteListAdapter.NotifyDataSetChanged();
             cleanUpSpinningProgressBar();
         }
