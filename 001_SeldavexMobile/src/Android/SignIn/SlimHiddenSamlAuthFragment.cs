@@ -83,7 +83,7 @@ namespace Seldavex.Mobile.Android.SignIn
             authenticationViewModel.Back();
             FragmentManager.PopBackStack();
 
-            args.IsHandled = false;
+            args.IsHandled = true;
         }
 
         #endregion
