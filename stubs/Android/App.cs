@@ -148,7 +148,8 @@ namespace Android.App
 			ContentView?.AttachToWindow(false);
 			Dismissed?.Invoke();
 		}
-		public void Cancel() { cancel?.OnCancel(this); Dismiss(); }
+		public event EventHandler CancelEvent;
+		public void Cancel() { cancel?.OnCancel(this); CancelEvent?.Invoke(this, EventArgs.Empty); Dismiss(); }
 		public virtual Window Window { get; } = Window.Create();
 	}
 	public class DownloadManager : Java.Lang.Object

@@ -42,12 +42,14 @@ namespace Seldavex.Mobile.Tests
 		}
 
 		[Fact]
-		public void SiteSamlAsksForTheUserNameAndRefusesAnUnknownOne()
+		public void SiteSamlAsksForTheUserNameBackLeavesItAndAnUnknownOneIsRefused()
 		{
 			using var app = new AppRun();
 			app.Server.AuthenticationTypes = new List<string> { "SiteSaml" };
-			var run = app.Device(Connect(app).Concat(new[] { "screen", "type textFieldSiteSamlUsernameId nobody", "dialog OK", "wait 1500" })
+			var run = app.Device(Connect(app).Concat(new[] { "back", "wait 1000", "screen Back" }).Concat(Connect(app))
+				.Concat(new[] { "screen", "type textFieldSiteSamlUsernameId nobody", "dialog OK", "wait 1500" })
 				.Concat(Connect(app)).Concat(new[] { "type textFieldSiteSamlUsernameId sam", "dialog OK", "wait 2000", "screen" }).ToArray());
+			Assert.Contains("sign_in_choose_server_fragment_connect Button", run.Of("screen Back"));
 			Assert.Contains("textFieldSiteSamlUsernameId EditText \"\" hint:\"Username\"", run.Text);
 			Assert.Contains("message: " + Strings.UnknownError, run.Text);
 			Assert.True(SignedIn(app, "sam", ""));

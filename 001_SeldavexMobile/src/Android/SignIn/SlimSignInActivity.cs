@@ -506,8 +506,9 @@ namespace Seldavex.Mobile.Android.SignIn
                 dialog.SetView(usernameField, paddingVertical, paddingHorizontal, paddingVertical, paddingHorizontal);
 
                 dialog.SetOnShowListener(new SiteSamlUsernameDialogButtonsDecorator());
-                // Tapping outside does not dismiss the dialog, so the only way out is OK or
-                // Cancel, and the view model always receives a result or a Back.
+                // Tapping outside does not dismiss the dialog, and the back key counts as Cancel, so
+                // the view model always receives a result or a Back.
+                dialog.CancelEvent += (sender, e) => siteSamlUsernameViewModel.Back();
                 dialog.SetCanceledOnTouchOutside(false);
                 dialog.Show();
             });
