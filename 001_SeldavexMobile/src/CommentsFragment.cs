@@ -47,6 +47,7 @@ namespace Seldavex.Mobile
         bool ignoreTextChanged;
 
         List<Binding> bindings = new List<Binding>();
+        Dictionary<TextView, EventHandler<View.TouchEventArgs>> touchHandlers = new Dictionary<TextView, EventHandler<View.TouchEventArgs>>();
 
         public override void OnAttach(global::Android.Content.Context context)
         {
@@ -413,7 +414,7 @@ namespace Seldavex.Mobile
                 // Runs together with the context menu. The Up event that ends the long press which
                 // opened the menu is swallowed, so the TextView does not also treat it as a click.
                 // Every Down clears the flag so later taps behave normally.
-                textView.Touch += (sender, e) =>
+                EventHandler<View.TouchEventArgs> touchHandler = (sender, e) =>
                 {
                     if (e.Event.Action == MotionEventActions.Up && showingMenu)
                     {       
@@ -426,6 +427,12 @@ namespace Seldavex.Mobile
                     }
                     ((TextView)sender).OnTouchEvent(e.Event);
                 };
+                if (touchHandlers.TryGetValue(textView, out var previousTouchHandler))
+                {
+                    textView.Touch -= previousTouchHandler;
+                }
+                touchHandlers[textView] = touchHandler;
+                textView.Touch += touchHandler;
             }
             
             var user = holder.FindCachedViewById<ImageView>(Resource.Id.comment_item_user_image);
