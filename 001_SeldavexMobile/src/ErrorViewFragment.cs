@@ -73,8 +73,8 @@ namespace Seldavex.Mobile
             collection = fragmentContainer.GetSheetItemCollection();
             if (collection == null)
             {
-                // With no collection no subscriptions are made, but OnDestroyView and the refresh
-                // handler still use collection.
+                // With no collection no subscriptions are made, and OnDestroyView and the refresh
+                // handler skip collection.
                 return;
             }
             
@@ -172,7 +172,7 @@ namespace Seldavex.Mobile
                 eventHandler => swipeRefreshLayout.Refresh -= eventHandler)
                     .Subscribe(_ => 
                     {
-                        collection.RequestRefresh(CancellationToken.None);
+                        collection?.RequestRefresh(CancellationToken.None);
                         // The spinner is stopped right away, without waiting for the refresh to
                         // finish.
                         swipeRefreshLayout.Refreshing = false;
@@ -191,7 +191,7 @@ namespace Seldavex.Mobile
             collectionChangedSubscription.Dispose();
             // This fragment disposes the collection it got from the container, so the collection
             // must not be used after the view is destroyed.
-            collection.Dispose();
+            collection?.Dispose();
             base.OnDestroyView();
         }
 	}
