@@ -5,6 +5,7 @@ using Android.Content;
 using Android.Runtime;
 using Android.Util;
 using Android.Support.V7.Widget;
+using Seldavex.Mobile.Core;
 using Seldavex.Mobile.ViewModel;
 
 namespace Seldavex.Mobile
@@ -60,6 +61,7 @@ namespace Seldavex.Mobile
                 handlerToAdd => QueryTextChange += handlerToAdd,
                 handlerToRemove => QueryTextChange -= handlerToRemove)
                 .Throttle(TimeSpan.FromMilliseconds(500))
+                .ObserveOnMainThread()
                 .Subscribe(queryEventArgs =>
                 {
                     // Inform the view model of the new query
