@@ -67,12 +67,12 @@ namespace Seldavex.Mobile
 			collection = sheetNavigatorCallback.GetSheetItemCollection();
 			InitRecyclerView(Context);
 
-			// This subscription is not kept in the disposable, so it is never disposed here.
-			collection.ItemSelected
+			// This subscription is kept in the disposable together with the others.
+			var itemSelectedSubscription = collection.ItemSelected
 				.Subscribe(HandleSheetSelected);
 
 			RetainInstance = true;
-			subscription.Disposable = new CompositeDisposable { InitRefreshSubscriptions(), ConfigureFavoriteStatusError(), ConfigureNextPageFetchError() };
+			subscription.Disposable = new CompositeDisposable { itemSelectedSubscription, InitRefreshSubscriptions(), ConfigureFavoriteStatusError(), ConfigureNextPageFetchError() };
 
 			return swipeRefreshLayout;
 		}
@@ -202,7 +202,7 @@ namespace Seldavex.Mobile
 			// and its collection are disposed.
 			recyclerView.SetAdapter(null);
 			Utilities.SafeDispose(ref adapter);
-			subscription.Dispose();
+			subscription.Disposable = null;
 			base.OnDestroyView();
 		}
 	}
