@@ -163,8 +163,8 @@ namespace Seldavex.Mobile
 
 		void BindDataViewHolder(RecyclerView.ViewHolder holder, int itemIndex, IList<Java.Lang.Object> payloads)
 		{
-			// Empty payloads mean a full bind; non-empty ones carry a single image or favourite
-			// update.
+			// Empty payloads mean a full bind; non-empty ones carry image or favourite
+			// updates.
 			if (payloads == null || payloads.Count == 0)
 			{
 				ISheetItem sheet = pagedDataSourceViewModel.GetItem(itemIndex);
@@ -221,9 +221,8 @@ namespace Seldavex.Mobile
 						if (viewHolder == null) break;
 
 						viewHolder.SetImage(itemImageHolder.Image);
-						// Only the first recognised payload is applied; any later ones in the same
-						// batch are ignored.
-						return;
+						// Every recognised payload in the batch is applied in order.
+						continue;
 					}
 
 					var itemFavoriteObject = item as ItemFavoriteStatusObject;
@@ -233,7 +232,7 @@ namespace Seldavex.Mobile
 						if (viewHolder == null) break;
 
 						viewHolder.FavoriteStatusView.IsFavorite = itemFavoriteObject.IsFavorite;
-						return;
+						continue;
 					}
 				}
 			}
