@@ -17,6 +17,8 @@ namespace Seldavex.Mobile
         readonly ISubject<string> launchExportViewSubject = new Subject<string>();
         public IObservable<string> LaunchExportViewNotification => launchExportViewSubject.AsObservable();
 
+		const string UrlKey = "url";
+
 		string url;
 
 		public ViewDataFragment() : base() 
@@ -30,11 +32,18 @@ namespace Seldavex.Mobile
             }
 
 			this.url = url;
+			var args = new Bundle();
+			args.PutString(UrlKey, url);
+			Arguments = args;
 		}
 
 		public override void OnCreate (Bundle savedInstanceState)
 		{
 			base.OnCreate (savedInstanceState);
+			if (url == null)
+			{
+				url = Arguments?.GetString(UrlKey);
+			}
             //Request Options menu to add refresh action bar
             HasOptionsMenu = true;
 		}
@@ -57,7 +66,7 @@ namespace Seldavex.Mobile
 		{
 			var view = base.OnCreateView(inflater, container, savedInstanceState);
             // This runs after base.OnCreateView so WebView already exists; url must have been set
-            // by the constructor that takes it.
+            // by the constructor that takes it or restored from the fragment arguments.
             InitializeWebView();
             return view;
 		}
