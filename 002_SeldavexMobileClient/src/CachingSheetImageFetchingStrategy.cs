@@ -135,8 +135,7 @@ namespace Seldavex.Mobile.Client
 		        throw new ArgumentNullException("item");
 
 			// Either disposing this instance or the caller's token cancels the request.
-			var cancellation = CancellationTokenSource.CreateLinkedTokenSource(this.instanceCancellation, cancellationToken).Token;
-			if(cancellation.IsCancellationRequested)
+			if(this.instanceCancellation.IsCancellationRequested || cancellationToken.IsCancellationRequested)
 				return CreateCancelledTask<IImage>();
 
             var sheet = item.PrimarySheet;
@@ -154,12 +153,15 @@ namespace Seldavex.Mobile.Client
 		    // image or with the fetch error.
 		    var asyncSubject = new AsyncSubject<IImage>();
 
-		    var request = new ImageRequest(sheet, cacheFreshness, cancellation, asyncSubject);
+		    var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(this.instanceCancellation, cancellationToken);
+		    var request = new ImageRequest(sheet, cacheFreshness, cancellationSource.Token, asyncSubject);
 
             // This is where we add a new image request into our 'queue'
 		    this.requests.OnNext(request);
 
-            return asyncSubject.ToTask();
+            var task = asyncSubject.ToTask();
+            task.ContinueWith(_ => cancellationSource.Dispose(), TaskContinuationOptions.ExecuteSynchronously);
+            return task;
         }
 
 	    private async Task<IImage> ProcessImageRequest(Sheet sheet, CacheFreshness cacheFreshness, CancellationToken cancellationToken)
