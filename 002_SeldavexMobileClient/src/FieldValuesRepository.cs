@@ -92,9 +92,8 @@ namespace Seldavex.Mobile.Client
                         var projectsPage = await getNestedProjects(projectsQuery, page + 1, cancellationToken); // 0 vs 1 offset
                         projectsPage = new ItemPage<Project>(projectsPage.TotalCount, projectsPage.PageSize, projectsPage.PageNumber, NestedProjectsHelper.HierarchicalizeProjects(projectsPage.Items));
                         var filteredValues = projectsPage.Items.Select(item => new FieldValue(item.Identifier, item.Name, item.ViewCount + item.WorkbookCount)).ToList();
-                        // TotalCount is set to this page's item count after hierarchy building,
-                        // not the server's total.
-                        return new ItemPage<FieldValue>(filteredValues.Count, projectsPage.PageSize, projectsPage.PageNumber, filteredValues);
+                        // TotalCount carries the server's total so later pages are still fetched.
+                        return new ItemPage<FieldValue>(projectsPage.TotalCount, projectsPage.PageSize, projectsPage.PageNumber, filteredValues);
                     }
                     );
             }
