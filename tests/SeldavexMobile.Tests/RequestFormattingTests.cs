@@ -15,6 +15,7 @@ namespace Seldavex.Mobile.Tests
 		static void AssertPost(HttpRequestMessage request, string method, string expectedBody)
 		{
 			Assert.Equal(HttpMethod.Post, request.Method);
+			Assert.Equal("application/json", request.Content.Headers.ContentType.MediaType);
 			Assert.Equal("https://reports.example.com/vizportal/api/web/v1/" + method, request.RequestUri.AbsoluteUri);
 			var body = JObject.Parse(request.Content.ReadAsStringAsync().Result);
 			Assert.True(JToken.DeepEquals(JObject.Parse(expectedBody), body), body.ToString());

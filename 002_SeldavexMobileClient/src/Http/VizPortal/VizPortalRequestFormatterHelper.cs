@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text;
 
 namespace Seldavex.Mobile.Client.Http.VizPortal
 {
@@ -47,9 +48,8 @@ namespace Seldavex.Mobile.Client.Http.VizPortal
             // Every method is a POST that asks for JSON back.
             var request = new HttpRequestMessage(HttpMethod.Post, methodUri);
             SetAcceptApplicationJson(request);
-            // StringContent uses its default content type here rather than setting
-            // application/json.
-            var content = new StringContent(jsonContent);
+            // StringContent is given application/json as its content type here.
+            var content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
             request.Content = content;
 
             return request;
