@@ -67,6 +67,7 @@ namespace Seldavex.Mobile.Client
 			Log.Debug ("HttpSiteSamlUriResolver", "Getting site saml info for {0} in {1}", username, this.serverUri);
 
 			var clientSession = createClientSession ();
+			using (clientSession as IDisposable) {
 			
 			// StorageServerSettings.SamlServiceEntityId
 			var serverRequestMessage = new ServerSettingsRequestMessage (serverUri);
@@ -118,6 +119,7 @@ namespace Seldavex.Mobile.Client
 			// Return the whole URI even if we only use the AbsolutePath and Query
 			// The other pieces may be important later.
 			return new Tuple<string, Uri> (siteSamlLoginInfo.SiteName, uriBuilder.Uri);
+			}
 		}
 	}
 }
