@@ -229,6 +229,11 @@ namespace Seldavex.Mobile.Client
                         var url = await this.siteCredentialSource.GetAuthenticationUrl(
                             authenticationUrl, cts.Token).ConfigureAwait(false);
 
+                        if (url.IsCancelledByUser)
+                        {
+                            return null;
+                        }
+
                         loginResult = await this.CoreSamlAuthenticate(
                             cts.Token,
                             url.Result,
