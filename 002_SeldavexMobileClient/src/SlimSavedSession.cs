@@ -89,7 +89,7 @@ namespace Seldavex.Mobile.Client
                     }
                     // When the saved session has no site, the site is taken from the separately
                     // stored authentication result if one exists.
-                    if (result.Site == null)
+                    if (result != null && result.Site == null)
                     {
                         var serializedAuthResult = GetStoredSetting(AuthenticationResultKey);
                         if (serializedAuthResult != null)
