@@ -462,11 +462,13 @@ namespace Seldavex.Mobile.ViewModel
         {
             var updated = false;
 
-            // An empty page also means there is nothing older to page to, including after a
-            // refresh.
+            // An empty initial or previous-page load also means there is nothing older to page to.
             if (remoteComments == null || remoteComments.Items.Count == 0)
             {
-                AreOlderCommentsAvailable = false;
+                if (retrieveCommentsRoute != RetrieveCommentsRoute.NewComments)
+                {
+                    AreOlderCommentsAvailable = false;
+                }
                 return updated;
             }
 
