@@ -43,6 +43,7 @@ namespace Seldavex.Mobile.Core
                     using (var destinationStream = await destinationFile.OpenStream(OpenOption.ReadWrite, cancellationToken).ConfigureAwait(false))
                     {
                         await sourceStream.CopyToAsync(destinationStream).ConfigureAwait(false);
+                        destinationStream.SetLength(destinationStream.Position);
                     }
                 });
 
