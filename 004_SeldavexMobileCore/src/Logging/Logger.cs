@@ -39,9 +39,6 @@ namespace Seldavex.Mobile.Core.Logging
         public void Log (string componentId, LogLevel level, string eventName, object eventData, params object[] eventParams)
         {
             LogEvent logEvent = null;
-            // The eventName argument is overwritten with the component id here, so filters and
-            // records see componentId as the event name.
-            eventName = componentId;
 
             var matchesGeneralFilters = Filters.Any (filter => filter.Invoke (componentId, level, eventName));
             foreach (var logAppender in Appenders.Where (logAppender => matchesGeneralFilters || logAppender.Filters.Any (filter => filter.Invoke (componentId, level, eventName))))
