@@ -47,9 +47,9 @@ namespace Seldavex.Mobile.Core
                 this.timer.Stop();
                 if(!this.abortTimer)
                 {
-                    // Add throws if "TimedEvent" already exists. That happens on a second report
+                    // Any earlier "TimedEvent" value is replaced. One exists on a second report
                     // after Start, or if the caller supplied that key.
-                    this.table.Add("TimedEvent", this.timer.ElapsedMilliseconds.ToString());
+                    this.table["TimedEvent"] = this.timer.ElapsedMilliseconds.ToString();
                     analytics?.Track(this.identifier, this.table);
                 }
             }
