@@ -59,6 +59,10 @@ namespace Seldavex.Mobile.Core
         readonly Object lockObject = new Object();
         List<IReadOnlyList<T>> pages = new List<IReadOnlyList<T>>(capacity: 10);
         bool hasMorePages = true;
+        // Pages received from the loader, including empty ones that are not stored.
+        int loadedPageCount; // 0 by default
+        // Requests handed an index but not yet finished.
+        int pendingRequestCount; // 0 by default
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PagedCollection{T}"/> class.
@@ -93,9 +97,9 @@ namespace Seldavex.Mobile.Core
                         {
                             // The index was captured when the request was queued, so a request
                             // queued behind one that already loaded that index no longer matches
-                            // pages.Count and is cancelled instead of loading the page twice.
+                            // loadedPageCount and is cancelled instead of loading the page twice.
                             if (!hasMorePages // no more pages according to last page
-                                || requestedPageIndex != pages.Count) // requested page not contiguous
+                                || requestedPageIndex != loadedPageCount) // requested page not contiguous
                             {
                                 // A cancelled task makes FromAsync end in OnError, so the caller's
                                 // task is cancelled and the token is still passed on.
@@ -122,6 +126,8 @@ namespace Seldavex.Mobile.Core
                                 // 20 items loaded and a page of 10, the event reports offset 20
                                 // and count 10.
                                 offset = count;
+                                loadedPageCount++;
+                                pendingRequestCount--;
                                 // Empty pages are not stored, so every stored page holds items and
                                 // index arithmetic never lands on an empty page.
                                 if (legalCount > 0)
@@ -161,6 +167,8 @@ namespace Seldavex.Mobile.Core
                         },
                         (exception) =>
                         {
+                            lock (lockObject)
+                                pendingRequestCount--;
                             result.OnError(exception);
                             // Re-publishing the token on error as well as completion keeps one
                             // failed page from blocking all later requests.
@@ -214,10 +222,12 @@ namespace Seldavex.Mobile.Core
             bool hasMorePages;
             lock (lockObject)
             {
-                // The next page index is the number of stored pages, read under the lock together
-                // with hasMorePages so both describe the same state.
-                pageIndex = this.pages.Count;
+                // The next page index follows the loaded pages and those already requested, read
+                // under the lock together with hasMorePages so both describe the same state.
+                pageIndex = loadedPageCount + pendingRequestCount;
                 hasMorePages = this.hasMorePages;
+                if (hasMorePages)
+                    pendingRequestCount++;
             }
             if (!hasMorePages)
                 return CreateCancelledTask<int>();
