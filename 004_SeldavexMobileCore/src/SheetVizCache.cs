@@ -75,8 +75,8 @@ namespace Seldavex.Mobile.Core
 			{
 				// name the document file after the version (eg filename "0.document", "1.document", ...)
 				var filename = string.Format(SheetDocumentFileNameTemplate, version);
-				// An existing file for the same version is reused. ReadWrite access may leave
-				// trailing bytes if the new document is shorter than the old one.
+				// An existing file for the same version is reused. Its length is set to the new
+				// document's length after the copy.
 				var file = folder.GetFile(filename, CreateOption.IfNeeded);
 				if (file == null)
 				{
@@ -93,6 +93,7 @@ namespace Seldavex.Mobile.Core
 					using (var readStream = await tempFile.OpenStream(OpenOption.ReadOnly, cancellationToken).ConfigureAwait(false))
 					{
 						await readStream.CopyToAsync(fileStream).ConfigureAwait(false);
+						fileStream.SetLength(fileStream.Position);
 					}
 				}
 				
