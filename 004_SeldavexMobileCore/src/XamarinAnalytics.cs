@@ -67,7 +67,7 @@ namespace Seldavex.Mobile.Core
 
         public void Report(Exception exception, Analytics.SeverityLevel severityLevel = Analytics.SeverityLevel.Error, IDictionary<AnalyticsExAttrKey, string> extraData = null)
         {
-            if (severityLevel == Analytics.SeverityLevel.Warning)
+            if (severityLevel == Analytics.SeverityLevel.Warning || severityLevel == Analytics.SeverityLevel.Error || severityLevel == Analytics.SeverityLevel.Critical)
             {
                 Dictionary<string, string> extraDataTranslated = null;
                 if (extraData != null)
@@ -182,7 +182,10 @@ namespace Seldavex.Mobile.Core
 
         public void AddOrUpdateData(string key, string value)
         {
-            this.handle.Data[key] = value;
+            if (this.handle != null)
+            {
+                this.handle.Data[key] = value;
+            }
         }
 
         public void Dispose()
