@@ -40,7 +40,17 @@ namespace Seldavex.Mobile.Core
 
         public void LoadIntoView(ImageView imageView, Action successCallback = null, Action errorCallback = null)
         {
-            imageView.SetImageBitmap(this.AsBitmap());
+            try
+            {
+                imageView.SetImageBitmap(this.AsBitmap());
+            }
+            catch (Exception)
+            {
+                if (errorCallback == null) throw;
+                errorCallback();
+                return;
+            }
+            successCallback?.Invoke();
         }
 
         public Bitmap GetBitmap()
