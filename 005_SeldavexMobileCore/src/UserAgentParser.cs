@@ -15,7 +15,7 @@ namespace Seldavex.Mobile.Core
         /// </summary>
         public void OnReceiveValue(Java.Lang.Object value)
         {
-            var userAgent = (string)value;
+            var userAgent = ((string)value).Trim('"');
             ResolveUserAgentString(userAgent);
         }
 
