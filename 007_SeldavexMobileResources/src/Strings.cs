@@ -35,10 +35,10 @@ namespace Seldavex.Mobile.Resources
 		private Strings()
 		{
 			// The culture is captured once, when the type is first touched. Later changes to
-			// CultureInfo.CurrentCulture are not followed unless Culture is set again. This takes
-			// CurrentCulture, not CurrentUICulture, so the text language follows the formatting
-			// culture at startup.
-			this.culture = CultureInfo.CurrentCulture;
+			// CultureInfo.CurrentUICulture are not followed unless Culture is set again. This takes
+			// CurrentUICulture, not CurrentCulture, so the text language follows the display
+			// language at startup.
+			this.culture = CultureInfo.CurrentUICulture;
 			// The assembly is found through the type's TypeInfo because a Portable Class Library
 			// does not offer Type.Assembly. The resources are always read from the assembly that
 			// holds this class.
