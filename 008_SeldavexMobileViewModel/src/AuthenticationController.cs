@@ -176,7 +176,8 @@ namespace Seldavex.Mobile.ViewModel
 
                 // Check to see if we were logged in but we don't know owner name or site name or FQDN
                 // This can happen if the login occurred via impersonaion settings
-                if (loginResult.User.Username.Equals(String.Empty) &&
+                if (loginResult.User != null &&
+                    loginResult.User.Username.Equals(String.Empty) &&
                     loginResult.User.DisplayName.Equals(String.Empty))
                 {
                     loginResult.User.Username = serverInfo.User.UserName;
@@ -189,7 +190,8 @@ namespace Seldavex.Mobile.ViewModel
 
                 // Identifies analytics by the username, which may have been filled from serverInfo
                 // just above.
-                Analytics.Instance.Identify(loginResult.User.Username);
+                if (loginResult.User != null)
+                    Analytics.Instance.Identify(loginResult.User.Username);
 
                 return Tuple.Create(httpSession as IHttpClientSession, serverInfo);
             }
