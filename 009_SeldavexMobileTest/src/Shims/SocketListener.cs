@@ -55,9 +55,9 @@ namespace Seldavex.Mobile.Test.Shims
 
         public void StopListening()
         {
-            // Only requests cancellation; the loop notices it after the current accept or delay
-            // ends.
+            // Requests cancellation and stops the listener so a pending accept ends at once.
             cancelListener.Cancel(true);
+            tcpListener?.Stop();
         }
 
         public int LocalPort
@@ -97,10 +97,14 @@ namespace Seldavex.Mobile.Test.Shims
                 {
                     timeIntervalInMilliSeconds *= 2;
                 }
+                catch(Exception) when (cancellationToken.IsCancellationRequested)
+                {
+                }
 
                 await Task.Delay(timeIntervalInMilliSeconds);
             }
 
+            tcpListener.Stop();
             tcpListener = null;
         }
     }
