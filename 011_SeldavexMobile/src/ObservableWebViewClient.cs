@@ -99,6 +99,10 @@ namespace Seldavex.Mobile
 		public override void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error)
 		{
 		    // Error code and description may be null; request is used without a check.
+		    if (!request.IsForMainFrame)
+		    {
+		        return;
+		    }
 		    HandleError(view, error?.ErrorCode, error?.Description, request.Url.ToString());
 		}
 

@@ -69,8 +69,8 @@ namespace Android.Webkit
 		public interface ICallback { void Invoke(string origin, bool allow, bool retain); }
 	}
 	public interface IValueCallback { void OnReceiveValue(Java.Lang.Object value); }
-	public interface IWebResourceRequest { Android.Net.Uri Url { get; } }
-	sealed class WebRequest : Java.Lang.Object, IWebResourceRequest { internal WebRequest(string u) { Url = Android.Net.Uri.Parse(u); } public Android.Net.Uri Url { get; } }
+	public interface IWebResourceRequest { Android.Net.Uri Url { get; } bool IsForMainFrame { get; } }
+	sealed class WebRequest : Java.Lang.Object, IWebResourceRequest { internal WebRequest(string u) { Url = Android.Net.Uri.Parse(u); } public Android.Net.Uri Url { get; } public bool IsForMainFrame => true; }
 	[AttributeUsage(AttributeTargets.Method)] public sealed class JavascriptInterfaceAttribute : Attribute { }
 	public class SslErrorHandler : Java.Lang.Object
 	{
