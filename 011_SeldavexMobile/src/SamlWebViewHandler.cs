@@ -77,7 +77,8 @@ namespace Seldavex.Mobile
 			// notifications.
 			var disposableObserver = wvClient.LoadNotifications
 				.SelectMany(notification => Observable.FromAsync(
-					() => webviewLoadHandler(notification)))
+					() => webviewLoadHandler(notification))
+					.Catch(Observable.Empty<Unit>()))
 				.ObserveOnMainThread()
 				.Subscribe();
 
