@@ -30,7 +30,7 @@ namespace Seldavex.Mobile
             webView.EvaluateJavascript(javaScript, new JavaScriptResult(taskCompletionSource));
             // Passing through an observable lets the task end as cancelled when the token source
             // is cancelled.
-            return taskCompletionSource.Task.ToObservable().ToTask(cancellationTokenSource);
+            return taskCompletionSource.Task.ToObservable().ToTask(cancellationTokenSource.Token);
         }
 
         private class JavaScriptResult : Java.Lang.Object, IValueCallback
