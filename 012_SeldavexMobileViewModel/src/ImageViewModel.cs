@@ -171,8 +171,9 @@ namespace Seldavex.Mobile.ViewModel
         /// Constructs a new ViewModel to replace the old one because of a device rotation and thus a potential collection rebuild.
         /// </summary>
         /// <param name="otherViewModel">The other view model.</param>
-        public ImageViewModel(ImageViewModel otherViewModel) : this(otherViewModel.PageIndex, otherViewModel.SheetItemCollection, otherViewModel.ItemIndex, otherViewModel.SheetItem, otherViewModel.HasSiblingSheets, otherViewModel.interactiveViewCapabilities, otherViewModel.interactCommandHandler, otherViewModel.offlineCommandHandler)
+        public ImageViewModel(ImageViewModel otherViewModel) : this(otherViewModel.PageIndex, otherViewModel.SheetItemCollection, otherViewModel.ItemIndex, otherViewModel.workbook ?? otherViewModel.SheetItem, otherViewModel.HasSiblingSheets, otherViewModel.interactiveViewCapabilities, otherViewModel.interactCommandHandler, otherViewModel.offlineCommandHandler)
         {
+            this.SheetItem = otherViewModel.SheetItem;
         }
 
         public ISheetItem GetSheetItem()
@@ -198,9 +199,22 @@ namespace Seldavex.Mobile.ViewModel
             // method again does not double-subscribe.
             this.itemImageSubscriptions.Disposable = new CompositeDisposable(sheetErrorSubscription, itemImageSubscription);
 
-            // The async lambda is fire-and-forget, so exceptions from LoadImage here are not
-            // observed by the subscriber.
-            this.collectionChangedSubscription.Disposable = this.SheetItemCollection.CollectionChanged.Subscribe(async _ => await HandleCollectionChanged());
+            // The async lambda is fire-and-forget, so exceptions from LoadImage are caught here
+            // rather than observed by the subscriber.
+            this.collectionChangedSubscription.Disposable = this.SheetItemCollection.CollectionChanged.Subscribe(async _ =>
+            {
+                try
+                {
+                    await HandleCollectionChanged();
+                }
+                catch (OperationCanceledException)
+                {
+                }
+                catch (Exception exception)
+                {
+                    HandleImageLoadException(exception);
+                }
+            });
         }
 
         /// <summary>
@@ -369,13 +383,15 @@ namespace Seldavex.Mobile.ViewModel
             if (clientException != null)
             {
                 ErrorDisplayInfo = MapClientErrorCodeToErrorDisplayInfo(clientException.ErrorCode);
+                var oldImage = image;
+                var oldIndex = imageItemIndex;
                 // The image reference is dropped without disposing it.
                 Image = null;
                 imageItemIndex = -1;
                 CanRefresh = true;
                 // An index of -1 with a null image tells listeners that the image was cleared.
                 if (ImageLoaded != null)
-                    ImageLoaded(-1, null, imageItemIndex, Image);
+                    ImageLoaded(-1, null, oldIndex, oldImage);
             }
         }
 
