@@ -80,16 +80,17 @@ namespace Seldavex.Mobile.ViewModel
         sheetItem = await GetSheetFromUri(url, sheetItem?.PrimarySheet, cancellationToken);
       }
 
+      Task pendingSetTask = null;
       if (setFavoriteStatusTasks.TryGetValue(sheetItem, out Task setTask) && setTask?.IsCompleted == false)
       {
         // Track all set requests so that subsequent "gets" wait until all
-        // these complete, but drop duplicate requests while one is pending/executing.
+        // these complete, and queue a new request behind the one pending/executing.
         // This keeps an async set from triggering a get that returns stale data.
-        return;
+        pendingSetTask = setTask;
       }
       try
       {
-        setTask = this.favoriteStatusService.SetFavoriteStatus(sheetItem, isFavorite, cancellationToken);
+        setTask = SetAfterPending(pendingSetTask, sheetItem, isFavorite, cancellationToken);
         this.setFavoriteStatusTasks[sheetItem] = setTask;
         await setTask;
       }
@@ -106,6 +107,23 @@ namespace Seldavex.Mobile.ViewModel
         Log.Warn(this, $"ToggleFavoriteStatus: {ex}");
         throw;
       }
+    }
+
+    private async Task SetAfterPending(Task pendingSetTask, ISheetItem sheetItem, bool isFavorite, CancellationToken cancellationToken)
+    {
+      if (pendingSetTask != null)
+      {
+        try
+        {
+          await pendingSetTask.ConfigureAwait(false);
+        }
+        catch (Exception)
+        {
+          // The caller that started the pending request observes its failure
+        }
+      }
+
+      await this.favoriteStatusService.SetFavoriteStatus(sheetItem, isFavorite, cancellationToken).ConfigureAwait(false);
     }
 
     private async Task<Seldavex.Mobile.Domain.Sheet> GetSheetFromUri(Uri sheetUri, Seldavex.Mobile.Domain.Sheet sheet, CancellationToken cancellationToken)
