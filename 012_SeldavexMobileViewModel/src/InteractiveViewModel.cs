@@ -236,7 +236,8 @@ namespace Seldavex.Mobile.ViewModel
             CommandHandler.CheckCanEditSheet();
             ResetCancellation();
             CurrentSheetName = tabName;
-            return Task.Run(() => UpdateSelectedSheetFromName(tabName, cancellationTokenSource.Token));
+            var cancellationToken = cancellationTokenSource.Token;
+            return Task.Run(() => UpdateSelectedSheetFromName(tabName, cancellationToken));
         }
 
         /// <summary>
