@@ -170,11 +170,12 @@ namespace Seldavex.Mobile.ViewModel
             }
 
             // At most one filter is kept per field. Adding a second filter for the same field
-            // replaces the entry in the list, but the builder is not told to remove the old
+            // replaces the entry in the list, and the builder is told to remove the old
             // expression.
             var existing = filters.FirstOrDefault(existingFilter => existingFilter.Field == filter.Field);
             if (existing != null)
             {
+                QueryBuilder.RemoveFilter(GetFilterExpression(existing));
                 filters.Remove(existing);
             }
 
