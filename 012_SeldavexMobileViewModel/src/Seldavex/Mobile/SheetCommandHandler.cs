@@ -339,6 +339,14 @@ namespace Seldavex.Mobile
       }
       int viewsPath = originalUrl.IndexOf("/views");
       int urlQueryStart = originalUrl.IndexOf("?");
+      if (urlQueryStart < 0)
+      {
+        urlQueryStart = originalUrl.Length;
+      }
+      if (viewsPath < 0 || viewsPath > urlQueryStart)
+      {
+        viewsPath = urlQueryStart;
+      }
       string authoringUrl = originalUrl.Substring(0, viewsPath) + authoringPath + originalUrl.Substring(urlQueryStart);
       SheetCommandReceiver.LaunchAuthoring(authoringUrl);
     }
