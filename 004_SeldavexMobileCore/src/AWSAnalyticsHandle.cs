@@ -48,9 +48,9 @@ namespace Seldavex.Mobile.Core
                 // An aborted handle stops the clock but sends nothing.
                 if(!this.abortTimer)
                 {
-                    // Add throws if "TimedEvent" is already present. That happens on a second
-                    // report from the same handle after Start, or if the caller supplied that key.
-                    this.table.Add("TimedEvent", this.timer.ElapsedMilliseconds.ToString());
+                    // Any earlier "TimedEvent" value is replaced. One exists on a second report
+                    // from the same handle after Start, or if the caller supplied that key.
+                    this.table["TimedEvent"] = this.timer.ElapsedMilliseconds.ToString();
                     awsAnalytics?.Track(this.identifier, this.table);
                 }
             }
