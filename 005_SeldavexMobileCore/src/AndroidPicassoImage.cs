@@ -227,6 +227,7 @@ namespace Seldavex.Mobile.Core
                     .OpenStream(OpenOption.ReadWrite).Result)
                 {
                     source.CopyTo(destination);
+                    destination.SetLength(destination.Position);
                 }
             }
         }
