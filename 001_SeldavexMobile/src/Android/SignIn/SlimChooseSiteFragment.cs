@@ -27,7 +27,7 @@ namespace Seldavex.Mobile.Android.SignIn
         private ImageView backIcon;
         private ISlimChooseSiteFragmentContainer container;
         private SiteSelectionViewModel viewModel;
-        private ArrayAdapter siteListAdapter;
+        private ArrayAdapter<Site> siteListAdapter;
         private List<Site> siteList;
 
         protected IBaseActivityCallbacks activityCallback;
@@ -141,11 +141,10 @@ namespace Seldavex.Mobile.Android.SignIn
             // only after the new sites are shown.
             siteList.Clear();
             siteList.AddRange(viewModel.Sites);
-            var siteAdapter = (ArrayAdapter<Site>)siteListAdapter;
-            siteAdapter.Clear();
+            siteListAdapter.Clear();
             foreach (var site in siteList)
             {
-                siteAdapter.Add(site);
+                siteListAdapter.Add(site);
             }
             siteListAdapter.NotifyDataSetChanged();
             cleanUpSpinningProgressBar();
