@@ -1,5 +1,5 @@
 // The phone, the host's part only: reads the app's manifest attributes, creates the application, routes intents,
-// runs activity lifecycles and the main loop, and takes the typed commands that PLAN.md lists.
+// runs activity lifecycles and the main loop, and takes typed commands from standard input (the README lists them).
 using System;
 using System.Collections.Generic;
 using System.IO;
