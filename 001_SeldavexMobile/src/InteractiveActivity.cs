@@ -82,11 +82,11 @@ namespace Seldavex.Mobile
         private void Initialize(Bundle savedInstanceState)
         {
             // After a recreate the fragment manager restores the retained fragment itself, so
-            // adding a new one would stack a duplicate. In that case interactiveFragment stays
-            // null, which GetCurrentUrl does not guard against.
+            // adding a new one would stack a duplicate; the restored one is looked up instead.
             if (savedInstanceState != null)
             {
                 Log.Info(this, "OnCreate savedInstanceState is not null, returning...");
+                interactiveFragment = (InteractiveFragment)SupportFragmentManager.FindFragmentByTag("InteractiveFragment");
                 return;
             }
 
@@ -94,7 +94,7 @@ namespace Seldavex.Mobile
             interactiveFragment.RetainInstance = true;
 
             SupportFragmentManager.BeginTransaction()
-                .Replace(Resource.Id.interactive_activity_fragment_layout, interactiveFragment)
+                .Replace(Resource.Id.interactive_activity_fragment_layout, interactiveFragment, "InteractiveFragment")
                 .CommitAllowingStateLoss();
         }
 

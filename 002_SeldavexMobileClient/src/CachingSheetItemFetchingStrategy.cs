@@ -218,8 +218,8 @@ namespace Seldavex.Mobile.Client
             // memory.
             if (query == null || !query.HasFilters)
                 return true;
-            // A text search needs the server. This is checked only when filters exist; a search
-            // without filters returns true above.
+            // A text search needs the server. HasFilters counts search text, so a search with no
+            // other filter also reaches this check.
             if (!string.IsNullOrEmpty(query.Search))
                 return false;
             // Only filter types listed in OfflineFilters can be evaluated locally.

@@ -1,6 +1,8 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Threading;
 
@@ -51,8 +53,42 @@ namespace Seldavex.Mobile.Core
         private static JsonSerializerSettings settings = new JsonSerializerSettings
         {
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-            TypeNameHandling = TypeNameHandling.All
+            TypeNameHandling = TypeNameHandling.All,
+            SerializationBinder = new StoredTypesBinder()
         };
+
+        // The type names in a file are followed only to the app's own types, strings and
+        // primitives, and arrays and generic collections of them.
+        private sealed class StoredTypesBinder : ISerializationBinder
+        {
+            private readonly DefaultSerializationBinder binder = new DefaultSerializationBinder();
+
+            public Type BindToType(string assemblyName, string typeName)
+            {
+                var type = binder.BindToType(assemblyName, typeName);
+                if (!IsStoredType(type))
+                {
+                    throw new JsonSerializationException(string.Format("Type {0} is not a stored object type", type));
+                }
+                return type;
+            }
+
+            public void BindToName(Type serializedType, out string assemblyName, out string typeName)
+            {
+                binder.BindToName(serializedType, out assemblyName, out typeName);
+            }
+
+            private static bool IsStoredType(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsStoredType(type.GetElementType());
+                }
+                var known = type.IsPrimitive || type == typeof(string) || type.Namespace == "System.Collections.Generic"
+                    || (type.Namespace ?? "").StartsWith("Seldavex.", StringComparison.Ordinal);
+                return known && type.GetGenericArguments().All(IsStoredType);
+            }
+        }
 
         public static async Task<T> ReadObject<T>(this IFile file, CancellationToken cancellationToken = default)
         {
